@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using microsensys.DevTools;
 using microsensys.DevTools.Communication.InterfaceControl;
-using microsensys.DevTools.Rfid.Entities;
 
 namespace CustomControls
 {

@@ -7,16 +7,7 @@ using System.Windows.Documents;
 using System.Windows.Media;
 using microsensys.DevTools;
 using microsensys.DevTools.Communication.InterfaceControl;
-using microsensys.DevTools.Communication.CommunicationControl;
 using microsensys.DevTools.Communication;
-using microsensys.DevTools.Rfid;
-using microsensys.DevTools.Rfid.Rea;
-using microsensys.DevTools.Rfid.Hts;
-using microsensys.DevTools.Rfid.Phy;
-using microsensys.DevTools.Rfid.Msm;
-using microsensys.DevTools.Rfid.Entities;
-using microsensys.DevTools.Rfid.Entities.Aql;
-using microsensys.DevTools.Rfid.Entities.Scan;
 
 namespace CustomControls.MemoryControls
 {
