@@ -1,5 +1,5 @@
 // Stand-in for the maker's reader library microsensys.DevTools (cannot be had here): the converters,
-// written from what the program's callers need (HEX strings, ASCII, BCD dates, UNIX time).
+// written from what the program's callers need (HEX strings, ASCII, 6-bit ASCII, BCD dates, UNIX time).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -60,6 +60,34 @@ namespace microsensys.DevTools.Converter
         public static byte[] ToByteArray(string text)
         {
             return Encoding.ASCII.GetBytes(text);
+        }
+    }
+
+    /// <summary>
+    /// 6-bit ASCII (as in ISO/IEC 15962): 4 characters in 3 bytes, most significant bits first; a 6-bit value v
+    /// stands for the character v + 0x40 when v &lt; 0x20 ('@'..'_'), else for v itself (' '..'?').
+    /// </summary>
+    public static class ASCII_6bit
+    {
+        /// <summary>The characters of the bytes from index _start on (trailing bits that make no whole character are left).</summary>
+        public static string ToASCIIString(byte[] _bytes, int _start)
+        {
+            StringBuilder sb = new StringBuilder();
+            int bits = 0;
+            int buffer = 0;
+            for (int i = _start; i < _bytes.Length; i++)
+            {
+                buffer = (buffer << 8) | _bytes[i];
+                bits += 8;
+                while (bits >= 6)
+                {
+                    int value = (buffer >> (bits - 6)) & 0x3F;
+                    bits -= 6;
+                    sb.Append((char)(value < 0x20 ? value + 0x40 : value));
+                }
+                buffer &= (1 << bits) - 1;
+            }
+            return sb.ToString();
         }
     }
 

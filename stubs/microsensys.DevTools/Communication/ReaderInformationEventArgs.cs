@@ -6,6 +6,7 @@ namespace microsensys.DevTools.Communication.InterfaceControl
     /// <summary>What the worker tells when it has identified the reader.</summary>
     public class ReaderInformationEventArgs : EventArgs
     {
+        public ReaderState readerState;
         public int readerIDAsInteger;
         public int hardwareConfig;
         public int hardwareIndex;
