@@ -1,8 +1,8 @@
 using microsensys.DevTools;
-using microsensys.DevTools.Communication.CommunicationSettings;
 using microsensys.DevTools.Communication.InterfaceControl;
 using microsensys.DevTools.Communication.Protocols.iIDv4;
 using CustomControls;
+using MaskControls = CustomControls.MaskControls;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -87,7 +87,7 @@ namespace TextDemoControl
         private List<Settings.DataSet> GetDatasetsFromFile(string p)
         {
             StreamReader file = null;
-            file = new StreamReader(File.OpenRead(p));
+            file = new StreamReader(System.IO.File.OpenRead(p));
 
             if (file != null)
             {
@@ -186,10 +186,10 @@ namespace TextDemoControl
                     getUidWaitTime = 500; // minimum = 500 ms
                 switch (m_ReaderInfo.SupportedUhfScan)
                 {
-                    case CustomControls.UHFScanType.Extended:
+                    case CustomControls.UHFScanType.Standard:
                         commandList.Add(new Command("search for UHF transponder", m_RFIDReader.getv4Command(0x30, UHF_CMDs.ReadEPCCode, StdParams.GET), new CommandInfo.MaxWaitTime(getUidWaitTime), new CommandInfo.ErrorHandling(false, true)));
                         break;
-                    case CustomControls.UHFScanType.IND9006:
+                    case CustomControls.UHFScanType.Ant:
                         if (m_ReaderInfo.HasMultipleAntenna && !m_RFIDReader.ConnectionSettings.IsPCanReader && !m_RFIDReader.ConnectionSettings.IsTcpReader && !m_RFIDReader.ConnectionSettings.IsUdpReader)  // no parameter for PCAN, TCP/IP, UCP from uFR side
                         {
                             // select Antenna IND 0906

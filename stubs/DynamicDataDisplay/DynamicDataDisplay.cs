@@ -8,6 +8,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
 using System.Windows.Media;
+using System.Windows.Threading;
 using Microsoft.Research.DynamicDataDisplay.Charts;
 using Microsoft.Research.DynamicDataDisplay.ViewportRestrictions;
 
@@ -66,11 +67,24 @@ namespace Microsoft.Research.DynamicDataDisplay
             Children.Add(KeyboardNavigation);
             Children.Add(HorizontalAxisNavigation);
             Children.Add(VerticalAxisNavigation);
-            LayoutUpdated += (s, e) => InvalidateVisual();
+            // the line graphs read their points lazily: redraw when the points have changed
+            m_timer.Tick += (s, e) => { if (PointsSignature() != m_drawnSignature) InvalidateVisual(); };
+            Loaded += (s, e) => m_timer.Start();
+            Unloaded += (s, e) => m_timer.Stop();
+        }
+
+        private readonly DispatcherTimer m_timer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(250) };
+        private string m_drawnSignature = "";
+
+        /// <summary>Count and last point of every line graph.</summary>
+        private string PointsSignature()
+        {
+            return string.Join(";", Children.OfType<LineGraph>().Select(g => g.Points.Count() + ":" + g.Points.LastOrDefault()));
         }
 
         protected override void OnRender(DrawingContext dc)
         {
+            m_drawnSignature = PointsSignature();
             dc.DrawRectangle(Brushes.White, new Pen(Brushes.Gray, 1), new Rect(RenderSize));
             List<LineGraph> graphs = Children.OfType<LineGraph>().ToList();
             List<Point> all = graphs.SelectMany(g => g.Points).ToList();

@@ -7,7 +7,9 @@ namespace CustomControls
             READ = 0,
             WRITE = 1,
             WRITE_AND_LOCK = 2,
-            NULL = 3
+            NULL = 3,
+            PASSWORD = 4,
+            CONTINUOUS_WRITE = 5
         };
 
         public enum DataTypeEnum

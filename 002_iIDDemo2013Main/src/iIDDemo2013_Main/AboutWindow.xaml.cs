@@ -87,7 +87,7 @@ namespace iIDDemo2013_Main
 		{
 			try
 			{
-				Process.Start(e.Uri.ToString());
+				Process.Start(new ProcessStartInfo(e.Uri.ToString()) { UseShellExecute = true });
 			}
 			catch
 			{

@@ -1556,42 +1556,42 @@ namespace ScanDemoControl
 
                 switch (m_ReaderInfo.SupportedUhfScan)
                 {
-                    case UHFScanType.Antenna:
+                    case UHFScanType.Ant:
                         commands.Add(new Command("search for UHF transponder and Antenna",
                                                  m_RFIDReader.getv4Command(0x30, ScanCommandBytes.getUHF_EPC_CMDs, new byte[] { 0x09, 0x01 }),
                                                  new CommandInfo.MaxWaitTime(maxDuration),
                                                  new CommandInfo.ErrorHandling(false, false, true)));
                         microsensys.DevTools.Tracer.WriteLine("Added \"search for UHF transponder and Antenna\" Command");
                         break;
-                    case UHFScanType.AntennaPc:
+                    case UHFScanType.Ant_PC:
                         commands.Add(new Command("search for UHF transponder, Antenna and PC",
                                                  m_RFIDReader.getv4Command(0x30, ScanCommandBytes.getUHF_EPC_CMDs, new byte[] { 0x09, 0x01, 0x01 }),
                                                  new CommandInfo.MaxWaitTime(maxDuration),
                                                  new CommandInfo.ErrorHandling(false, false, true)));
                         microsensys.DevTools.Tracer.WriteLine("Added \"search for UHF transponder, Antenna and PC\" Command");
                         break;
-                    case UHFScanType.AntennaRssiPc:
+                    case UHFScanType.Ant_PC_RSSI:
                         commands.Add(new Command("search for UHF transponder, Antenna, PC and RSSI",
                                                  m_RFIDReader.getv4Command(0x30, ScanCommandBytes.getUHF_EPC_CMDs, new byte[] { 0x09, 0x01, 0x05 }),
                                                  new CommandInfo.MaxWaitTime(maxDuration),
                                                  new CommandInfo.ErrorHandling(false, false, true)));
                         microsensys.DevTools.Tracer.WriteLine("Added \"search for UHF transponder, Antenna, PC and RSSI\" Command");
                         break;
-                    case UHFScanType.ExtAntennaRssiPc:
+                    case UHFScanType.Ext_Ant_RSSI_PC_EPC:
                         commands.Add(new Command("Ext. search for Ant, RSSI, PC+EPC",
                                                  m_RFIDReader.getv4Command(0x30, UHF_CMDs.UhfExtendedInventory, new byte[] { 0x09, 0x01, 0x00 }),
                                                  new CommandInfo.MaxWaitTime(maxDuration),
                                                  new CommandInfo.ErrorHandling(false, false, true)));
                         microsensys.DevTools.Tracer.WriteLine("Added \"Ext. search for Ant, RSSI, PC+EPC\" Command");
                         break;
-                    case UHFScanType.ExtAntennaRssiPcTid:
+                    case UHFScanType.Ext_Ant_RSSI_PC_EPC_TID:
                         commands.Add(new Command("Ext. search for Ant, RSSI, PC+EPC+TID",
                                                  m_RFIDReader.getv4Command(0x30, UHF_CMDs.UhfExtendedInventory, new byte[] { 0x09, 0x01, 0x01, 0x02, 0x00, 0x00, 0x00, 0x00, 0x00 }),
                                                  new CommandInfo.MaxWaitTime(maxDuration),
                                                  new CommandInfo.ErrorHandling(false, false, true)));
                         microsensys.DevTools.Tracer.WriteLine("Added \"Ext. search for Ant, RSSI, PC+EPC+TID\" Command");
                         break;
-                    case UHFScanType.ExtAntennaRssiTid:
+                    case UHFScanType.Ext_Ant_RSSI_TID:
                         commands.Add(new Command("Ext. search for Ant, RSSI, TID",
                                                  m_RFIDReader.getv4Command(0x30, UHF_CMDs.UhfExtendedInventory, new byte[] { 0x09, 0x01, 0x05, 0x02, 0x00, 0x00, 0x00, 0x00, 0x00 }),
                                                  new CommandInfo.MaxWaitTime(maxDuration),

@@ -478,9 +478,9 @@ namespace TELIDSensorDemoControl
 
                         var1_H = t_fine - 76800;
                         var1_H = ((((adc_H << 14) - ((int)calib.dig_H4 << 20) - ((int)calib.dig_H5 * var1_H)) + 16384) >> 15) *
-                                 ((((((var1_H * (int)calib.dig_H6) >> 10) *
+                                 (((((((var1_H * (int)calib.dig_H6) >> 10) *
                                      (((var1_H * (int)calib.dig_H3) >> 11) + 32768)) >> 10) +
-                                   2097152) * (int)calib.dig_H2 + 8192) >> 14;
+                                   2097152) * (int)calib.dig_H2 + 8192) >> 14);
 
                         var1_H = var1_H - (((((var1_H >> 15) * (var1_H >> 15)) >> 7) * calib.dig_H1) >> 4);
                         var1_H = (var1_H < 0 ? 0 : var1_H);

@@ -259,7 +259,83 @@ namespace TELIDSensorDemoControl
             return lSavedFiles.ToArray();
         }
 
+        private string[] SaveToCSV(TELIDLogInfo[] _toLog, string _path)
+        {
+            Tracer.WriteLine("CSV selected to Save");
 
+            List<string> lSavedFiles = new List<string>();
+            string lFileName = "";
+            foreach (TELIDLogInfo log in _toLog)
+            {
+                try
+                {
+                    lFileName = GetLogFileName(log) + ".csv";
 
+                    if (File.Exists(_path + "\\" + lFileName))
+                    {
+                        Tracer.WriteLine("File already exists -> Override?");
+
+                        MessageBoxResult lMsgResult = MessageBox.Show(WindowOwner, "The file " + lFileName + " already exists. Do you want overwrite it?\n(If you choose no, a number will be added to the file name)", "File Exist", MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
+                        if (lMsgResult == MessageBoxResult.Cancel)
+                            continue;
+                        else if (lMsgResult == MessageBoxResult.No)
+                        {
+                            int fileExtra = 1;
+                            while (File.Exists(_path + "\\" + string.Format("{0} ({1}).csv", GetLogFileName(log), fileExtra)))
+                                fileExtra++;
+                            lFileName = string.Format("{0} ({1}).csv", GetLogFileName(log), fileExtra);
+                        }
+                    }
+
+                    #region Save To File
+                    // one column per value (axis and unit) of the measurements
+                    List<string> lColumns = new List<string>();
+                    foreach (Measurement m in log.ValueList)
+                        foreach (ValueInfo v in m.Values)
+                            if (!lColumns.Contains(string.Format("{0} [{1}]", v.Axis, v.Unit)))
+                                lColumns.Add(string.Format("{0} [{1}]", v.Axis, v.Unit));
+
+                    using (System.IO.StreamWriter lWriter = new System.IO.StreamWriter(_path + "\\" + lFileName, false, System.Text.Encoding.UTF8))
+                    {
+                        lWriter.WriteLine("Type;" + log.Type);
+                        lWriter.WriteLine("Serial number;" + log.SerialNumber);
+                        lWriter.WriteLine("Product info;" + log.ProductInfo);
+                        lWriter.WriteLine("Reader ID;" + log.ReaderID);
+                        lWriter.WriteLine("Save time;" + log.SaveTime);
+                        lWriter.WriteLine("Num;Timestamp;Antenna;RSSI [dBm];" + string.Join(";", lColumns));
+                        foreach (Measurement m in log.ValueList)
+                        {
+                            string[] lValues = new string[lColumns.Count];
+                            foreach (ValueInfo v in m.Values)
+                                lValues[lColumns.IndexOf(string.Format("{0} [{1}]", v.Axis, v.Unit))] = v.Value.ToString();
+                            lWriter.WriteLine(string.Format("{0};{1};{2};{3};{4}", m.Num, m.Timestamp, m.AntNumber,
+                                double.IsNaN(m.RSSIvalue) ? "" : m.RSSIvalue.ToString(), string.Join(";", lValues)));
+                        }
+                    }
+                    lSavedFiles.Add(lFileName);
+                    Tracer.WriteLine("File saved: " + _path + "\\" + lFileName);
+                    #endregion
+                }
+                catch (Exception ex)
+                {
+                    Tracer.WriteLine("Exception saving file: " + lFileName);
+                    Tracer.WriteLine(ex.ToString());
+                    Tracer.WriteLine(ex.StackTrace);
+                }
+            }
+
+            return lSavedFiles.ToArray();
+        }
+
+        /// <summary>
+        /// file name (without extension) of a TELID log: type and serial number
+        /// </summary>
+        private string GetLogFileName(TELIDLogInfo _log)
+        {
+            string lName = string.Format("{0} {1}", _log.Type, _log.SerialNumber);
+            foreach (char c in System.IO.Path.GetInvalidFileNameChars())
+                lName = lName.Replace(c, '_');
+            return lName;
+        }
     }
 }

@@ -23,7 +23,7 @@ namespace TextDemoControl.INITtool_Info
         {
             try
             {
-                Process.Start(e.Uri.ToString());
+                Process.Start(new ProcessStartInfo(e.Uri.ToString()) { UseShellExecute = true });
             }
             catch
             {

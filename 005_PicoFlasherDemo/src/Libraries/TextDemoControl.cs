@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using microsensys.DevTools.Communication.InterfaceControl;
 using System.Linq;
 using microsensys.DevTools;
-using microsensys.DevTools.CommonData;
 using microsensys.DevTools.Converter;
 using TextDemoControl.Logging;
 using TextDemoControl.Variables;
@@ -114,7 +113,7 @@ namespace TextDemoControl
                         }
                         m_PicoTagParams.LastResult = 0xFF;
                         m_PicoTagParams.Operation = RWOperations.WRITE;
-                        m_PicoTagParams.Operation = RWOperations.WRITE;
+                        m_PicoTagParams.IsActive = true;
 
                         break;
                     }
@@ -147,11 +146,11 @@ namespace TextDemoControl
                             {
                                 if ((_firstBlock & 0xFF0000) > 0)
                                 {
-                                    commandsToSend.Add(new Command("reading offset bytes", m_RFIDReader.get3000Command(ReadCommandBytes.IIDL_ReadBlock64_CMD, new byte[] { (byte)(_lastBlock >> 16), (byte)(_lastBlock >> 8), (byte)(_lastBlock & 0xFF) })));
+                                    commandsToSend.Add(new Command("reading bytes to complete block", m_RFIDReader.get3000Command(ReadCommandBytes.IIDL_ReadBlock64_CMD, new byte[] { (byte)(_lastBlock >> 16), (byte)(_lastBlock >> 8), (byte)(_lastBlock & 0xFF) })));
                                 }
                                 else
                                 {
-                                    commandsToSend.Add(new Command("reading offset bytes", m_RFIDReader.get3000Command(ReadCommandBytes.IIDL_ReadBlock64_CMD, new byte[] { (byte)(_lastBlock >> 8), (byte)(_lastBlock & 0xFF) })));
+                                    commandsToSend.Add(new Command("reading bytes to complete block", m_RFIDReader.get3000Command(ReadCommandBytes.IIDL_ReadBlock64_CMD, new byte[] { (byte)(_lastBlock >> 8), (byte)(_lastBlock & 0xFF) })));
                                 }
                             }
                             m_Offset.CompleteLastBlockToWrite = true;
@@ -421,6 +420,7 @@ namespace TextDemoControl
                             }
                             m_PicoTagParams.LastResult = 0xFF;
                             m_PicoTagParams.Operation = RWOperations.WRITE;   
+                            m_PicoTagParams.IsActive = true;
                         }
                         
                         break;

@@ -8,8 +8,7 @@ using System.Windows.Documents;
 //from microsensys.DevTools
 using microsensys.DevTools.Communication;
 using microsensys.DevTools.Communication.InterfaceControl;
-using microsensys.DevTools.Serializer.XML;
-using microsensys.DevTools.tagIT;
+using static microsensys.DevTools.Serializer.XML;
 
 //from TextDemoApplication
 using TextDemoControl.Variables;
@@ -158,7 +157,6 @@ namespace TextDemoControl
         /// <summary>
         /// Version number string of the core application.
         /// </summary>
-        public static string APPLICATION_VERSION = "<|VERSION_TAG|>";
         public string StringVersion
         {
             get { return APPLICATION_VERSION; }
@@ -459,7 +457,7 @@ namespace TextDemoControl
 
                     switch (m_ControlsOperation.GetCurrentControl().Operation)
                     {
-                        case RWOperations.Read:
+                        case RWOperations.READ:
 
                             this.startReadOperation(e.OperationName, 
                                 localData.ToArray(), 
@@ -469,7 +467,7 @@ namespace TextDemoControl
                                 true, 0xFF);
                             break;
 
-                        case RWOperations.Write:
+                        case RWOperations.WRITE:
                             this.startWriteOperation(e.OperationName, 
                                 localData.ToArray(), 
                                 microsensys.DevTools.Converter.HEXString.FromByteArray(localData.ToArray(), " "),
@@ -478,7 +476,7 @@ namespace TextDemoControl
                                 m_ControlsOperation.GetCurrentControl().ContentBytes,0xFF);
                             break;
 
-                        case RWOperations.ReadToCompare:
+                        case RWOperations.WRITE_AND_LOCK:
                             this.startWriteOperation(e.OperationName, 
                                 localData.ToArray(), 
                                 microsensys.DevTools.Converter.HEXString.FromByteArray(localData.ToArray(), " "),
@@ -509,7 +507,7 @@ namespace TextDemoControl
 
                     switch (m_PackedOperation.Operation)
                     {
-                        case RWOperations.Read:
+                        case RWOperations.READ:
                             
                             this.startReadOperation(e.OperationName, 
                                 localData.ToArray(), 
@@ -519,7 +517,7 @@ namespace TextDemoControl
                                 true, 0xFF);
                             break;
 
-                        case RWOperations.Write:
+                        case RWOperations.WRITE:
                             this.startWriteOperation(e.OperationName, 
                                 localData.ToArray(), 
                                 microsensys.DevTools.Converter.HEXString.FromByteArray(localData.ToArray(), " "),
@@ -528,7 +526,7 @@ namespace TextDemoControl
                                 m_PackedOperation.GetContentBytes(), 0xFF);
                             break;
 
-                        case RWOperations.ReadToCompare:
+                        case RWOperations.WRITE_AND_LOCK:
                             this.startWriteOperation(e.OperationName, 
                                 localData.ToArray(), 
                                 microsensys.DevTools.Converter.HEXString.FromByteArray(localData.ToArray(), " "),
@@ -578,7 +576,7 @@ namespace TextDemoControl
 
                     switch (m_ControlsOperation.GetCurrentControl().Operation)
                     {
-                        case RWOperations.Read:
+                        case RWOperations.READ:
                             this.startReadOperation(e.OperationName, 
                                 localEPC.ToArray(), 
                                 receivedUIDString,
@@ -587,7 +585,7 @@ namespace TextDemoControl
                                 true, (byte) packetSize);
                             break;
 
-                        case RWOperations.Write:
+                        case RWOperations.WRITE:
                             this.startWriteOperation(e.OperationName, 
                                 localEPC.ToArray(),
                                 receivedUIDString,
@@ -596,7 +594,7 @@ namespace TextDemoControl
                                 m_ControlsOperation.GetCurrentControl().ContentBytes, (byte)packetSize);
                             break;
 
-                        case RWOperations.ReadToCompare:
+                        case RWOperations.WRITE_AND_LOCK:
                             this.startWriteOperation(e.OperationName, 
                                 localEPC.ToArray(),
                                 receivedUIDString,
@@ -626,7 +624,7 @@ namespace TextDemoControl
 
                     switch (m_PackedOperation.Operation)
                     {
-                        case RWOperations.Read:
+                        case RWOperations.READ:
                             this.startReadOperation(e.OperationName, 
                                 localEPC.ToArray(),
                                 receivedUIDString,
@@ -634,7 +632,7 @@ namespace TextDemoControl
                                 true, (byte)packetSize);
                             break;
 
-                        case RWOperations.Write:
+                        case RWOperations.WRITE:
                             this.startWriteOperation(e.OperationName,
                                 localEPC.ToArray(), 
                                 receivedUIDString,
@@ -642,7 +640,7 @@ namespace TextDemoControl
                                 m_PackedOperation.GetContentBytes(), (byte)packetSize);
                             break;
 
-                        case RWOperations.ReadToCompare:
+                        case RWOperations.WRITE_AND_LOCK:
                             this.startWriteOperation(e.OperationName, 
                                 localEPC.ToArray(), 
                                 receivedUIDString,
@@ -679,7 +677,7 @@ namespace TextDemoControl
 
                 case "reading iID-G block 16":
                 case "reading PicoTAG block 8":
-                    m_PicoTagParams.LastResult = ReadResult.OK;
+                    m_PicoTagParams.LastResult = 0;
                     //read block before write
                     //save read data in temporary array
                     //copy readed data to localvariable

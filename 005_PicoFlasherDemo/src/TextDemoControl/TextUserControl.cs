@@ -2,17 +2,9 @@ using System.Windows;
 using System.Windows.Controls;
 
 using microsensys.DevTools.Communication;
-using microsensys.DevTools.Communication.PCControl;
 using microsensys.DevTools.Communication.InterfaceControl;
 using microsensys.DevTools.Communication.Protocols;
-using microsensys.DevTools.Communication.DecodeInfo;
-using microsensys.DevTools.Communication.ReturnCodes;
-using microsensys.DevTools.Transponder;
-using microsensys.DevTools.Transponder.NFC;
 
-using microsensys.DevTools.Ports.RS232;
-using microsensys.DevTools.Ports.USB;
-using microsensys.DevTools.Ports.MYD;
 
 using CustomControls;
 using GlobalSettings;

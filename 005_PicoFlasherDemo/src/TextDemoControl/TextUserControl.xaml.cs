@@ -3,11 +3,11 @@ namespace TextDemoControl
     using CustomControls;
     using CustomControls.MaskControls;
     using CustomControls.MemoryControls;
-    using caltatra.DevTools;
-    using caltatra.DevTools.Communication;
-    using caltatra.DevTools.Communication.InterfaceControl;
-    using caltatra.DevTools.Folder;
-    using caltatra.DevTools.Serializer;
+    using microsensys.DevTools;
+    using microsensys.DevTools.Communication;
+    using microsensys.DevTools.Communication.InterfaceControl;
+    using static microsensys.DevTools.Folder;
+    using static microsensys.DevTools.Serializer;
     using System;
     using System.Collections.Generic;
     using System.IO;
@@ -218,9 +218,9 @@ namespace TextDemoControl
                 MaskWindow maskDialog = new MaskWindow(m_RFIDReader.ConnectionSettings.InterfaceType, m_RFIDReader.ConnectionSettings.TagSystem);
                 if (WindowOwner != null)
                     maskDialog.Owner = WindowOwner;
-                if (m_RFIDReader.ConnectionSettings.ProtocolType == caltatra.DevTools.Communication.ProtocolController.Protocol.ISO15693_SLIX)
+                if (m_RFIDReader.ConnectionSettings.ProtocolType == microsensys.DevTools.Communication.ProtocolController.Protocol.ISO15693_SLIX)
                     maskDialog.SetSupportedMask(m_currentlySupportedMask_3000);
-                if (m_RFIDReader.ConnectionSettings.ProtocolType == caltatra.DevTools.Communication.ProtocolController.Protocol.ISO15693_CUSTOM_IDS_UCCODE)
+                if (m_RFIDReader.ConnectionSettings.ProtocolType == microsensys.DevTools.Communication.ProtocolController.Protocol.ISO15693_CUSTOM_IDS_UCCODE)
                     maskDialog.SetSupportedMask(0x01);
 
                 Tracer.WriteLine("Supported Mask set");
@@ -717,8 +717,8 @@ namespace TextDemoControl
                     this.Dispatcher.Invoke(
                         new Action(() =>
                         {
-                            if (u != null)
-                                u(this);
+                            if (ForceRemove != null)
+                                ForceRemove(this);
                         }));
                 }
                 else
@@ -739,8 +739,8 @@ namespace TextDemoControl
                 this.Dispatcher.Invoke(
                     new Action(() =>
                     {
-                        if (u != null)
-                            u(this);
+                        if (ForceRemove != null)
+                            ForceRemove(this);
                     }));
                 return false;
             }
@@ -773,7 +773,7 @@ namespace TextDemoControl
             if (m_ControlsOperation.IsActive)
                 isLockControl = m_ControlsOperation.IsLockControlPresent;
             if (m_PackedOperation.IsActive)
-                isLockControl = m_PackedOperation.Operation == RWOperations.LOCK;
+                isLockControl = m_PackedOperation.Operation == RWOperations.WRITE_AND_LOCK;
             #endregion
 
             if (isLockControl)
@@ -899,7 +899,7 @@ namespace TextDemoControl
                 #region REFACTORING_EXT
                 if (m_ControlsOperation.IsActive)
                 {
-                    if (m_ControlsOperation.GetCurrentControl().Operation == RWOperations.LOCK)
+                    if (m_ControlsOperation.GetCurrentControl().Operation == RWOperations.WRITE_AND_LOCK)
                     {
                         Tracer.WriteLine("WriteCompleted: Start Read, Compare & Lock");
                         m_ControlsOperation.IsLockOperation = true;
@@ -910,7 +910,7 @@ namespace TextDemoControl
                 }
                 if (m_PackedOperation.IsActive)
                 {
-                    if (m_PackedOperation.Operation == RWOperations.LOCK)
+                    if (m_PackedOperation.Operation == RWOperations.WRITE_AND_LOCK)
                     {
                         Tracer.WriteLine("WriteCompleted: Start Read, Compare & Lock");
                         m_PackedOperation.IsLockOperation = true;

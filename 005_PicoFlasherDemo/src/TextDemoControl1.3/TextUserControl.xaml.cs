@@ -6,6 +6,7 @@ using System.Windows.Threading;
 using microsensys.DevTools.Communication.InterfaceControl;
 using microsensys.DevTools.Communication;
 using microsensys.DevTools.Communication.Protocols;
+using iIDv4 = microsensys.DevTools.Communication.Protocols.iIDv4;
 using microsensys.DevTools;
 using CustomControls;
 using CustomControls.MemoryControls;
@@ -178,18 +179,18 @@ namespace TextDemoControl
                         case "search for LEGIC transponder":
                         case "search for inside contactless pico-TAG transponder":
                             m_failCounter = 0;
-                            if (n != null)
+                            if (HF_TransponderFound != null)
                             {
-                                n(e);
+                                HF_TransponderFound(e);
                             }
                             break;
                         case "search for UHF transponder":
                         case "search for UHF transponder IND0906":
                         case "search for UHF transponder extended":                            
                             m_failCounter = 0;
-                            if (o != null)
+                            if (UHF_TransponderFound != null)
                             {
-                                o(e);
+                                UHF_TransponderFound(e);
                             }
                             break;
                         default:
@@ -200,27 +201,27 @@ namespace TextDemoControl
                             switch (m_threadOperation)
                             {
                                 case ThreadOperations.READING_TAG:
-                                    if (q != null)
+                                    if (ReadOperation != null)
                                     {
-                                        q(e);
+                                        ReadOperation(e);
                                     }
                                     break;
                                 case ThreadOperations.WRITING_TAG:
-                                    if (r != null)
+                                    if (WriteOperation != null)
                                     {
-                                        r(e);
+                                        WriteOperation(e);
                                     }
                                     break;
                                 case ThreadOperations.READING_TO_COMPARE:
-                                    if (s != null)
+                                    if (ReadToCompareOperation != null)
                                     {
-                                        s(e);
+                                        ReadToCompareOperation(e);
                                     }
                                     break;
                                 case ThreadOperations.LOCKING:
-                                    if (t != null)
+                                    if (LockOperation != null)
                                     {
-                                        t(e);
+                                        LockOperation(e);
                                     }
                                     break;
                                 default:
@@ -254,7 +255,7 @@ namespace TextDemoControl
                         switch (e.Result)
                         {
                             case 254://Operation failed
-                                if (m_threadOperation == ThreadOperations.IDLE)
+                                if (m_threadOperation == ThreadOperations.SEARCHING_TAG)
                                 {
                                     if (m_failCounter > 20)
                                     {
@@ -275,7 +276,7 @@ namespace TextDemoControl
                                 }
                                 break;
                             default:
-                                if (m_threadOperation == ThreadOperations.IDLE)
+                                if (m_threadOperation == ThreadOperations.SEARCHING_TAG)
                                 {
                                     if (m_failCounter > 20)
                                     {
@@ -650,6 +651,8 @@ namespace TextDemoControl
                     {
                         return;
                     }
+                    if (!m_RFIDReader.ConnectionSettings.IsTcpReader && !m_RFIDReader.ConnectionSettings.IsUdpReader && !m_RFIDReader.ConnectionSettings.IsPCanReader)
+                        wrapper = new List<byte>(_cmd.Bytes); // the offset/last block bytes may have been completed above
                     if (m_PicoTagParams.LastResult == 0)
                     {
                         if (m_RFIDReader.ConnectionSettings.ProtocolType == 3 && (wrapper[3] & PICOTAG_BIT_SELECT) == 0)// SELECT 0x10
@@ -724,7 +727,7 @@ namespace TextDemoControl
                     {
                         m_loggingData = new xmlLogging();                        
                         bool isReadCompare = false;
-                        if (RWControlFunctions.GetOperationFromControls(selectedControls.ToArray()) == CustomControls.MemoryControls.RWOperations.readToCompareOperation)
+                        if (RWControlFunctions.GetOperationFromControls(selectedControls.ToArray()) is CustomControls.MemoryControls.RWOperations.WRITE_AND_LOCK or CustomControls.MemoryControls.RWOperations.NULL) // NULL: read and write mixed
                         {
                             isReadCompare = true;
                         }

@@ -1,4 +1,4 @@
-using microsensys.DevTools.Communication.Protocols;
+using iIDv4 = microsensys.DevTools.Communication.Protocols.iIDv4;
 
 
 namespace TextDemoControl

@@ -111,13 +111,11 @@ namespace microsensys.DevTools.Communication.InterfaceControl
             }
         }
 
-        /// <summary>Stops the running list; the worker reports 0xFF "STOPPED".</summary>
+        /// <summary>Stops the running list, if any; the worker reports 0xFF "STOPPED".</summary>
         public void CancelOperation()
         {
             lock (m_lock)
             {
-                if (m_commands == null)
-                    return;
                 m_commands = null;
                 m_listVersion++;
                 m_cancelled = true;
@@ -260,7 +258,7 @@ namespace microsensys.DevTools.Communication.InterfaceControl
             }
 
             PreCommandSendEventHandler pre = PreCommandExecute;
-            if (pre != null && !IsDisposed)
+            if (pre != null && !IsDisposed && _command.Bytes.Count > 0)
                 pre(_command);
 
             int attempts = 0;

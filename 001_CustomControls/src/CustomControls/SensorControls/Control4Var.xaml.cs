@@ -129,6 +129,21 @@ namespace CustomControls.SensorControls
             this.plotter4.Visibility = System.Windows.Visibility.Hidden;
         }
 
+        public Control4Var(string _serialNumber) : this()
+        {
+            this.SerialNumber = _serialNumber;
+
+            values = new ValuePointCollection();
+            values2 = new ValuePointCollection();
+            values3 = new ValuePointCollection();
+            values4 = new ValuePointCollection();
+
+            plotter.Children.Add(new LineGraph(values.Select(v => new Point(dateAxis.ConvertToDouble(v.Date), v.Value))));
+            plotter2.Children.Add(new LineGraph(values2.Select(v => new Point(dateAxis2.ConvertToDouble(v.Date), v.Value))));
+            plotter3.Children.Add(new LineGraph(values3.Select(v => new Point(dateAxis3.ConvertToDouble(v.Date), v.Value))));
+            plotter4.Children.Add(new LineGraph(values4.Select(v => new Point(dateAxis4.ConvertToDouble(v.Date), v.Value))));
+        }
+
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
             plotter.Children.RemoveAll(plotter.MouseNavigation.GetType());

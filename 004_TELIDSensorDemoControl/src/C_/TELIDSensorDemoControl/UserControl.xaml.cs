@@ -2,7 +2,7 @@ using microsensys.DevTools;
 using microsensys.DevTools.Communication;
 using microsensys.DevTools.Communication.InterfaceControl;
 using microsensys.DevTools.Communication.Protocols;
-using microsensys.DevTools.Serializer.XML;
+using static microsensys.DevTools.Serializer.XML;
 using microsensys.DevTools.Communication.Protocols.iID3000Pro;
 using CustomControls;
 using CustomControls.SecondaryWindows;
@@ -22,6 +22,7 @@ using System.Windows.Shell;
 using System.Windows.Automation;
 using System.Windows.Automation.Peers;
 using ErrorHandling = microsensys.DevTools.Communication.InterfaceControl.CommandInfo.ErrorHandling;
+using CMDs = microsensys.DevTools.Communication.Protocols.iID3000Pro.CMDs;
 
 namespace TELIDSensorDemoControl
 {
@@ -33,6 +34,9 @@ namespace TELIDSensorDemoControl
     {
         #region public/private members
 
+        public static String APPLICATION_VERSION = "1.4.35";
+
+        public delegate void ForceRemoveEventHandler(object sender);
         public event ForceRemoveEventHandler ForceRemove;
 
         public string StringVersion { get { return APPLICATION_VERSION; } } 

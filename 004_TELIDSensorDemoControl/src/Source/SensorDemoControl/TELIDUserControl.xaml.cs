@@ -363,8 +363,8 @@ namespace TELIDSensorDemoControl
                                 Dispatcher.Invoke(new Action(() => {
                                     MessageBox.Show(WindowOwner, "microsensys RFID interface detected. Due to permanent scanning errors it seems, that there are configuration issues.\nPlease check iID® CONNECTIONtool and try again!", "Warning", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                         
-                                    if(t != null)
-                                        t(this);
+                                    if(ForceRemove != null)
+                                        ForceRemove(this);
                                 }));                    
                             }
 

@@ -13,11 +13,6 @@ using CustomControls.SensorControls;
 using GlobalSettings;
 using microsensys.DevTools;
 using microsensys.DevTools.DataStructures.UHF;
-using microsensys.DevTools.ReaderComm;
-using microsensys.DevTools.ReaderComm.CMDsResult;
-using microsensys.DevTools.ReaderComm.Exceptions;
-using microsensys.DevTools.Storages;
-using microsensys.DevTools.Threads;
 using TELIDSensorDemoControl.Settings;
 using microsensys.DevTools.Converter;
 
@@ -124,6 +119,17 @@ namespace TELIDSensorDemoControl
             catch { }
         }
 
+        private void SetTextBlockDebugInfo(string _text)
+        {
+            if (microsensys.DevTools.Platform.IsMSSComputer)
+                Dispatcher.Invoke(new Action(() => { textBlock_DebugInfo.Text = _text; }));
+        }
+
+        private void ResetTextBlockDebugInfo()
+        {
+            SetTextBlockDebugInfo("");
+        }
+
 
         private double[] getSensor_0(byte[] _data)
         {
@@ -152,7 +158,7 @@ namespace TELIDSensorDemoControl
 
             ushort temp = (ushort)((_data[2] * 256) + _data[3]);
 
-            DecimalDigits digits = m_Settings.GetDecimalDigits(_data[0], _data[1]);
+            DecimalDigits digits = m_Settings.GetDecimalDigits(_data[0], _data[1], m_temporalControl.TELID_HF_BytesCodes);
 
             switch (_data[1])
             {
@@ -162,13 +168,13 @@ namespace TELIDSensorDemoControl
                         temp >>= 4;
                         temp &= 0x7ff;
                         tempResult[0] = GetTemperatureNewUnit((temp - 2048) * 0.0625);
-                        tempResult[0] = RoundValue(tempResult[0], digits, index: 0);
+                        tempResult[0] = RoundValue(tempResult[0], digits, null, 0, 1);
                     }
                     else
                     {
                         temp >>= 4;
                         tempResult[0] = GetTemperatureNewUnit(temp * 0.0625);
-                        tempResult[0] = RoundValue(tempResult[0], digits, index: 0);
+                        tempResult[0] = RoundValue(tempResult[0], digits, null, 0, 1);
                     }
                     break;
 
@@ -179,13 +185,13 @@ namespace TELIDSensorDemoControl
                         temp = (ushort)((~temp) & 0x0FFF);
                         temp >>= 4;
                         tempResult[0] = GetTemperatureNewUnit(-(temp * 0.125));
-                        tempResult[0] = RoundValue(tempResult[0], digits, index: 0);
+                        tempResult[0] = RoundValue(tempResult[0], digits, null, 0, 1);
                     }
                     else
                     {
                         temp = (ushort)((temp & 0x7FFF) >> 4);
                         tempResult[0] = GetTemperatureNewUnit(temp * 0.125);
-                        tempResult[0] = RoundValue(tempResult[0], digits, index: 0);
+                        tempResult[0] = RoundValue(tempResult[0], digits, null, 0, 1);
                     }
                     break;
 
@@ -195,13 +201,13 @@ namespace TELIDSensorDemoControl
                         temp >>= 4;
                         temp &= 0x7ff;
                         tempResult[0] = GetTemperatureNewUnit((temp - 2048) * 0.0625);
-                        tempResult[0] = RoundValue(tempResult[0], digits, index: 0);
+                        tempResult[0] = RoundValue(tempResult[0], digits, null, 0, 1);
                     }
                     else
                     {
                         temp >>= 4;
                         tempResult[0] = GetTemperatureNewUnit(temp * 0.0625);
-                        tempResult[0] = RoundValue(tempResult[0], digits, index: 0);
+                        tempResult[0] = RoundValue(tempResult[0], digits, null, 0, 1);
                     }
                     break;
             }
@@ -223,7 +229,7 @@ namespace TELIDSensorDemoControl
                 case 0x80://TELID681 Sensiron Humidity and Temp
                     {
                         tempResult = new double[2];
-                        DecimalDigits digits = m_Settings.GetDecimalDigits(_data[0], _data[1]);
+                        DecimalDigits digits = m_Settings.GetDecimalDigits(_data[0], _data[1], m_temporalControl.TELID_HF_BytesCodes);
                         ushort temp;
                         switch (_data[1])
                         {
@@ -231,22 +237,22 @@ namespace TELIDSensorDemoControl
                                 temp = (ushort)((_data[4] * 256) + _data[5]);
                                 temp &= 0xFFFC;
                                 tempResult[0] = (-6.0 + (125.0 * (temp / Math.Pow(2, 16))));
-                                tempResult[0] = RoundValue(tempResult[0], digits, index: 0);
+                                tempResult[0] = RoundValue(tempResult[0], digits, null, 0, 1);
 
                                 temp = (ushort)((_data[2] * 256) + _data[3]);
                                 temp &= 0xFFFC;
                                 tempResult[1] = GetTemperatureNewUnit(-46.85 + (175.72 * (temp / Math.Pow(2, 16))));
-                                tempResult[1] = RoundValue(tempResult[1], digits, index: 1);
+                                tempResult[1] = RoundValue(tempResult[1], digits, null, 1, 1);
                                 break;
 
                             case 0x80://TELID681 Sensiron Humidity and Temp
                                 temp = (ushort)((_data[4] * 256) + _data[5]);
                                 tempResult[0] = (100.0 * (temp / Math.Pow(2, 16)));
-                                tempResult[0] = RoundValue(tempResult[0], digits, index: 0);
+                                tempResult[0] = RoundValue(tempResult[0], digits, null, 0, 1);
 
                                 temp = (ushort)((_data[2] * 256) + _data[3]);
                                 tempResult[1] = GetTemperatureNewUnit(-45.0 + (175.0 * (temp / Math.Pow(2, 16))));
-                                tempResult[1] = RoundValue(tempResult[1], digits, index: 1);
+                                tempResult[1] = RoundValue(tempResult[1], digits, null, 1, 1);
                                 break;
                         }
 
@@ -267,7 +273,7 @@ namespace TELIDSensorDemoControl
             if (_data[1] > 0x02 && _data[1] < 0x80) throw new Exception("Sensor in range 0x03-0x7F still not implemented!");
             if (_data[1] > 0x80) throw new Exception("Sensor bigger than 2 still not implemented!");
 
-            DecimalDigits digits = m_Settings.GetDecimalDigits(_data[0], _data[1]);
+            DecimalDigits digits = m_Settings.GetDecimalDigits(_data[0], _data[1], m_temporalControl.TELID_HF_BytesCodes);
             double[] tempResult = new double[2];
 
             switch (_data[1])
@@ -327,10 +333,10 @@ namespace TELIDSensorDemoControl
                                                 OFF = OFF - OFF2;
                                                 SENS = SENS - SENS2;
                                                 tempResult[1] = GetTemperatureNewUnit(temperature / 100.0);
-                                                tempResult[1] = RoundValue(tempResult[1], digits, index: 1);
+                                                tempResult[1] = RoundValue(tempResult[1], digits, null, 1, 1);
 
                                                 P = (int)((((long)adc_P * SENS) / Math.Pow(2, 21) - OFF) / Math.Pow(2, 15));
-                                                tempResult[0] = GetPressureNewUnit(P / 100.0, digits, index: 0);
+                                                tempResult[0] = GetPressureNewUnit(P / 100.0, digits, null, 0);
                                                 break;
 
                                             case 0x21:
@@ -358,10 +364,10 @@ namespace TELIDSensorDemoControl
                                                 OFF = OFF - OFF2;
                                                 SENS = SENS - SENS2;
                                                 tempResult[1] = GetTemperatureNewUnit(temperature / 100.0);
-                                                tempResult[1] = RoundValue(tempResult[1], digits, index: 1);
+                                                tempResult[1] = RoundValue(tempResult[1], digits, null, 1, 1);
 
                                                 P = (int)((((long)adc_P * SENS) / Math.Pow(2, 21) - OFF) / Math.Pow(2, 15));
-                                                tempResult[0] = GetPressureNewUnit(P / 100.0, digits, index: 0);
+                                                tempResult[0] = GetPressureNewUnit(P / 100.0, digits, null, 0);
                                                 break;
 
                                             case 0x22:
@@ -388,10 +394,10 @@ namespace TELIDSensorDemoControl
                                                 OFF = OFF - OFF2;
                                                 SENS = SENS - SENS2;
                                                 tempResult[1] = GetTemperatureNewUnit(temperature / 100.0);
-                                                tempResult[1] = RoundValue(tempResult[1], digits, index: 1);
+                                                tempResult[1] = RoundValue(tempResult[1], digits, null, 1, 1);
 
                                                 P = (int)((((long)adc_P * SENS) / Math.Pow(2, 21) - OFF) / Math.Pow(2, 15));
-                                                tempResult[0] = GetPressureNewUnit(P / 10.0, digits, index: 0);
+                                                tempResult[0] = GetPressureNewUnit(P / 10.0, digits, null, 0);
                                                 break;
 
                                             case 0x23:
@@ -418,10 +424,10 @@ namespace TELIDSensorDemoControl
                                                 OFF = OFF - OFF2;
                                                 SENS = SENS - SENS2;
                                                 tempResult[1] = GetTemperatureNewUnit(temperature / 100.0);
-                                                tempResult[1] = RoundValue(tempResult[1], digits, index: 1);
+                                                tempResult[1] = RoundValue(tempResult[1], digits, null, 1, 1);
 
                                                 P = (int)((((long)adc_P * SENS) / Math.Pow(2, 21) - OFF) / Math.Pow(2, 15));
-                                                tempResult[0] = GetPressureNewUnit(P / 10.0, digits, index: 0);
+                                                tempResult[0] = GetPressureNewUnit(P / 10.0, digits, null, 0);
                                                 break;
                                         }
                                         break;
@@ -450,10 +456,10 @@ namespace TELIDSensorDemoControl
                                         OFF = OFF - OFF2;
                                         SENS = SENS - SENS2;
                                         tempResult[1] = GetTemperatureNewUnit(temperature / 100.0);
-                                        tempResult[1] = RoundValue(tempResult[1], digits, index: 1);
+                                        tempResult[1] = RoundValue(tempResult[1], digits, null, 1, 1);
 
                                         P = (int)((((long)adc_P * SENS) / Math.Pow(2, 21) - OFF) / Math.Pow(2, 15));
-                                        tempResult[0] = GetPressureNewUnit(P / 10.0, digits, index: 0);
+                                        tempResult[0] = GetPressureNewUnit(P / 10.0, digits, null, 0);
                                         break;
 
                                     default:
@@ -491,12 +497,12 @@ namespace TELIDSensorDemoControl
                             double RawPress = _data[2] * 256 + _data[3];
                             tempResult[0] = ((RawPress - 16384) * (calib.Pmax - calib.Pmin) / (32768) + calib.Pmin);
                             tempResult[0] = calib.Amp * tempResult[0] + calib.Offset;
-                            tempResult[0] = GetPressureNewUnit(tempResult[0], digits, index: 0);
+                            tempResult[0] = GetPressureNewUnit(tempResult[0], digits, null, 0);
 
                             double RawTemp = ((_data[4] * 256 + _data[5]) >> 4);
                             tempResult[1] = (((RawTemp - 24) * 0.05) + calib.Tmin);
                             tempResult[1] = GetTemperatureNewUnit(tempResult[1]);
-                            tempResult[1] = RoundValue(tempResult[1], digits, index: 1);
+                            tempResult[1] = RoundValue(tempResult[1], digits, null, 1, 1);
                         }
                     }
                     else
@@ -555,12 +561,12 @@ namespace TELIDSensorDemoControl
                                         OFF = OFF - OFF2;
                                         SENS = SENS - SENS2;
                                         tempResult[1] = GetTemperatureNewUnit(temperature / 100.0);
-                                        tempResult[1] = RoundValue(tempResult[1], digits, index: 1);
+                                        tempResult[1] = RoundValue(tempResult[1], digits, null, 1, 1);
 
                                         #endregion
                                         var P = (int)((((adc_P * SENS) / Math.Pow(2, 21)) - OFF) / Math.Pow(2, 13));
 
-                                        tempResult[0] = GetPressureNewUnit(P / 10.0, digits, index: 0);
+                                        tempResult[0] = GetPressureNewUnit(P / 10.0, digits, null, 0);
                                         break;
                                     }
                                 case '1':
@@ -586,12 +592,12 @@ namespace TELIDSensorDemoControl
                                         OFF = OFF - OFF2;
                                         SENS = SENS - SENS2;
                                         tempResult[1] = GetTemperatureNewUnit(temperature / 100.0);
-                                        tempResult[1] = RoundValue(tempResult[1], digits, index: 1);
+                                        tempResult[1] = RoundValue(tempResult[1], digits, null, 1, 1);
 
                                         #endregion
                                         var P = (int)((((adc_P * SENS) / Math.Pow(2, 21)) - OFF) / Math.Pow(2, 15));
 
-                                        tempResult[0] = GetPressureNewUnit(P / 100.0, digits, index: 0);
+                                        tempResult[0] = GetPressureNewUnit(P / 100.0, digits, null, 0);
                                         break;
                                     }
                             }

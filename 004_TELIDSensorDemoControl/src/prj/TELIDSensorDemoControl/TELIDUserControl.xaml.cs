@@ -85,7 +85,7 @@ namespace TELIDSensorDemoControl
                     responseBytes.RemoveAt(0);
 
                     UHFScanType rssiFrame = m_ReaderInfo.SupportedUhfScan;
-                    if (rssiFrame == UHFScanType.RSSI_TYPE_0)
+                    if (rssiFrame == UHFScanType.Ant_PC_RSSI)
                     {
                         if (numberOfBytesInUII % 2 == 0)
                         {

@@ -30,7 +30,7 @@ namespace TextDemoControl.Functions
 
         public static RWOperations GetOperationFromControls(RWControl[] _controls)
         {
-            RWOperations type = RWOperations.UNDEFINED;
+            RWOperations type = RWOperations.NULL;
 
             if (_controls.Length > 0)
             {
@@ -43,7 +43,7 @@ namespace TextDemoControl.Functions
                         if (con.Operation != type)
                         {
                             //mixed
-                            return RWOperations.UNDEFINED;
+                            return RWOperations.NULL;
                         }
                     }
                 }
@@ -53,7 +53,7 @@ namespace TextDemoControl.Functions
                     {
                         if (RWOperations.READ == con.Operation)
                         {
-                            return RWOperations.UNDEFINED;
+                            return RWOperations.NULL;
                         }
                         else if (RWOperations.PASSWORD == con.Operation)
                         {

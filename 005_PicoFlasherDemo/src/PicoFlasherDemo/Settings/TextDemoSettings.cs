@@ -1,8 +1,6 @@
 using System;
 using System.Xml.Serialization;
-using System.Windows;
 using System.Collections.Generic;
-using System.Windows.Controls;
 using CustomControls.MemoryControls;
 
 

@@ -19,7 +19,8 @@ namespace TextDemoControl.Variables
         {
             LastResult = 255;
             Is32k = false;
-            Operation = RWOperations.UNDEFINED;
+            Operation = RWOperations.NULL;
+            IsActive = false;
         }
 
     }

@@ -14,13 +14,11 @@ using microsensys.DevTools;
 using microsensys.DevTools.Converter;
 using microsensys.DevTools.Communication.Protocols;
 using microsensys.DevTools.DataStructures.UHF;
-using microsensys.DevTools.Communication.Protocols.iIDv3;
 using microsensys.DevTools.Communication.Protocols.iIDv4;
 using microsensys.DevTools.Communication.InterfaceControl;
-using microsensys.DevTools.Communication.InterfaceControl.CommandInfo;
-using microsensys.DevTools.Controls.ToolsTabs;
+using static microsensys.DevTools.Communication.InterfaceControl.CommandInfo;
 
-using microsensys.GlobalSettings;
+using GlobalSettings;
 
 using Settings = TextDemoControl.Settings;
 using Variables = TextDemoControl.Variables;
@@ -593,7 +591,7 @@ namespace TextDemoControl
                 fileName = fileName.Replace(".xml", ".csv");
 
                 // Save csv file
-                using (StreamWriter StreamCsv = new StreamWriter(File.Open(folderName + fileName, FileMode.Create), Encoding.UTF8))
+                using (StreamWriter StreamCsv = new StreamWriter(System.IO.File.Open(folderName + fileName, FileMode.Create), Encoding.UTF8))
                 {
                     StreamCsv.AutoFlush = true;
 

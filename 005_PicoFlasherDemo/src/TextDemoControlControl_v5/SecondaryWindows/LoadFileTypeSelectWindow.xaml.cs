@@ -41,7 +41,7 @@ namespace TextDemoControl.SecondaryWindows
         {
             System.Windows.Media.Animation.Storyboard sb = (System.Windows.Media.Animation.Storyboard)this.TryFindResource("sb");
 
-            sb.Begin();
+            sb.Begin(this);
         }
     }
 }

@@ -26,7 +26,7 @@ namespace TextDemoControl.Variables
                 this.From = (int)-1;
                 this.Length = (int)-1;
             }
-            this.Operation = RWOperations.Read;
+            this.Operation = RWOperations.READ;
             this.SelectedControlList = new List<RWControl>();
             this.Locked = new List<bool>();
         }
@@ -94,7 +94,7 @@ namespace TextDemoControl.Variables
             {
                 for (int i = 0; i < _control.RWLength; i++)
                 {
-                    lockedList.Add(_control.Operation == RWOperations.Lock);
+                    lockedList.Add(_control.Operation == RWOperations.WRITE_AND_LOCK);
                 }
             }
             return lockedList.ToArray();
@@ -127,7 +127,7 @@ namespace TextDemoControl.Variables
 
             for (int i = 0; i < this.Locked.Count; i++)
             {
-                if (this.SelectedControlList[i].Operation == RWOperations.Lock)
+                if (this.SelectedControlList[i].Operation == RWOperations.WRITE_AND_LOCK)
                 {
                     this.Locked[i] = true;
                 }
@@ -141,7 +141,7 @@ namespace TextDemoControl.Variables
                 this.From = (int)-1;
                 this.Length = (int)-1;
             }
-            this.Operation = RWOperations.Read;
+            this.Operation = RWOperations.READ;
             this.SelectedControlList.Clear();
             this.IsActive = false;
 

@@ -57,7 +57,8 @@ namespace TextDemoControl
                     }
                     m_PicoTagParams.Is32k = false;
                     m_PicoTagParams.LastResult = 0xFF;
-                    m_PicoTagParams.Operation = RWOperations.none;
+                    m_PicoTagParams.Operation = RWOperations.NULL;
+                    m_PicoTagParams.IsActive = true;
                     break;
                 case "search for iID-L transponder":
                     blockSize = 64;
@@ -145,7 +146,8 @@ namespace TextDemoControl
                         }
                         m_PicoTagParams.LastResult = 0xFF;
                         m_PicoTagParams.Is32k = false;
-                        m_PicoTagParams.Operation = RWOperations.none;
+                        m_PicoTagParams.Operation = RWOperations.NULL;
+                        m_PicoTagParams.IsActive = true;
                     }
 
                     break;

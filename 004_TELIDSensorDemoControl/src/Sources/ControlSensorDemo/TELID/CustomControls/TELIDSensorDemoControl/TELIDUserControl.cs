@@ -13,6 +13,8 @@ using System.Windows.Automation.Provider;
 using microsensys.DevTools;
 using microsensys.DevTools.Communication.InterfaceControl;
 using microsensys.DevTools.Communication.Protocols;
+using iIDv4 = microsensys.DevTools.Communication.Protocols.iIDv4;
+using iID3000Pro = microsensys.DevTools.Communication.Protocols.iID3000Pro;
 using microsensys.DevTools.Converter;
 
 using CustomControls;
@@ -320,12 +322,11 @@ namespace TELIDSensorDemoControl
                     // search for a TELID
                     switch (m_ReaderInfo.SupportedUhfScan)
                     {
-                        case UHFScanType.TID_ONLY:
+                        case UHFScanType.Ant_PC_RSSI:
                             initSearchCommand.Add(new Command("search for a TELID", m_RFIDReader.getv4Command((byte)0x30, iIDv4.UHF_CMDs.ReadEPCCode, new byte[] { 0x09, 0x01, 0x05 }), new CommandInfo.MaxWaitTime(maxDurationExpected_ms), new CommandInfo.ErrorHandling(true, false)));
                             break;
                         default:
-                        case UHFScanType.ON_DEMAND:
-                        case UHFScanType.TID_FIRST:
+                        case UHFScanType.Ant_PC:
                             initSearchCommand.Add(new Command("search for a TELID", m_RFIDReader.getv4Command((byte)0x30, iIDv4.UHF_CMDs.ReadEPCCode, new byte[] { 0x09, 0x01, 0x01 }), new CommandInfo.MaxWaitTime(maxDurationExpected_ms), new CommandInfo.ErrorHandling(true, false)));
                             break;
                     }
@@ -374,7 +375,7 @@ namespace TELIDSensorDemoControl
                     {
                         Tracer.WriteLine("Reader is configured in SPC mode. Unload control");
                         m_RFIDReader.CancelOperation();
-                        if (t != null) t(this);
+                        if (ForceRemove != null) ForceRemove(this);
                     }
                     else
                     {
@@ -393,7 +394,7 @@ namespace TELIDSensorDemoControl
                 this.Dispatcher.Invoke(new Action(() =>
                 {
                     MessageBox.Show(WindowOwner, "Selected Frequency is not supported.\nPlease check Reader CONNECTIONtool parameters", "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
-                    if (t != null) t(this);
+                    if (ForceRemove != null) ForceRemove(this);
                 }));
                 return false;
             }
@@ -408,7 +409,7 @@ namespace TELIDSensorDemoControl
                         this.Dispatcher.Invoke(new Action(() =>
                         {
                             MessageBox.Show(WindowOwner, "The FW Version of your reader is too old for this functionality.\n\nPlease, check for a FW Update (using our iID® Interface Configuration Tool) or contact with Example Devices Support Team", "RFID Reader not supported", MessageBoxButton.OK, MessageBoxImage.Hand);
-                            if (t != null) t(this);
+                            if (ForceRemove != null) ForceRemove(this);
                         }));
                         return false;
                     }
@@ -422,7 +423,7 @@ namespace TELIDSensorDemoControl
                         this.Dispatcher.Invoke(new Action(() =>
                         {
                             MessageBox.Show(WindowOwner, "The FW Version of your reader is too old for this functionality.\n\nPlease, check for a FW Update (using our iID® Interface Configuration Tool) or contact with Example Devices Support Team", "RFID Reader not supported", MessageBoxButton.OK, MessageBoxImage.Hand);
-                            if (t != null) t(this);
+                            if (ForceRemove != null) ForceRemove(this);
                         }));
                         return false;
                     }

@@ -1,0 +1,63 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using CustomControls;
+using GlobalSettings;
+using microsensys.DevTools;
+using ScanDemoControl.Settings;
+using ScanDemoControl.xml;
+using Xunit;
+
+namespace iIDDemo2013.Tests
+{
+    /// <summary>Rules of SCANdemo (003) that its save and settings jobs rest on.</summary>
+    public class ScanDemoTests
+    {
+        [Fact]
+        public void SaveXml_FileHoldsTheScanListWithScansTimestampsAndRssi()
+        {
+            XMLInfo info = new XMLInfo { Name = "SCAN_test", ReaderID = "12345", NumOfSelectedAntenna = 2 };
+            TagInfo tag = new TagInfo { NumberOfScans = 2, TagID = "E0 04 01 00", TagType = "ISO 15693" };
+            tag.Timestamps.Add(new DateTime(2013, 5, 17, 10, 0, 0));
+            tag.Timestamps.Add(new DateTime(2013, 5, 17, 10, 0, 1));
+            tag.RSSIvalues.Add(new RssiInfo { AntNumber = 2, Value = -52.5 });
+            info.Transponders.Add(tag);
+
+            string path = Path.Combine(Path.GetTempPath(), "ScanDemoTests_" + Guid.NewGuid() + ".xml");
+            try
+            {
+                Assert.True(Serializer.XML.SaveToXML<XMLInfo>(path, info, out string msg), msg);
+                XElement root = XDocument.Load(path).Root;
+                Assert.Equal("SCAN_test", (string)root.Element("Name"));
+                Assert.Equal("12345", (string)root.Element("ReaderID"));
+                Assert.Equal(2, (int)root.Element("NumOfSelectedAntenna"));
+                XElement saved = root.Element("Transponders").Elements("TagInfo").Single();
+                Assert.Equal("E0 04 01 00", (string)saved.Element("TagID"));
+                Assert.Equal(2, saved.Element("Timestamps").Elements().Count());
+                Assert.Equal(-52.5, (double)saved.Element("RSSIvalues").Element("RssiInfo").Element("Value"));
+            }
+            finally
+            {
+                System.IO.File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void Settings_DefaultsUntilSavedThenTheSavedValues()
+        {
+            string appName = "iIDDemo2013.Tests_" + Guid.NewGuid().ToString("N");
+            // SCANdemo: extended UHF inventory option
+            Assert.Equal(UHFScanType.Ext_Ant_RSSI_PC_EPC, ScanDemoSettings.Load(appName).ExtendedInventoryOption);
+            new ScanDemoSettings { ExtendedInventoryOption = UHFScanType.Ext_Ant_RSSI_TID }.Save(appName);
+            Assert.Equal(UHFScanType.Ext_Ant_RSSI_TID, ScanDemoSettings.Load(appName).ExtendedInventoryOption);
+
+            // all demos: selected antennas and beep
+            Serializer.XML.SaveSettings.Save(appName, new DEMOsoft_Settings { IND0906_ANTENNA_MASK = 0x82, BeepEnabled = false });
+            Assert.True(Serializer.XML.SaveSettings.Load(appName, out DEMOsoft_Settings global));
+            Assert.Equal(0x82, global.IND0906_ANTENNA_MASK);
+            Assert.False(global.BeepEnabled);
+            Directory.Delete(Path.GetDirectoryName(Serializer.XML.SaveSettings.GetPath<DEMOsoft_Settings>(appName)), true);
+        }
+    }
+}
