@@ -519,7 +519,7 @@ namespace TELIDSensorDemoControl
                             t = (((t + var1_P + var2_P) >> 8) +
                                  ((Int64)calib.dig_P7 << 4));
                             t /= 256;
-                            result[2] = RoundValue((t / 100.0), lDecimals, null, 2, 1);
+                            result[2] = GetPressureNewUnit((t / 100.0), lDecimals, null, 2);
                         }
                         else
                         {

@@ -815,6 +815,7 @@ namespace TextDemoControl
             }
             if (m_PackedOperation.IsActive)
             {
+                data.RemoveRange(0, m_Offset.BlockByteOffset);
                 if (m_PackedOperation.Operation == RWOperations.READ)
                 {
                     m_PackedOperation.SetContentBytes(data.ToArray());

@@ -495,6 +495,18 @@ namespace TextDemoControl
                                     Tracer.WriteLine("PreCommandExecute Write: First Block bytes loaded");
 
                                     break;
+                                case 0x50: // ISO15693: option, block, data
+                                    for (int counter = m_Offset.BlockByteOffset + 9; counter < wrapper.Count - 2; counter++)
+                                    {
+                                        m_localTempBytes.Add(wrapper[counter]);
+                                    }
+                                    m_localTempBytes.Insert(0, wrapper[8]);
+                                    m_localTempBytes.Insert(0, wrapper[7]);
+                                    _cmd.Bytes.Clear();
+                                    _cmd.Bytes.AddRange(m_RFIDReader.getv4Command(operationByte, new byte[] { wrapper[5], wrapper[6] }, m_localTempBytes.ToArray()));
+                                    m_Offset.BlockByteOffset = 0;
+                                    m_localTempBytes.Clear();
+                                    break;
                                 default:
                                     return;
                             }
@@ -505,6 +517,8 @@ namespace TextDemoControl
                 {
                     if (_cmd.Name.CompareTo("writing last block needed") == 0)
                     {                        
+                        if (!m_RFIDReader.ConnectionSettings.IsTcpReader && !m_RFIDReader.ConnectionSettings.IsUdpReader && !m_RFIDReader.ConnectionSettings.IsPCanReader)
+                            wrapper = new List<byte>(_cmd.Bytes); // the first block bytes may have been completed above
                         if (m_Offset.ISO14443Operation)
                         {
                             m_localBytesToComplete.RemoveRange(4, 12);//remove unused option and blank sector
@@ -637,6 +651,19 @@ namespace TextDemoControl
                                     m_Offset.NumBytesToCopy = 0;
                                     m_localTempBytes.Clear();
                                     Tracer.WriteLine("PreCommandExecute Write: Last Block bytes loaded");
+                                    break;
+                                case 0x50: // ISO15693: option, block, data
+                                    for (int counter = 0; counter < m_Offset.NumBytesToCopy; counter++)
+                                    {
+                                        m_localBytesToComplete.Insert(counter, wrapper[counter + 9]);
+                                    }
+                                    m_localBytesToComplete.Insert(0, wrapper[8]);
+                                    m_localBytesToComplete.Insert(0, wrapper[7]);
+                                    _cmd.Bytes.Clear();
+                                    _cmd.Bytes.AddRange(m_RFIDReader.getv4Command(commandByte, new byte[] { wrapper[5], wrapper[6] }, m_localBytesToComplete.ToArray()));
+                                    m_Offset.BlockByteOffset = 0;
+                                    m_Offset.NumBytesToCopy = 0;
+                                    m_localTempBytes.Clear();
                                     break;
                                 default:
                                     return;

@@ -91,7 +91,8 @@ namespace microsensys.DevTools.DataStructures.UHF
         }
     }
 
-    /// <summary>A microsensys UID: characters 0, 1, 2 = product group, code, version; the rest the serial number.</summary>
+    /// <summary>A microsensys UID: characters 0, 1, 2 = product group, code, version; the rest the serial number.
+    /// UIDString is "group code version serial" (ScanControl reads the group and code from its last four parts).</summary>
     public class UHF_TagUID_MSS : UHF_TagUID
     {
         public char ProductGroup;
@@ -107,6 +108,7 @@ namespace microsensys.DevTools.DataStructures.UHF
             ProductCode = uid[1];
             ProductVersion = uid[2];
             SerNum = uid.Substring(3).Trim();
+            UIDString = string.Format("{0} {1} {2} {3}", ProductGroup, ProductCode, ProductVersion, SerNum);
         }
     }
 }

@@ -82,6 +82,7 @@ namespace TextDemoControl
                     break;
                 case "search for ICODE transponder":
                     cmds.Add(new Command("reading ICODE data", m_RFIDReader.get3000Command(ReadCommandBytes.ICODE_ReadData_CMD, new byte[] { 0x00 })));
+                    m_Offset.BlockByteOffset = _from; // the data is read from the first byte on
                     break;
                 case "search for ISO15693 transponder":
                     byte transType = TagType.getTAGISOTypeFlag(_uid);
