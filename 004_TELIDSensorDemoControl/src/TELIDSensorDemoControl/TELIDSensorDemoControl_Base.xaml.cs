@@ -155,6 +155,7 @@ namespace TELIDSensorDemoControl
 
                                     
                                     lCalculated2 = (lResBits * lPressCalib2 / ((lPressCalib1 * 1000) - lResBits) - lCalib) / (0.00385 * lCalib); // (Rt - Ro)/ (0,00385 * Ro)
+                                    lCalculated2 = GetTemperatureNewUnit(lCalculated2);
                                     lResult.Add(RoundValue(lCalculated2, lDecimals, null, i, 1));
                                     _dataList.RemoveRange(0, 4);
                                 }
@@ -329,8 +330,8 @@ namespace TELIDSensorDemoControl
                             int Temp = (int)(2000 + ((double)dT * ((_calib as WeightCalibrationValues).Press_C6 / Math.Pow(2, 23))));//Eq8
                             int T2; long OFF, OFF2, SENS, SENS2;
 
-                            OFF = (((_calib as WeightCalibrationValues).Press_C2 * (int)Math.Pow(2, 17))) + ((long)(((UInt32)(_calib as WeightCalibrationValues).Press_C4 * dT)) / (int)Math.Pow(2, 6));
-                            SENS = (((_calib as WeightCalibrationValues).Press_C1 * (int)Math.Pow(2, 16))) + ((long)(((UInt32)(_calib as WeightCalibrationValues).Press_C3 * dT)) / (int)Math.Pow(2, 7));
+                            OFF = (((long)(_calib as WeightCalibrationValues).Press_C2 * (int)Math.Pow(2, 17))) + ((long)(((UInt32)(_calib as WeightCalibrationValues).Press_C4 * dT)) / (int)Math.Pow(2, 6));
+                            SENS = (((long)(_calib as WeightCalibrationValues).Press_C1 * (int)Math.Pow(2, 16))) + ((long)(((UInt32)(_calib as WeightCalibrationValues).Press_C3 * dT)) / (int)Math.Pow(2, 7));
 
                             if ((Temp / 100) < 20)
                             {
@@ -372,7 +373,7 @@ namespace TELIDSensorDemoControl
                             lResult[1] = P / 100.0;
 
                             lResult[0] = RoundValue(lResult[0], lDecimals,null, 0, 0);
-                            lResult[1] = RoundValue(lResult[1], lDecimals,null, 1, 1);
+                            lResult[1] = GetPressureNewUnit(lResult[1], lDecimals, null, 1);
                             lResult[2] = RoundValue(lResult[2], lDecimals,null, 2, 1);
                         }
                         else

@@ -3,7 +3,10 @@
 // HF (3000 protocol, command iIDL_Sensor_CMD): {01} searches the next TELID in the field (in turn) and answers
 //   [PHYS, SENSOR, UID, CODES (8 byte UIDs only), WAIT] (15 bytes); {03 phys sensor} prepares the calibration of the
 //   TELID found last; {02} reads [PHYS, SENSOR] + CAL when the calibration was prepared, else + VALUE.
-// UHF (iIDv4): open {01 00 UII} (custom 0xC020 or ISO18000-6C 0xD4FF) answers a new RN16 handle; the commands after
+//   0xA6 {state} sets the output (LED) of the TELID found last (TELID 201): acknowledged while it is in the field.
+// UHF (iIDv4): GetSensorUHF {p UII} and ReadTemperature {00 UII} answer the CAL (p = 01) or the VALUE of the tag
+//   with that UII (TELID 403, TELID 412 Rfmicron, TELID 412).
+//   Open {01 00 UII} (custom 0xC020 or ISO18000-6C 0xD4FF) answers a new RN16 handle; the commands after
 //   it carry that handle and act on the opened tag:
 //   - custom {01 02 02 00 bits len shift E0 02 X spi... RN16}: EM4325 SPI request to a MS58xx (PROM= 8 words,
 //     D1=/D2= the ADC values): 1E reset, 4x/5x convert D1/D2, 00 read ADC (3 bytes), A0..AE read PROM word (2 bytes);
@@ -24,6 +27,7 @@ namespace microsensys.DevTools.Simulation
         private SimulatedTag m_Telid;
         private bool m_TelidCalibrationPrepared;
         private int m_TelidSearchCount;
+        private const byte TelidOutput_CMD = 0xA6;
 
         /// <summary>UHF: tag opened, its handle, the result of the last MS58xx conversion</summary>
         private SimulatedTag m_OpenedTag;
@@ -53,6 +57,8 @@ namespace microsensys.DevTools.Simulation
                 else if (iface == 0x30 && cmd.SequenceEqual(UHF_CMDs.ISO18000_6C_Direct) && prms.Length == 11 && prms[0] == 0x01
                     && prms[1] == 0xA1 && prms[4] == 0x03 && prms[5] == 0x00 && prms[6] == 0x00)
                     result = Iso18000Spi(prms, data);
+                else if (iface == 0x30 && prms.Length > 1 && (cmd.SequenceEqual(UHF_CMDs.GetSensorUHF) || cmd.SequenceEqual(UHF_CMDs.ReadTemperature)))
+                    result = ReadUhfSensor(prms, data);
                 else
                     return;
                 handled = true;
@@ -61,6 +67,12 @@ namespace microsensys.DevTools.Simulation
 
             byte c;
             byte[] d;
+            if (Get3000(frame, out c, out d) && c == TelidOutput_CMD && d.Length == 1)
+            {
+                result = IsTelidInField(m_Telid) ? 0 : NoTagHf;
+                handled = true;
+                return;
+            }
             if (!Get3000(frame, out c, out d) || c != Communication.Protocols.iID3000Pro.Sensors.CMDs.iIDL_Sensor_CMD || d.Length < 1)
                 return;
             if (d[0] == 0x01 && d.Length == 1)
@@ -140,6 +152,17 @@ namespace microsensys.DevTools.Simulation
         private bool IsHandleOfOpenedTag(int _rn16)
         {
             return m_OpenedTag != null && TagsInField().Contains(m_OpenedTag) && _rn16 == (m_Handle[0] << 8 | m_Handle[1]);
+        }
+
+        /// <summary>GetSensorUHF / ReadTemperature {p UII}: CAL (p = 01) or VALUE of the tag with that UII</summary>
+        private int ReadUhfSensor(byte[] prms, List<byte> data)
+        {
+            SimulatedTag tag = TagsInField().FirstOrDefault(t => t.GetBytes("EPC").SequenceEqual(prms.Skip(1)));
+            byte[] answer = tag == null ? null : tag.GetBytes(prms[0] == 0x01 ? "CAL" : "VALUE");
+            if (answer == null)
+                return NoTagUhf;
+            data.AddRange(answer);
+            return 0;
         }
 
         /// <summary>

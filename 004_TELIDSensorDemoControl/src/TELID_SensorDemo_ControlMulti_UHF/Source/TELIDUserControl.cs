@@ -497,7 +497,7 @@ namespace TELIDSensorDemoControl
                             double RawPress = _data[2] * 256 + _data[3];
                             tempResult[0] = ((RawPress - 16384) * (calib.Pmax - calib.Pmin) / (32768) + calib.Pmin);
                             tempResult[0] = calib.Amp * tempResult[0] + calib.Offset;
-                            tempResult[0] = GetPressureNewUnit(tempResult[0], digits, null, 0);
+                            tempResult[0] = RoundValue(tempResult[0], digits, null, 0, 3);
 
                             double RawTemp = ((_data[4] * 256 + _data[5]) >> 4);
                             tempResult[1] = (((RawTemp - 24) * 0.05) + calib.Tmin);
