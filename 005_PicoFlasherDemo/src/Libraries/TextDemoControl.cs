@@ -200,7 +200,59 @@ namespace TextDemoControl
 
                 case "search for ICODE transponder":
                     {
-                        
+                        // blocks of 4 bytes from byte 0, as the ICODE read addresses the memory
+                        _byteSize = 4;
+                        _firstBlock = _from / _byteSize;
+                        m_Offset.BlockByteOffset = _from % _byteSize;
+                        _lastBlock = (_from + _length - 1) / _byteSize;
+                        //command to send offset bytes
+                        if (m_Offset.BlockByteOffset != 0)
+                        {
+                            commandsToSend.Add(new Command("reading offset bytes", m_RFIDReader.get3000Command(ReadCommandBytes.ICODE_ReadData_CMD, new byte[] { (byte)_firstBlock })));
+                        }
+                        // command to prepare data to send after offset
+                        if ((m_Offset.BlockByteOffset + _length) % _byteSize != 0)
+                        {
+                            if (commandsToSend.Count < 1 || _lastBlock != _firstBlock)
+                            {
+                                commandsToSend.Add(new Command("reading bytes to complete block", m_RFIDReader.get3000Command(ReadCommandBytes.ICODE_ReadData_CMD, new byte[] { (byte)_lastBlock })));
+                            }
+                            m_Offset.CompleteLastBlockToWrite = true;
+                            m_Offset.NumBytesToComplete = _byteSize - ((m_Offset.BlockByteOffset + _length) % _byteSize);
+                            m_Offset.NumBytesToCopy = (m_Offset.BlockByteOffset + _length) % _byteSize;
+                        }
+                        _dataHandle.Clear();
+                        // copy bytes to complete block with 0 value
+                        for (int i = 0; i < m_Offset.BlockByteOffset; i++)
+                        {
+                            _dataHandle.Add(0x00);
+                        }
+                        // loop to add blocks containing data to send
+                        for (int i = (_firstBlock); i <= _lastBlock; i++)
+                        {
+                            while (_dataHandle.Count < _byteSize)
+                            {
+                                if (_dataToSend.Count > 0)
+                                {
+                                    _dataHandle.Add(_dataToSend[0]);
+                                    _dataToSend.RemoveAt(0);
+                                }
+                                else
+                                {
+                                    _dataHandle.Add(0x00);
+                                }
+                            }
+                            _dataHandle.Insert(0, (byte)i);
+                            if (i == _lastBlock)
+                            {
+                                commandsToSend.Add(new Command("writing last block needed", m_RFIDReader.get3000Command(WriteCommandBytes.ICODE_WriteData_CMD, _dataHandle.ToArray())));
+                            }
+                            else
+                            {
+                                commandsToSend.Add(new Command("writing ICODE data", m_RFIDReader.get3000Command(WriteCommandBytes.ICODE_WriteData_CMD, _dataHandle.ToArray())));
+                            }
+                            _dataHandle.Clear();
+                        }
 
                         break;
                     }

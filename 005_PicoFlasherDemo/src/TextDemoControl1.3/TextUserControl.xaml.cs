@@ -524,6 +524,8 @@ namespace TextDemoControl
                             m_localBytesToComplete.RemoveRange(4, 12);//remove unused option and blank sector
                         }
                         //remove bytes that should be default after offseted place
+                        while (m_localBytesToComplete.Count > m_Offset.NumBytesToCopy + m_Offset.NumBytesToComplete) // read from the block on: keep the block
+                            m_localBytesToComplete.RemoveAt(m_localBytesToComplete.Count - 1);
                         while (m_localBytesToComplete.Count > m_Offset.NumBytesToComplete)
                         {
                             m_localBytesToComplete.RemoveAt(0);

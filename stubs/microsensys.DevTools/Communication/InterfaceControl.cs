@@ -23,7 +23,7 @@ namespace microsensys.DevTools.Communication.InterfaceControl
 
         /// <summary>Result when a command list is cancelled (OperationName "STOPPED").</summary>
         public const int RESULT_STOPPED = 0xFF;
-        /// <summary>Result after MaxFailCounter failed attempts: first 0xFF, then 0xFE.</summary>
+        /// <summary>Result after MaxFailCounter failed attempts and after a cancel: first 0xFF, then 0xFE.</summary>
         public const int RESULT_FAILED = 0xFE;
 
         private const int FRAME_DURATION_MS = 10;
@@ -111,7 +111,7 @@ namespace microsensys.DevTools.Communication.InterfaceControl
             }
         }
 
-        /// <summary>Stops the running list, if any; the worker reports 0xFF "STOPPED".</summary>
+        /// <summary>Stops the running list, if any; the worker reports 0xFF "STOPPED", then 0xFE.</summary>
         public void CancelOperation()
         {
             lock (m_lock)
@@ -189,7 +189,10 @@ namespace microsensys.DevTools.Communication.InterfaceControl
                 }
 
                 if (stopped)
+                {
                     RaiseResult(RESULT_STOPPED, "STOPPED", new List<byte>());
+                    RaiseResult(RESULT_FAILED, "STOPPED", new List<byte>());
+                }
                 else
                     Run(command, version);
             }

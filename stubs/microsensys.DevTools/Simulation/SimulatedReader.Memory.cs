@@ -96,6 +96,10 @@ namespace microsensys.DevTools.Simulation
                     SimulatedTag icode = MemoryTag(new[] { "ICODE" });
                     result = icode == null ? NoTagHf : Access(icode, d[0] * 4, (Memory(icode) ?? new byte[0]).Length - d[0] * 4, null, data);
                     break;
+                case 0x30: // ICODE write data {block, 4 bytes}
+                    if (d.Length != 5) return;
+                    result = Access(new[] { "ICODE" }, d[0] * 4, 4, d.Skip(1).ToArray(), data);
+                    break;
                 case 0xC9: // ISO14443-A read 16 {page}: 4 pages of 4 bytes
                     if (d.Length != 1) return;
                     result = Access(new[] { "ISO14443A" }, d[0] * 4, 16, null, data);

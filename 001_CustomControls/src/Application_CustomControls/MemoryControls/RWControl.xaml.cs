@@ -107,6 +107,8 @@ namespace CustomControls.MemoryControls
                 {
                     contentBytes.Add(32);
                 }
+                while (contentBytes.Count > m_RWLength)
+                    contentBytes.RemoveAt(contentBytes.Count - 1);
 
                 return contentBytes.ToArray();
             }
