@@ -1030,6 +1030,7 @@ namespace ScanDemoControl
                 data.RemoveAt(0);
                 for (int loop = 0; loop < numOfTags; loop++)
                 {
+                    rssiValue = double.MinValue;
                     byte[] rssiBytes;
                     pcUii.Clear();
                     pcUiiLength = data[0];
@@ -1150,6 +1151,7 @@ namespace ScanDemoControl
                 data.RemoveAt(0);
                 for (int loop = 0; loop < numOfTags; loop++)
                 {
+                    rssiValue = double.MinValue;
                     UHF_TagUII tagUII = null;
                     String epcUidStr = null;
                     String tidStr = null;
