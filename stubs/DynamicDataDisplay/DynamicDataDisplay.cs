@@ -120,7 +120,6 @@ namespace Microsoft.Research.DynamicDataDisplay.ViewportRestrictions
     public interface IViewportRestriction
     {
         Rect Apply(Rect oldVisible, Rect newVisible, Viewport2D viewport);
-        event EventHandler Changed;
     }
 }
 
@@ -135,7 +134,6 @@ namespace Microsoft.Research.DynamicDataDisplay.Common
         public RingArray(int capacity) { m_items = new T[capacity]; }
 
         public int Count { get; private set; }
-        public int Capacity { get { return m_items.Length; } }
 
         public void Add(T item)
         {

@@ -10,8 +10,6 @@ namespace microsensys.DevTools
         private static readonly object m_lock = new object();
         private static string m_path;
 
-        public static string LogFile { get { return m_path; } }
-
         public static void Initialize(string _appName)
         {
             lock (m_lock)

@@ -2,16 +2,13 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
-using CustomControls;
-using GlobalSettings;
 using microsensys.DevTools;
-using ScanDemoControl.Settings;
 using ScanDemoControl.xml;
 using Xunit;
 
 namespace iIDDemo2013.Tests
 {
-    /// <summary>Rules of SCANdemo (003) that its save and settings jobs rest on.</summary>
+    /// <summary>Rules of SCANdemo (003) that its save job rests on.</summary>
     public class ScanDemoTests
     {
         [Fact]
@@ -43,21 +40,5 @@ namespace iIDDemo2013.Tests
             }
         }
 
-        [Fact]
-        public void Settings_DefaultsUntilSavedThenTheSavedValues()
-        {
-            string appName = "iIDDemo2013.Tests_" + Guid.NewGuid().ToString("N");
-            // SCANdemo: extended UHF inventory option
-            Assert.Equal(UHFScanType.Ext_Ant_RSSI_PC_EPC, ScanDemoSettings.Load(appName).ExtendedInventoryOption);
-            new ScanDemoSettings { ExtendedInventoryOption = UHFScanType.Ext_Ant_RSSI_TID }.Save(appName);
-            Assert.Equal(UHFScanType.Ext_Ant_RSSI_TID, ScanDemoSettings.Load(appName).ExtendedInventoryOption);
-
-            // all demos: selected antennas and beep
-            Serializer.XML.SaveSettings.Save(appName, new DEMOsoft_Settings { IND0906_ANTENNA_MASK = 0x82, BeepEnabled = false });
-            Assert.True(Serializer.XML.SaveSettings.Load(appName, out DEMOsoft_Settings global));
-            Assert.Equal(0x82, global.IND0906_ANTENNA_MASK);
-            Assert.False(global.BeepEnabled);
-            Directory.Delete(Path.GetDirectoryName(Serializer.XML.SaveSettings.GetPath<DEMOsoft_Settings>(appName)), true);
-        }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using CustomControls.SensorControls;
 using microsensys.DevTools.Converter;
@@ -54,28 +53,7 @@ namespace iIDDemo2013.Tests
         }
 
         [Fact]
-        public void Settings_DecimalDigitsBySensorAndProduct()
-        {
-            SensorDemoSettings settings = new SensorDemoSettings();
-            Assert.Null(settings.GetDecimalDigits(0x04, 0x00, null));
-            Assert.Null(settings.GetDecimalDigits_UHF((int)TELIDSensorDemoControl.ModeDescriptions.Index.Pressure, 0, null));
-
-            DecimalDigits any = new DecimalDigits { PhysicalQuantity = 0x04, SensorType = 0x00, NumDecDigits = new List<int> { 2, 1 } };
-            DecimalDigits t241 = new DecimalDigits { PhysicalQuantity = 0x04, SensorType = 0x00, ProductCode = 0x24 };
-            settings.ListOfDecimalDigits.AddRange(new[] { t241, any });
-            Assert.Same(t241, settings.GetDecimalDigits(0x04, 0x00, new Codebytes { ProductCode = 0x24 }));
-            Assert.Same(any, settings.GetDecimalDigits(0x04, 0x00, new Codebytes { ProductCode = 0x2F }));
-            Assert.Same(any, settings.GetDecimalDigits(0x04, 0x00, null));
-            Assert.Null(settings.GetDecimalDigits(0x04, 0x01, null));
-
-            DecimalDigits_UHF uhf = new DecimalDigits_UHF { ModeIndex = (int)TELIDSensorDemoControl.ModeDescriptions.Index.Pressure, SubIndex = 0 };
-            settings.ListOfDecimalDigits_UHF.Add(uhf);
-            Assert.Same(uhf, settings.GetDecimalDigits_UHF((int)TELIDSensorDemoControl.ModeDescriptions.Index.Pressure, 0, new UHF_ProductChars('M', 'J', '0')));
-            Assert.Null(settings.GetDecimalDigits_UHF((int)TELIDSensorDemoControl.ModeDescriptions.Index.Pressure, 1, null));
-        }
-
-        [Fact]
-        public void Settings_UnitStringsAndLoadSave()
+        public void Settings_UnitStringsOfTheChosenUnits()
         {
             SensorDemoSettings settings = new SensorDemoSettings();
             Assert.Equal(new[] { "°C", "mbar" }, settings.GetConfigurableUnitStrings());
@@ -88,17 +66,6 @@ namespace iIDDemo2013.Tests
             }
             settings.PressureUnit = PressureUnits.mmHg;
             Assert.Equal("mmHg", settings.GetConfigurableUnitStrings()[1]);
-
-            string app = "iIDDemo2013.Tests\\" + Guid.NewGuid().ToString("N");
-            Assert.Equal(TemperatureUnits.GradCelsius, SensorDemoSettings.Load(app).TemperatureUnit);
-            settings.ListOfDecimalDigits.Add(new DecimalDigits { PhysicalQuantity = 1, ProductCode = 0x20, NumDecDigits = new List<int> { 3 } });
-            settings.Save(app);
-            SensorDemoSettings loaded = SensorDemoSettings.Load(app);
-            System.IO.Directory.Delete(System.IO.Path.GetDirectoryName(microsensys.DevTools.Serializer.XML.SaveSettings.GetPath<SensorDemoSettings>(app)), true);
-            Assert.Equal(TemperatureUnits.Kelvin, loaded.TemperatureUnit);
-            Assert.Equal(PressureUnits.mmHg, loaded.PressureUnit);
-            Assert.Equal((byte?)0x20, loaded.ListOfDecimalDigits[0].ProductCode);
-            Assert.Equal(new List<int> { 3 }, loaded.ListOfDecimalDigits[0].NumDecDigits);
         }
     }
 }

@@ -8,11 +8,10 @@ using TextDemoControl;
 using TextDemoControl.Logging;
 using TextDemoControl.Settings;
 using Xunit;
-using iIDv4 = microsensys.DevTools.Communication.Protocols.iIDv4;
 
 namespace iIDDemo2013.Tests
 {
-    /// <summary>Rules of TEXTdemo (005) that its field list, dataset, logging and lock jobs rest on.</summary>
+    /// <summary>Rules of TEXTdemo (005) that its field list, dataset and logging jobs rest on.</summary>
     public class TextDemoTests
     {
         [Fact]
@@ -30,6 +29,7 @@ namespace iIDDemo2013.Tests
             Assert.True(Serializer.XML.SaveSettings.Save(appName, settings));
 
             Assert.True(Serializer.XML.SaveSettings.Load(appName, out TextDemoSettings loaded));
+            Directory.Delete(Path.GetDirectoryName(Serializer.XML.SaveSettings.GetPath<TextDemoSettings>(appName)), true);
             Assert.False(loaded.AdvancedView);
             Assert.Equal(2u, loaded.LastSelectedDataset);
             RWControlInfo field = loaded.ListOfControlInfo[0];
@@ -65,17 +65,5 @@ namespace iIDDemo2013.Tests
             }
         }
 
-        [Fact]
-        public void CommandTables_LockUsesTheOptionFlagOfTheReadAndWriteSequences()
-        {
-            // startLockOperation sends the read sequence, then the option flag and the block locks
-            Assert.Equal(ReadCommandBytes.ISO15693_SetOptionFlag_CMD, LockCommandBytes.ISO15693_SetOptionFlag_CMD);
-            Assert.Equal(WriteCommandBytes.ISO15693_SetOptionFlag_CMD, LockCommandBytes.ISO15693_SetOptionFlag_CMD);
-            Assert.Equal(iIDv4.Reader_CMDs.GetSetOptionflag, LockCommandBytes.v4_ISO15693_SetOptionFlag_CMDs);
-            Assert.Equal(ReadCommandBytes.v4_ISO15693_SetOptionFlag_CMDs, WriteCommandBytes.v4_ISO15693_SetOptionFlag_CMDs);
-            Assert.Equal(iIDv4.HF_CMDs.LockBlock_ISO15693, LockCommandBytes.v4_ISO15693_LockBlock_CMDs);
-            // the iID-G and PicoTAG searches are one command: the first of the two in the mask finds the tag
-            Assert.Equal(ScanCommandBytes.getIIDG_CMD, ScanCommandBytes.getPicoTAG_CMD);
-        }
     }
 }

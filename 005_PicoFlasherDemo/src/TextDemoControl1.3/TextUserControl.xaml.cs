@@ -756,7 +756,8 @@ namespace TextDemoControl
                     {
                         m_loggingData = new xmlLogging();                        
                         bool isReadCompare = false;
-                        if (RWControlFunctions.GetOperationFromControls(selectedControls.ToArray()) is CustomControls.MemoryControls.RWOperations.WRITE_AND_LOCK or CustomControls.MemoryControls.RWOperations.NULL) // NULL: read and write mixed
+                        CustomControls.MemoryControls.RWOperations operation = RWControlFunctions.GetOperationFromControls(selectedControls.ToArray());
+                        if (operation == CustomControls.MemoryControls.RWOperations.WRITE_AND_LOCK || operation == CustomControls.MemoryControls.RWOperations.NULL) // NULL: read and write mixed
                         {
                             isReadCompare = true;
                         }

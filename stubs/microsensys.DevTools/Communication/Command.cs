@@ -11,7 +11,6 @@ namespace microsensys.DevTools.Communication.InterfaceControl
         public string Name;
         /// <summary>Frame bytes; empty for a marker. PreCommandExecute handlers may rewrite them.</summary>
         public List<byte> Bytes = new List<byte>();
-        public CommandInfo.MaxWaitTime MaxWait;
         public CommandInfo.FixedWaitTime FixedWait;
         public CommandInfo.ErrorHandling ErrorHandling;
 
@@ -42,7 +41,6 @@ namespace microsensys.DevTools.Communication.InterfaceControl
         public Command(string _name, byte[] _bytes, CommandInfo.MaxWaitTime _maxWait, CommandInfo.ErrorHandling _errorHandling)
             : this(_name, _bytes)
         {
-            MaxWait = _maxWait;
             ErrorHandling = _errorHandling;
         }
     }
@@ -77,11 +75,8 @@ namespace microsensys.DevTools.Communication.InterfaceControl
         /// <summary>Longest time the reader may take to answer (the simulated reader answers at once).</summary>
         public class MaxWaitTime
         {
-            public int Milliseconds;
-
             public MaxWaitTime(int _milliseconds)
             {
-                Milliseconds = _milliseconds;
             }
         }
 

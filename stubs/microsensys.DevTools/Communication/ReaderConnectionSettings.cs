@@ -26,7 +26,6 @@ namespace microsensys.DevTools.Communication
         {
             public const int TCL_HF = 3;
             public const int P3000 = 3;
-            public const int Pv4 = 4;
         }
 
         /// <summary>1356 = HF, 868 = UHF</summary>

@@ -65,20 +65,10 @@ namespace microsensys.DevTools.Simulation
                     AntennaMask = (byte)(prms[1] & AllAntennasMask);
                     result = 0;
                 }
-                else if (cmd.SequenceEqual(Reader_CMDs.AutoOffUhf) && get)
-                    result = ReadConfig(ADDR_AUTOOFF_UHF, 1, data);
                 else if (cmd.SequenceEqual(Reader_CMDs.AutoOffUhf) && set)
                     result = WriteConfig(ADDR_AUTOOFF_UHF, new byte[] { prms[1] });
-                else if (cmd.SequenceEqual(Reader_CMDs.GetSetRFState) && get)
-                {
-                    data.Add((byte)(RFOn ? 1 : 0));
-                    result = 0;
-                }
                 else if (cmd.SequenceEqual(Reader_CMDs.GetSetRFState) && set)
-                {
-                    RFOn = prms[1] != 0;
                     result = 0;
-                }
                 else if (cmd.SequenceEqual(Reader_CMDs.StopScript) && prms.Length >= 1 && prms[0] == StdParams.SET_byte)
                     result = WriteConfig(ADDR_READER_MODE, new byte[] { 0x00 });
                 else

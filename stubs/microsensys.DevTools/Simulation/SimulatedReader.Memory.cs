@@ -21,7 +21,7 @@ namespace microsensys.DevTools.Simulation
             byte iface;
             byte[] cmd;
             byte[] prms;
-            if (IsV4Frame(frame) && GetV4(frame, out iface, out cmd, out prms))
+            if (GetV4(frame, out iface, out cmd, out prms))
             {
                 if (iface == 0x50 && cmd.SequenceEqual(Reader_CMDs.GetSetOptionflag) && prms.Length >= 2)
                     result = 0; // ISO15693 option flag: the simulated tags answer with any

@@ -40,11 +40,6 @@ namespace microsensys.DevTools.Simulation
                     result = AnswerReadEpc(prms, data);
                     handled = true;
                 }
-                else if (iface == 0x30 && cmd.SequenceEqual(UHF_CMDs.UhfExtendedInventory))
-                {
-                    result = AnswerExtendedInventory(prms, data);
-                    handled = true;
-                }
                 else
                 {
                     string[] types = UidSearchV4Types(iface, cmd);
@@ -124,35 +119,6 @@ namespace microsensys.DevTools.Simulation
                         AddWithLength(data, RssiBytes(tag).Concat(PcEpc(tag)).ToArray());
                     else
                         AddWithLength(data, PcEpc(tag));
-                }
-            }
-            return 0;
-        }
-
-        /// <summary>
-        /// UhfExtendedInventory {09 01 flags ..} (flags bit 0: with TID, bit 2: without PC+EPC):
-        /// [total]{[ant bit][n]{[status][RSSI 2 bytes][PC+EPC len][TID len][PC+EPC][TID]}}
-        /// </summary>
-        private int AnswerExtendedInventory(byte[] prms, List<byte> data)
-        {
-            List<SimulatedTag> tags = TagsInField().ToList();
-            if (tags.Count == 0)
-                return NoTagUhf;
-            byte flags = prms.Length > 2 ? prms[2] : (byte)0x00;
-            data.Add((byte)tags.Count);
-            foreach (IGrouping<int, SimulatedTag> antenna in tags.GroupBy(t => t.Antenna).OrderBy(g => g.Key))
-            {
-                data.Add((byte)(1 << (antenna.Key - 1)));
-                data.Add((byte)antenna.Count());
-                foreach (SimulatedTag tag in antenna)
-                {
-                    byte[] pcEpc = (flags & 0x04) == 0 ? PcEpc(tag) : new byte[0];
-                    byte[] tid = (flags & 0x01) != 0 ? (tag.GetBytes("TID") ?? new byte[0]) : new byte[0];
-                    data.AddRange(RssiBytes(tag));
-                    data.Add((byte)pcEpc.Length);
-                    data.Add((byte)tid.Length);
-                    data.AddRange(pcEpc);
-                    data.AddRange(tid);
                 }
             }
             return 0;

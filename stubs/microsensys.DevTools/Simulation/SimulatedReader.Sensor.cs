@@ -41,7 +41,7 @@ namespace microsensys.DevTools.Simulation
             byte iface;
             byte[] cmd;
             byte[] prms;
-            if (IsV4Frame(frame) && GetV4(frame, out iface, out cmd, out prms))
+            if (GetV4(frame, out iface, out cmd, out prms))
             {
                 if (iface == 0x30 && prms.Length >= 2 && prms[0] == 0x01 && prms[1] == 0x00
                     && (cmd.SequenceEqual(UHF_CMDs.ExtendedDirectCustomCommands) || cmd.SequenceEqual(UHF_CMDs.ISO18000_6C_Direct)))

@@ -18,8 +18,6 @@ namespace microsensys.DevTools.Simulation
         public int ProtocolType;
         /// <summary>Bit i = antenna i+1 selected.</summary>
         public byte AntennaMask = 0x01;
-        /// <summary>UHF RF field switched on (iIDv4 GetSetRFState).</summary>
-        public bool RFOn;
 
         public SimulatedReader(SimulatedField field, short interfaceType, int protocolType)
         {
@@ -34,22 +32,6 @@ namespace microsensys.DevTools.Simulation
             bool uhf = InterfaceType == 868;
             return Field.Tags.Where(t => t.IsUHF == uhf && t.Antenna >= 1 && t.Antenna <= 8
                                          && (AntennaMask & (1 << (t.Antenna - 1))) != 0);
-        }
-
-        /// <summary>Whether the frame is an iIDv4 frame (else it may be a 3000 protocol frame).</summary>
-        public static bool IsV4Frame(byte[] frame)
-        {
-            byte iface;
-            byte[] cmd, prms;
-            return GetV4(frame, out iface, out cmd, out prms);
-        }
-
-        /// <summary>Whether the frame is a 3000 protocol frame.</summary>
-        public static bool Is3000Frame(byte[] frame)
-        {
-            byte cmd;
-            byte[] data;
-            return Get3000(frame, out cmd, out data);
         }
 
         /// <summary>frame = [x, cmd, len, data..., 2 check bytes] (layout of Protocols.Frames.Build3000)</summary>
