@@ -67,13 +67,15 @@ namespace microsensys.DevTools.Simulation
 
             byte c;
             byte[] d;
-            if (Get3000(frame, out c, out d) && c == TelidOutput_CMD && d.Length == 1)
+            if (!Get3000(frame, out c, out d))
+                return;
+            if (c == TelidOutput_CMD && d.Length == 1)
             {
                 result = IsTelidInField(m_Telid) ? 0 : NoTagHf;
                 handled = true;
                 return;
             }
-            if (!Get3000(frame, out c, out d) || c != Communication.Protocols.iID3000Pro.Sensors.CMDs.iIDL_Sensor_CMD || d.Length < 1)
+            if (c != Communication.Protocols.iID3000Pro.Sensors.CMDs.iIDL_Sensor_CMD || d.Length < 1)
                 return;
             if (d[0] == 0x01 && d.Length == 1)
                 result = SearchTelid(data);
