@@ -241,7 +241,7 @@ namespace microsensys.DevTools.Communication.InterfaceControl
             Tracer.WriteLine(string.Format("AutoOff 0x{0:X2} sent before start, result 0x{1:X2}", AutoOffValue, result));
         }
 
-        /// <summary>Runs one command of the list of the given version and reports it.</summary>
+        /// <summary>Runs one command of the list of the given version and reports it, unless its list is cancelled meanwhile.</summary>
         private void Run(Command _command, int _version)
         {
             switch (_command.Name)
@@ -276,6 +276,11 @@ namespace microsensys.DevTools.Communication.InterfaceControl
                 }
                 if (_command.FixedWait != null)
                     WaitWhileCurrent(_command.FixedWait.Milliseconds, _version);
+                lock (m_lock)
+                {
+                    if (m_cancelled)
+                        return;
+                }
 
                 CommandInfo.ErrorHandling errorHandling = _command.ErrorHandling;
                 if (result == 0 || errorHandling == null || !errorHandling.RepeatOnError)
