@@ -39,6 +39,5 @@ namespace iIDDemo2013.Tests
                 System.IO.File.Delete(path);
             }
         }
-
     }
 }

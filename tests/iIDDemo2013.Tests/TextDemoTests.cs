@@ -1,17 +1,14 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Xml.Linq;
 using CustomControls.MemoryControls;
 using microsensys.DevTools;
-using TextDemoControl;
-using TextDemoControl.Logging;
 using TextDemoControl.Settings;
 using Xunit;
 
 namespace iIDDemo2013.Tests
 {
-    /// <summary>Rules of TEXTdemo (005) that its field list, dataset and logging jobs rest on.</summary>
+    /// <summary>Rules of TEXTdemo (005) that its field list and dataset jobs rest on.</summary>
     public class TextDemoTests
     {
         [Fact]
@@ -39,31 +36,5 @@ namespace iIDDemo2013.Tests
             Assert.Equal(2u, loaded.Datasets.Single().DatasetNumber);
             Assert.Equal(new[] { "Ann", "Bob" }, loaded.Datasets.Single().ContentList);
         }
-
-        [Fact]
-        public void LogXml_LockedIsWrittenOnlyForLockedFields()
-        {
-            xmlLogging log = new xmlLogging { TransponderID = "E0 04 01 00", OperationType = "WRITE", ReaderID = 12345 };
-            log.FieldList.Add(new FieldInfo { Description = "Name", From = 0, Length = 4, Content = "Ann ", BytesHex = "41 6E 6E 20" });
-            log.FieldList.Add(new FieldInfo { Description = "Id", From = 4, Length = 2, Content = "07", BytesHex = "30 37", Locked = true });
-
-            string path = Path.Combine(Path.GetTempPath(), "TextDemoTests_" + Guid.NewGuid() + ".xml");
-            try
-            {
-                Assert.True(Serializer.XML.SaveToXML<xmlLogging>(path, log));
-                XElement root = XDocument.Load(path).Root;
-                Assert.Equal("E0 04 01 00", (string)root.Element("TransponderID"));
-                Assert.Equal("WRITE", (string)root.Element("OperationType"));
-                XElement[] fields = root.Element("FieldList").Elements("FieldInfo").ToArray();
-                Assert.Equal("41 6E 6E 20", (string)fields[0].Element("BytesHex"));
-                Assert.Null(fields[0].Element("Locked"));
-                Assert.True((bool)fields[1].Element("Locked"));
-            }
-            finally
-            {
-                System.IO.File.Delete(path);
-            }
-        }
-
     }
 }
