@@ -41,6 +41,12 @@ namespace CustomControls.MemoryControls
             // Remove InsertButtons for a save removal
             RemoveInsertButtons(null);
 
+            // Remove the old controls
+            foreach (RWConfigControl old in GetControls())
+            {
+                stackPanel.Children.Remove(old);
+            }
+
             // Add new buttons
             foreach (RWControl memBlockCtrl in _presentControls)
             {
@@ -150,6 +156,9 @@ namespace CustomControls.MemoryControls
             {
                 stackPanel.Children.Remove(del);
             }
+
+            // Rebuild the InsertButtons and the memory view
+            rwcc_ControlRemoved(this);
         }
 
         public RWConfigControl[] GetControls()

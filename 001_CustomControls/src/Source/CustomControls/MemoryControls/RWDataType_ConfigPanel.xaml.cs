@@ -31,6 +31,10 @@ namespace CustomControls
             public void SetCurrentRWControls(RWDataTypeControl[] _presentControls)
             {
                 RemoveInsertButtons(null);
+                foreach (RWDataType_ConfigControl _old in GetControls())//remove old controls
+                {
+                    stackPanel.Children.Remove(_old);
+                }
                 RWDataType_ConfigControl _rwcc;
                 foreach (RWDataTypeControl _rwi in _presentControls)//add controls to align tag memory
                 {
@@ -114,6 +118,7 @@ namespace CustomControls
                 {
                     stackPanel.Children.Remove(_rwi);
                 }
+                rwcc_ControlRemoved(this);//rebuild insert buttons, recalc memory
             }
 
             public void AddNew(int _index = -1)
