@@ -164,6 +164,8 @@ namespace CustomControls.MemoryControls
                 }
                 else
                 {
+                    From = -1;
+                    To = -1;
                     ModifyTextBoxText(textBox_To, "", textBox_To_TextChanged);
                     this.Background = Brushes.Tomato;
                 }
@@ -198,6 +200,8 @@ namespace CustomControls.MemoryControls
                 }
                 else
                 {
+                    Length = -1;
+                    To = -1;
                     ModifyTextBoxText(textBox_To, "", textBox_To_TextChanged);
                     this.Background = Brushes.Tomato;
                 }
@@ -230,6 +234,8 @@ namespace CustomControls.MemoryControls
                 }
                 else
                 {
+                    To = -1;
+                    Length = -1;
                     ModifyTextBoxText(textBox_Length, "", textBox_Length_TextChanged);
                     this.Background = Brushes.Tomato;
                 }
