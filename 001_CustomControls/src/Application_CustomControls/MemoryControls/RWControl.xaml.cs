@@ -435,9 +435,9 @@ namespace CustomControls.MemoryControls
             IsRunning = false;
             button_StartOperation.Tag = "Start";
             button_StartOperation.Content = FindResource("Play");
-            textBox.IsEnabled = true;
+            textBox.IsEnabled = !m_isFixedField;
             comboBox_Format.IsEnabled = true;
-            buttonClose.IsEnabled = true;
+            buttonClose.IsEnabled = !m_isFixedField;
             checkBox_ExecuteSelected.IsEnabled = true;
             button_StartOperation.IsEnabled = true;
         }

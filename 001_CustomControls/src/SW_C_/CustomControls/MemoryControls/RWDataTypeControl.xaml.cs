@@ -552,10 +552,10 @@ namespace CustomControls.MemoryControls
                     break;
 
                 default:
-                    textBox_Data.IsEnabled = true;
+                    textBox_Data.IsEnabled = !m_isFixedField;
                     break;
             }
-            buttonClose.IsEnabled = true;
+            buttonClose.IsEnabled = !m_isFixedField;
             if (DataType != DataTypeEnum.data_skip)
             {
                 button_StartOperation.IsEnabled = true;
