@@ -621,13 +621,19 @@ namespace CustomControls.MemoryControls
             {
                 #region Numbers
                 case DataTypeEnum.num_byte:
-                case DataTypeEnum.num_sbyte:
                     textBox_Data.MaxLength = 3;
                     break;
 
+                case DataTypeEnum.num_sbyte:
+                    textBox_Data.MaxLength = 4;
+                    break;
+
                 case DataTypeEnum.num_ushort:
-                case DataTypeEnum.num_short:
                     textBox_Data.MaxLength = 5;
+                    break;
+
+                case DataTypeEnum.num_short:
+                    textBox_Data.MaxLength = 6;
                     break;
 
                 case DataTypeEnum.num_uint:
@@ -719,15 +725,20 @@ namespace CustomControls.MemoryControls
 
                         #region Numbers
                         case DataTypeEnum.num_byte:
-                        case DataTypeEnum.num_sbyte:
                             byte tByte;
                             if (textBox_Data.Text.Length > 0)
                                 if (byte.TryParse(textBox_Data.Text, out tByte))
                                     result.Add(tByte);
                             break;
 
+                        case DataTypeEnum.num_sbyte:
+                            sbyte tSByte;
+                            if (textBox_Data.Text.Length > 0)
+                                if (sbyte.TryParse(textBox_Data.Text, out tSByte))
+                                    result.Add((byte)tSByte);
+                            break;
+
                         case DataTypeEnum.num_ushort:
-                        case DataTypeEnum.num_short:
                             ushort tUShort;
                             if (textBox_Data.Text.Length > 0)
                                 if (ushort.TryParse(textBox_Data.Text, out tUShort))
@@ -737,8 +748,17 @@ namespace CustomControls.MemoryControls
                                 }
                             break;
 
+                        case DataTypeEnum.num_short:
+                            short tShort;
+                            if (textBox_Data.Text.Length > 0)
+                                if (short.TryParse(textBox_Data.Text, out tShort))
+                                {
+                                    result.Add((byte)((tShort & 0xFF00) >> 8));
+                                    result.Add((byte)(tShort & 0x00FF));
+                                }
+                            break;
+
                         case DataTypeEnum.num_uint:
-                        case DataTypeEnum.num_int:
                             uint tUint;
                             if (textBox_Data.Text.Length > 0)
                                 if (uint.TryParse(textBox_Data.Text, out tUint))
@@ -750,8 +770,19 @@ namespace CustomControls.MemoryControls
                                 }
                             break;
 
+                        case DataTypeEnum.num_int:
+                            int tInt;
+                            if (textBox_Data.Text.Length > 0)
+                                if (int.TryParse(textBox_Data.Text, out tInt))
+                                {
+                                    result.Add((byte)((tInt & 0xFF000000) >> 24));
+                                    result.Add((byte)((tInt & 0x00FF0000) >> 16));
+                                    result.Add((byte)((tInt & 0x0000FF00) >> 8));
+                                    result.Add((byte)((tInt & 0x000000FF)));
+                                }
+                            break;
+
                         case DataTypeEnum.num_ulong:
-                        case DataTypeEnum.num_long:
                             ulong tULong;
                             if (textBox_Data.Text.Length > 0)
                                 if (ulong.TryParse(textBox_Data.Text, out tULong))
@@ -764,6 +795,22 @@ namespace CustomControls.MemoryControls
                                     result.Add((byte)((tULong & 0x0000000000FF0000) >> 16));
                                     result.Add((byte)((tULong & 0x000000000000FF00) >> 8));
                                     result.Add((byte)(tULong & 0x00000000000000FF));
+                                }
+                            break;
+
+                        case DataTypeEnum.num_long:
+                            long tLong;
+                            if (textBox_Data.Text.Length > 0)
+                                if (long.TryParse(textBox_Data.Text, out tLong))
+                                {
+                                    result.Add((byte)((tLong >> 56) & 0xFF));
+                                    result.Add((byte)((tLong >> 48) & 0xFF));
+                                    result.Add((byte)((tLong >> 40) & 0xFF));
+                                    result.Add((byte)((tLong >> 32) & 0xFF));
+                                    result.Add((byte)((tLong >> 24) & 0xFF));
+                                    result.Add((byte)((tLong >> 16) & 0xFF));
+                                    result.Add((byte)((tLong >> 8) & 0xFF));
+                                    result.Add((byte)(tLong & 0xFF));
                                 }
                             break;
 
@@ -1131,7 +1178,6 @@ namespace CustomControls.MemoryControls
             {
                 #region Numbers
                 case DataTypeEnum.num_byte:
-                case DataTypeEnum.num_sbyte:
 
                     byte tByte;
                     if (textBox_Data.Text.Length > 0 && !byte.TryParse(textBox_Data.Text, out tByte))
@@ -1140,8 +1186,15 @@ namespace CustomControls.MemoryControls
                         SetError(false);
                     break;
 
+                case DataTypeEnum.num_sbyte:
+                    sbyte tSByte;
+                    if (textBox_Data.Text.Length > 0 && !sbyte.TryParse(textBox_Data.Text, out tSByte))
+                        SetError(true);
+                    else
+                        SetError(false);
+                    break;
+
                 case DataTypeEnum.num_ushort:
-                case DataTypeEnum.num_short:
                     ushort tUShort;
                     if (textBox_Data.Text.Length > 0 && !ushort.TryParse(textBox_Data.Text, out tUShort))
                         SetError(true);
@@ -1149,8 +1202,15 @@ namespace CustomControls.MemoryControls
                         SetError(false);
                     break;
 
+                case DataTypeEnum.num_short:
+                    short tShort;
+                    if (textBox_Data.Text.Length > 0 && !short.TryParse(textBox_Data.Text, out tShort))
+                        SetError(true);
+                    else
+                        SetError(false);
+                    break;
+
                 case DataTypeEnum.num_uint:
-                case DataTypeEnum.num_int:
                     uint tUint;
                     if (textBox_Data.Text.Length > 0 && !uint.TryParse(textBox_Data.Text, out tUint))
                         SetError(true);
@@ -1158,10 +1218,25 @@ namespace CustomControls.MemoryControls
                         SetError(false);
                     break;
 
+                case DataTypeEnum.num_int:
+                    int tInt;
+                    if (textBox_Data.Text.Length > 0 && !int.TryParse(textBox_Data.Text, out tInt))
+                        SetError(true);
+                    else
+                        SetError(false);
+                    break;
+
                 case DataTypeEnum.num_ulong:
-                case DataTypeEnum.num_long:
                     ulong tULong;
                     if (textBox_Data.Text.Length > 0 && !ulong.TryParse(textBox_Data.Text, out tULong))
+                        SetError(true);
+                    else
+                        SetError(false);
+                    break;
+
+                case DataTypeEnum.num_long:
+                    long tLong;
+                    if (textBox_Data.Text.Length > 0 && !long.TryParse(textBox_Data.Text, out tLong))
                         SetError(true);
                     else
                         SetError(false);
@@ -1193,10 +1268,28 @@ namespace CustomControls.MemoryControls
                     break;
 
                 case DataTypeEnum.data_string_ASCII:
-                case DataTypeEnum.data_string_UTF8:
-                case DataTypeEnum.data_string_UTF16:
-                case DataTypeEnum.data_string_UTF32:
                     if (textBox_Data.Text.Length > m_DataLength)
+                        SetError(true);
+                    else
+                        SetError(false);
+                    break;
+
+                case DataTypeEnum.data_string_UTF8:
+                    if (Encoding.UTF8.GetByteCount(textBox_Data.Text) > m_DataLength)
+                        SetError(true);
+                    else
+                        SetError(false);
+                    break;
+
+                case DataTypeEnum.data_string_UTF16:
+                    if (Encoding.Unicode.GetByteCount(textBox_Data.Text) > m_DataLength)
+                        SetError(true);
+                    else
+                        SetError(false);
+                    break;
+
+                case DataTypeEnum.data_string_UTF32:
+                    if (Encoding.UTF32.GetByteCount(textBox_Data.Text) > m_DataLength)
                         SetError(true);
                     else
                         SetError(false);
