@@ -354,6 +354,10 @@ namespace CustomControls
                                 {
                                     rect_Rssi_1.Visibility = System.Windows.Visibility.Visible;
                                 }
+                                else
+                                {
+                                    rect_Rssi_1.Visibility = System.Windows.Visibility.Collapsed;
+                                }
                             }
                         }
                     }

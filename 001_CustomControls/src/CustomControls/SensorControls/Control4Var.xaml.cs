@@ -479,9 +479,9 @@ namespace CustomControls.SensorControls
             values.Add(new ValuePoint(_value, DateTime.Now));
             label_MiniValue2.Text = this.m_symbol2 + (_value2).ToString() + this.m_unit2;
             values2.Add(new ValuePoint(_value2, DateTime.Now));
-            label_MiniValue3.Text = this.m_symbol3 + (_value3).ToString() + this.m_unit2;
+            label_MiniValue3.Text = this.m_symbol3 + (_value3).ToString() + this.m_unit3;
             values3.Add(new ValuePoint(_value3, DateTime.Now));
-            label_MiniValue4.Text = this.m_symbol4 + (_value4).ToString() + this.m_unit2;
+            label_MiniValue4.Text = this.m_symbol4 + (_value4).ToString() + this.m_unit4;
             values4.Add(new ValuePoint(_value4, DateTime.Now));
         }
 
@@ -493,9 +493,9 @@ namespace CustomControls.SensorControls
             values.Add(new ValuePoint(_value, DateTime.Now));
             label_MiniValue2.Text = this.m_symbol2 + (_value2).ToString() + this.m_unit2;
             values2.Add(new ValuePoint(_value2, DateTime.Now));
-            label_MiniValue3.Text = this.m_symbol3 + (_value3).ToString() + this.m_unit2;
+            label_MiniValue3.Text = this.m_symbol3 + (_value3).ToString() + this.m_unit3;
             values3.Add(new ValuePoint(_value3, DateTime.Now));
-            label_MiniValue4.Text = this.m_symbol4 + (_value4).ToString() + this.m_unit2;
+            label_MiniValue4.Text = this.m_symbol4 + (_value4).ToString() + this.m_unit4;
             values4.Add(new ValuePoint(_value4, DateTime.Now));
             this.labelValue2.Content = Symbols.AverageValue + _average.ToString() + this.m_unit;
         }
@@ -1833,7 +1833,8 @@ namespace CustomControls.SensorControls
             }
             if (error)
             {
-                m_RSSIvalues.Add(new RssiValueInfo(_antNumber, double.NaN));
+                if (microsensys.DevTools.Platform.IsMSSComputer)
+                    m_RSSIvalues.Add(new RssiValueInfo(_antNumber, double.NaN));
             }
             else
             {
@@ -1904,6 +1905,10 @@ namespace CustomControls.SensorControls
                                     if (percentage >= 10)
                                     {
                                         rect_Rssi_1.Visibility = Visibility.Visible;
+                                    }
+                                    else
+                                    {
+                                        rect_Rssi_1.Visibility = Visibility.Hidden;
                                     }
                                 }
                             }
