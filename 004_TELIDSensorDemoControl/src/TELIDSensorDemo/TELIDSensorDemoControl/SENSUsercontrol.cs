@@ -62,7 +62,7 @@ namespace TELIDSensorDemoControl
 
                         }
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Temperature, 0, Variable.TELID_UHF_ProductInfo);
+                             (int)ModeDescriptions.Index.Temperature, 0, Variable?.TELID_UHF_ProductInfo);
                         if (Variable != null)
                         {
                             uint temperatureValue = _response[0] * 256u + _response[1];
@@ -94,7 +94,7 @@ namespace TELIDSensorDemoControl
 
                         }
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Temperature, 0, Variable.TELID_UHF_ProductInfo);
+                             (int)ModeDescriptions.Index.Temperature, 0, Variable?.TELID_UHF_ProductInfo);
                         if (Variable != null)
                         {
                             uint temperatureValue = _response[0] * 256u + _response[1];
@@ -145,7 +145,7 @@ namespace TELIDSensorDemoControl
 
                         }
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Temperature, 1, Variable.TELID_UHF_ProductInfo);
+                             (int)ModeDescriptions.Index.Temperature, 1, Variable?.TELID_UHF_ProductInfo);
                         if (Variable != null)
                         {
                             uint temperatureValue = _response[0] * 256u + _response[1];
@@ -206,7 +206,7 @@ namespace TELIDSensorDemoControl
                             break;
 
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Temperature, 2, Variable.TELID_UHF_ProductInfo);
+                             (int)ModeDescriptions.Index.Temperature, 2, Variable?.TELID_UHF_ProductInfo);
                         if (Variable != null)
                         {
                             Int16 temperatureValue = 0;
@@ -239,8 +239,10 @@ namespace TELIDSensorDemoControl
                         if (_response.Length != 4)
                         {
                             microsensys.DevTools.Tracer.WriteLine("Wrong Bytes Length! Should be 4 Bytes.");
+                            if (_response.Length < 4)
+                                break;
                         }
-                        if ((_response[3] & 0x08) != 1)
+                        if ((_response[3] & 0x08) == 0)
                         {
                             calcValue = _response[2];
                         }
@@ -251,7 +253,7 @@ namespace TELIDSensorDemoControl
 
                         if (Variable != null)
                         {
-                            m_temporalControl.AddNewValues(new double[] { calcValue }, m_beepEnabled);
+                            Variable.AddNewValues(new double[] { calcValue }, m_beepEnabled);
                             TracerLogResults(new double[] { calcValue });
                             StartValueLEDStoryboard();
                         }
@@ -291,11 +293,11 @@ namespace TELIDSensorDemoControl
 
                         }
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Temperature, 0, Variable.TELID_UHF_ProductInfo);
+                             (int)ModeDescriptions.Index.Temperature, 0, Variable?.TELID_UHF_ProductInfo);
                         if (Variable != null && Variable.Calibration != null)
                         {
                             int adc;
-                            if (_response.Length > 2)
+                            if (_response.Length > 3)
                             {
                                 if (microsensys.DevTools.Platform.IsMSSComputer)
                                 {
@@ -345,7 +347,7 @@ namespace TELIDSensorDemoControl
                         }
                         microsensys.DevTools.Tracer.WriteLine(microsensys.DevTools.Converter.HEXString.FromByteArray(_response, " "));
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Battery, 0, Variable.TELID_UHF_ProductInfo);
+                             (int)ModeDescriptions.Index.Battery, 0, Variable?.TELID_UHF_ProductInfo);
                         if (Variable != null)
                         {
                             Int16 RawTemp = 0;
@@ -385,7 +387,7 @@ namespace TELIDSensorDemoControl
                             return;
                         }
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Temperature, 2, Variable.TELID_UHF_ProductInfo);
+                             (int)ModeDescriptions.Index.Temperature, 2, Variable?.TELID_UHF_ProductInfo);
                         if (Variable != null)
                         {
                             Int16 RawTemp = 0;
@@ -432,7 +434,7 @@ namespace TELIDSensorDemoControl
                             return;
                         }
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Temperature, 2, Variable.TELID_UHF_ProductInfo);
+                             (int)ModeDescriptions.Index.Temperature, 2, Variable?.TELID_UHF_ProductInfo);
                         if (Variable != null)
                         {
                             try
@@ -486,7 +488,7 @@ namespace TELIDSensorDemoControl
                             return;
                         }
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Battery, 2, Variable.TELID_UHF_ProductInfo);
+                             (int)ModeDescriptions.Index.Battery, 2, Variable?.TELID_UHF_ProductInfo);
                         if (Variable != null)
                         {
                             try
@@ -530,7 +532,7 @@ namespace TELIDSensorDemoControl
                             return;
                         }
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Battery, 2, Variable.TELID_UHF_ProductInfo);
+                             (int)ModeDescriptions.Index.Battery, 2, Variable?.TELID_UHF_ProductInfo);
                         if (Variable != null)
                         {
                             int RawValue = _response[10] * 256 + _response[11];
@@ -538,7 +540,7 @@ namespace TELIDSensorDemoControl
                                 break;
 
                             RawValue &= 0x7FFF;
-                            if ((_response[2] & 0x80) != 0)
+                            if ((_response[10] & 0x80) != 0)
                                 RawValue -= 32768;
 
                             calcValue = RawValue / 2048.0;
@@ -574,7 +576,7 @@ namespace TELIDSensorDemoControl
                             return;
                         }
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Battery, 2, Variable.TELID_UHF_ProductInfo);
+                             (int)ModeDescriptions.Index.Battery, 2, Variable?.TELID_UHF_ProductInfo);
                         if (Variable != null)
                         {
                             Int16 RawTemp = 0;
@@ -585,7 +587,7 @@ namespace TELIDSensorDemoControl
 
                             RawTemp >>= 2;
                             RawTemp &= 0x1FFF;
-                            if ((_response[8] & 0x80) != 0)
+                            if ((_response[10] & 0x80) != 0)
                                 RawTemp -= 8192;
 
                             calcValue = RawTemp * 0.03125;
@@ -622,7 +624,7 @@ namespace TELIDSensorDemoControl
                             return;
                         }
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Environment, 2, Variable.TELID_UHF_ProductInfo);
+                             (int)ModeDescriptions.Index.Environment, 2, Variable?.TELID_UHF_ProductInfo);
                         if (Variable != null)
                         {
                             try
@@ -668,7 +670,7 @@ namespace TELIDSensorDemoControl
                                 break;
 
                             var ndig = m_Settings.GetDecimalDigits_UHF(
-                                 (int)ModeDescriptions.Index.Temperature, 2, Variable.TELID_UHF_ProductInfo);
+                                 (int)ModeDescriptions.Index.Temperature, 2, Variable?.TELID_UHF_ProductInfo);
                             if (Variable != null)
                             {
                                 try
@@ -692,7 +694,7 @@ namespace TELIDSensorDemoControl
                                         measurements[axis] = rawAxis * 16;
                                     }
                                     measurements[axis] = measurements[axis] / 1000.0;
-                                    calcValue = RoundValue(measurements[axis], null, ndig, axis, 1);
+                                    measurements[axis] = RoundValue(measurements[axis], null, ndig, axis, 1);
                                 }
 
                                 Variable.AddNewValues(measurements, m_beepEnabled);
@@ -733,8 +735,8 @@ namespace TELIDSensorDemoControl
                             return;
                         }
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Environment, 2, Variable.TELID_UHF_ProductInfo);
-                        var ActiveCalibration = Variable.Calibration as CustomControls.SensorControls.BME280CalibrationValues;
+                             (int)ModeDescriptions.Index.Environment, 2, Variable?.TELID_UHF_ProductInfo);
+                        var ActiveCalibration = Variable?.Calibration as CustomControls.SensorControls.BME280CalibrationValues;
                         if (Variable != null && Variable.Calibration is CustomControls.SensorControls.BME280CalibrationValues && ActiveCalibration != null && ActiveCalibration.IsValid)
                         {
                             // Temperature
@@ -828,7 +830,7 @@ namespace TELIDSensorDemoControl
                             return;
                         }
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Light, 1, Variable.TELID_UHF_ProductInfo);
+                             (int)ModeDescriptions.Index.Light, 1, Variable?.TELID_UHF_ProductInfo);
                         if (Variable != null)
                         {
                             try
@@ -871,7 +873,7 @@ namespace TELIDSensorDemoControl
                             return;
                         }
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Light, 2, Variable.TELID_UHF_ProductInfo);
+                             (int)ModeDescriptions.Index.Light, 2, Variable?.TELID_UHF_ProductInfo);
                         if (Variable != null)
                         {
                             try
@@ -921,7 +923,7 @@ namespace TELIDSensorDemoControl
                             return;
                         }
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Light, 1, Variable.TELID_UHF_ProductInfo);
+                             (int)ModeDescriptions.Index.Light, 1, Variable?.TELID_UHF_ProductInfo);
                         if (Variable != null)
                         {
                             try
@@ -969,7 +971,7 @@ namespace TELIDSensorDemoControl
                             return;
                         }
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Light, 2, Variable.TELID_UHF_ProductInfo);
+                             (int)ModeDescriptions.Index.Light, 2, Variable?.TELID_UHF_ProductInfo);
                         if (Variable != null)
                         {
                             try
@@ -1008,8 +1010,11 @@ namespace TELIDSensorDemoControl
                         }
                         microsensys.DevTools.Tracer.WriteLine(microsensys.DevTools.Converter.HEXString.FromByteArray(_response, " "));
 
-                        Variable.T441_TBytes = new byte[3];
-                        Array.Copy(_response, Variable.T441_TBytes, 3);
+                        if (Variable != null)
+                        {
+                            Variable.T441_TBytes = new byte[3];
+                            Array.Copy(_response, Variable.T441_TBytes, 3);
+                        }
                         break;
                     }
                 #endregion
@@ -1023,14 +1028,14 @@ namespace TELIDSensorDemoControl
 
                         }
                         microsensys.DevTools.Tracer.WriteLine(microsensys.DevTools.Converter.HEXString.FromByteArray(_response, " "));
-                        if (Variable.T441_TBytes == null)
+                        if (Variable != null && Variable.T441_TBytes == null)
                         {
                             throw new Exception("Temp bytes not read!");
 
                         }
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Pressure, 0, Variable.TELID_UHF_ProductInfo);
-                        var ActiveCalibration = Variable.Calibration as CustomControls.SensorControls.MSxxxx_CalibrationValues;
+                             (int)ModeDescriptions.Index.Pressure, 0, Variable?.TELID_UHF_ProductInfo);
+                        var ActiveCalibration = Variable?.Calibration as CustomControls.SensorControls.MSxxxx_CalibrationValues;
                         if (Variable != null && Variable.Calibration is CustomControls.SensorControls.MSxxxx_CalibrationValues && ActiveCalibration != null && ActiveCalibration.IsValid)
                         {
                             uint TxByteTemperatures = Variable.T441_TBytes[0] * 65536u + Variable.T441_TBytes[1] * 256u + Variable.T441_TBytes[2];
@@ -1085,14 +1090,14 @@ namespace TELIDSensorDemoControl
 
                         }
                         microsensys.DevTools.Tracer.WriteLine(microsensys.DevTools.Converter.HEXString.FromByteArray(_response, " "));
-                        if (Variable.T441_TBytes == null)
+                        if (Variable != null && Variable.T441_TBytes == null)
                         {
                             throw new Exception("Temp bytes not read!");
 
                         }
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Pressure, 0, Variable.TELID_UHF_ProductInfo);
-                        var ActiveCalibration = Variable.Calibration as CustomControls.SensorControls.MSxxxx_CalibrationValues;
+                             (int)ModeDescriptions.Index.Pressure, 0, Variable?.TELID_UHF_ProductInfo);
+                        var ActiveCalibration = Variable?.Calibration as CustomControls.SensorControls.MSxxxx_CalibrationValues;
                         if (Variable != null && Variable.Calibration is CustomControls.SensorControls.MSxxxx_CalibrationValues && ActiveCalibration != null && ActiveCalibration.IsValid)
                         {
                             uint TxByteTemperatures = Variable.T441_TBytes[0] * 65536u + Variable.T441_TBytes[1] * 256u + Variable.T441_TBytes[2];
@@ -1145,14 +1150,14 @@ namespace TELIDSensorDemoControl
 
                         }
                         microsensys.DevTools.Tracer.WriteLine(microsensys.DevTools.Converter.HEXString.FromByteArray(_response, " "));
-                        if (Variable.T441_TBytes == null)
+                        if (Variable != null && Variable.T441_TBytes == null)
                         {
                             throw new Exception("Temp bytes not read!");
 
                         }
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Pressure, 0, Variable.TELID_UHF_ProductInfo);
-                        var ActiveCalibration = Variable.Calibration as CustomControls.SensorControls.MSxxxx_CalibrationValues;
+                             (int)ModeDescriptions.Index.Pressure, 0, Variable?.TELID_UHF_ProductInfo);
+                        var ActiveCalibration = Variable?.Calibration as CustomControls.SensorControls.MSxxxx_CalibrationValues;
                         if (Variable != null && Variable.Calibration is CustomControls.SensorControls.MSxxxx_CalibrationValues && ActiveCalibration != null && ActiveCalibration.IsValid)
                         {
                             uint TxByteTemperatures = Variable.T441_TBytes[0] * 65536u + Variable.T441_TBytes[1] * 256u + Variable.T441_TBytes[2];
@@ -1214,14 +1219,14 @@ namespace TELIDSensorDemoControl
 
                         }
                         microsensys.DevTools.Tracer.WriteLine(microsensys.DevTools.Converter.HEXString.FromByteArray(_response, " "));
-                        if (Variable.T441_TBytes == null)
+                        if (Variable != null && Variable.T441_TBytes == null)
                         {
                             throw new Exception("Temp bytes not read!");
 
                         }
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Pressure, 0, Variable.TELID_UHF_ProductInfo);
-                        var ActiveCalibration = Variable.Calibration as CustomControls.SensorControls.MSxxxx_CalibrationValues;
+                             (int)ModeDescriptions.Index.Pressure, 0, Variable?.TELID_UHF_ProductInfo);
+                        var ActiveCalibration = Variable?.Calibration as CustomControls.SensorControls.MSxxxx_CalibrationValues;
                         if (Variable != null && Variable.Calibration is CustomControls.SensorControls.MSxxxx_CalibrationValues && ActiveCalibration != null && ActiveCalibration.IsValid)
                         {
                             uint TxByteTemperatures = Variable.T441_TBytes[0] * 65536u + Variable.T441_TBytes[1] * 256u + Variable.T441_TBytes[2];

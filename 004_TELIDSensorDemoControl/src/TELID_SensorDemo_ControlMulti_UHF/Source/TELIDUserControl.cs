@@ -38,6 +38,7 @@ namespace TELIDSensorDemoControl
             if (prdInfo == null) return;
 
             Control4Var dev = findCustomControl_UHF(prdInfo.ProductGroup, prdInfo.ProductCode, prdInfo.ProductVersion, prdInfo.SerNum);
+            if (dev == null) return;
 
             List<byte> tmpBytes = new List<byte>();
             tmpBytes.AddRange(_response);
