@@ -545,6 +545,7 @@ namespace TELIDSensorDemoControl
                                             break;
                                         }
                                     default:
+                                        commands.Add(new Command("get TELID 241 calibration", m_RFIDReader.get3000Command(CommandBytes.get_iIDL_Sensor_CMD, CommandBytes.get_iIDL_SensorData_Param)));
                                         break;
                                 }
                             }

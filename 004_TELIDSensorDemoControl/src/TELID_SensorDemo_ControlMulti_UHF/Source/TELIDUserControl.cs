@@ -430,6 +430,9 @@ namespace TELIDSensorDemoControl
                                                 P = (int)((((long)adc_P * SENS) / Math.Pow(2, 21) - OFF) / Math.Pow(2, 15));
                                                 tempResult[0] = GetPressureNewUnit(P / 10.0, digits, null, 0);
                                                 break;
+
+                                            default:
+                                                throw new Exception("Version not supported");
                                         }
                                         break;
 
