@@ -230,7 +230,7 @@ namespace TELIDSensorDemoControl
                 if ((_data[2 + 2 * dim] & 0x80) == 0)
                     isNumberNeg = 0; //zero
                 else
-                    isNumberNeg = unchecked((int)0xFFFF8000); //minus number
+                    isNumberNeg = unchecked((int)0xFFFF0000); //minus number
 
                 lAccel[dim] = temp +  isNumberNeg;
             }
@@ -397,6 +397,9 @@ namespace TELIDSensorDemoControl
 
                     lResult[0] = RoundValue(lResult[0], lDecimals, null, 0, 0);
                     break;
+
+                default:
+                    throw new Exception("Version not supported");
             }
 
             TracerLogResults(lResult);

@@ -183,7 +183,7 @@ namespace TELIDSensorDemoControl
                     if ((temp & 0x8000) != 0)
                     {
                         temp--;
-                        temp = (ushort)((~temp) & 0x0FFF);
+                        temp = (ushort)((~temp) & 0x7FFF);
                         temp >>= 4;
                         tempResult[0] = GetTemperatureNewUnit(-(temp * 0.125));
                         tempResult[0] = RoundValue(tempResult[0], digits, null, 0, 1);
