@@ -230,7 +230,7 @@ namespace TELIDSensorDemoControl
                                 if (!File.Exists(_path + "\\" + lFileName))
                                     break;
                             }
-                            if (fileExtra == 99)
+                            if (fileExtra == 100)
                             {
                                 MessageBox.Show(WindowOwner, "Could not save the file! Please delete some Log files with name: " + GetLogFileName(log), "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
                                 continue;

@@ -363,6 +363,14 @@ namespace TELIDSensorDemoControl
 
             /*** End - Support MultiAntenna ***/
 
+            // handlers are added again by UserControl_Loaded
+            foreach (CheckBox lAntenna in new CheckBox[] { checkBox_Ant1, checkBox_Ant2, checkBox_Ant3, checkBox_Ant4, checkBox_Ant5, checkBox_Ant6, checkBox_Ant7, checkBox_Ant8 })
+            {
+                lAntenna.Checked -= new RoutedEventHandler(checkBox_Antenna_Checked);
+                lAntenna.Unchecked -= new RoutedEventHandler(checkBox_Antenna_Checked);
+            }
+            scrollViewerTELIDs.ScrollChanged -= new ScrollChangedEventHandler(scrollViewerTELIDs_ScrollChanged);
+
             Tracer.WriteLine("Unloaded");
         }// UserControl_Unloaded
         #endregion
