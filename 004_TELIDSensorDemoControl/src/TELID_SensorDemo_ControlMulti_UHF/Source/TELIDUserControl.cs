@@ -508,6 +508,10 @@ namespace TELIDSensorDemoControl
                             tempResult[1] = GetTemperatureNewUnit(tempResult[1]);
                             tempResult[1] = RoundValue(tempResult[1], digits, null, 1, 1);
                         }
+                        else
+                        {
+                            throw new Exception("No calibration!");
+                        }
                     }
                     else
                     {
