@@ -271,8 +271,8 @@ namespace TextDemoControl
                         start += Offset;
                         end += Offset;
 
-                        for (byte blockNumber = (byte)start; blockNumber <= end; blockNumber++)
-                            blocksToLock.Add(blockNumber);
+                        for (int blockNumber = start; blockNumber <= end; blockNumber++)
+                            blocksToLock.Add((byte)blockNumber);
                     }
 
                     // For Version 3 -> Add Command to set the Option Flag according to the Tag type

@@ -115,8 +115,8 @@ namespace TextDemoControl
                     }
                     if (m_RFIDReader.ConnectionSettings.ProtocolType == (int)ProtocolTypes.P3000) {
                         cmds.Add(new Command("setting ISO15693 Option Flag", m_RFIDReader.get3000Command(ReadCommandBytes.ISO15693_SetOptionFlag_CMD, new byte[] { transType })));
-                        for (byte i = (byte)firstBlockNumber; i <= lastBlockNumber; i++) {
-                            cmds.Add(new Command("reading ISO15693 block", m_RFIDReader.get3000Command(ReadCommandBytes.ISO15693_ReadBlock_CMD, new byte[] { i })));
+                        for (int i = firstBlockNumber; i <= lastBlockNumber; i++) {
+                            cmds.Add(new Command("reading ISO15693 block", m_RFIDReader.get3000Command(ReadCommandBytes.ISO15693_ReadBlock_CMD, new byte[] { (byte)i })));
                         }
                     }
                     if (m_RFIDReader.ConnectionSettings.ProtocolType == (int)ProtocolTypes.Pv4) {
@@ -124,11 +124,11 @@ namespace TextDemoControl
                             m_RFIDReader.getv4Command(0x50,
                             ReadCommandBytes.v4_ISO15693_SetOptionFlag_CMDs,
                             new byte[] { StdParams.SET_byte, transType })));
-                        for (byte i = (byte)firstBlockNumber; i <= lastBlockNumber; i++) {
+                        for (int i = firstBlockNumber; i <= lastBlockNumber; i++) {
                             cmds.Add(new Command("reading ISO15693 block",
                                 m_RFIDReader.getv4Command(0x50,
                                 ReadCommandBytes.v4_ISO15693_ReadBlock_CMDs,
-                                new byte[] { StdParams.GET_byte, i })));
+                                new byte[] { StdParams.GET_byte, (byte)i })));
                         }
                     }
                     break;
@@ -142,8 +142,8 @@ namespace TextDemoControl
                     lastBlockNumber = (_from + _length - 1) / blockSize;
 
                     if (m_RFIDReader.ConnectionSettings.ProtocolType == (int)ProtocolTypes.P3000) {
-                        for (byte i = (byte)firstBlockNumber; i <= lastBlockNumber; i++) {
-                            cmds.Add(new Command("reading iID-G block 16", m_RFIDReader.get3000Command(ReadCommandBytes.IIDG_ReadBlock16_CMD, new byte[] { 0x00, i })));
+                        for (int i = firstBlockNumber; i <= lastBlockNumber; i++) {
+                            cmds.Add(new Command("reading iID-G block 16", m_RFIDReader.get3000Command(ReadCommandBytes.IIDG_ReadBlock16_CMD, new byte[] { 0x00, (byte)i })));
                         }
                         m_PicoTagParams.LastResult = 0xFF;
                         m_PicoTagParams.Is32k = false;
@@ -164,7 +164,7 @@ namespace TextDemoControl
                     firstBlockNumber += inFlagSet;
                     lastBlockNumber += inFlagSet;
                     if (m_RFIDReader.ConnectionSettings.ProtocolType == (int)ProtocolTypes.P3000) {
-                        for (byte i = (byte)firstBlockNumber; i <= lastBlockNumber; i++) {
+                        for (int i = firstBlockNumber; i <= lastBlockNumber; i++) {
                             cmds.Add(new Command("reading ISO14443-A block 16", m_RFIDReader.get3000Command(ReadCommandBytes.ISO14443A_ReadBlock16_CMD, new byte[] { (byte)(i * 4) })));
                         }
                     }
@@ -183,7 +183,7 @@ namespace TextDemoControl
                     lastBlockNumber += inFlagSet;
                     if (m_RFIDReader.ConnectionSettings.ProtocolType == (int)ProtocolTypes.P3000) {
                         byte[] cmdBytes = new byte[7];
-                        for (byte i = (byte)firstBlockNumber; i <= lastBlockNumber; i++) {
+                        for (int i = firstBlockNumber; i <= lastBlockNumber; i++) {
                             cmdBytes[5] = (byte)((i * 32) / 480); //special for pre-Programmed Tags without CRC
                             cmdBytes[6] = (byte)(i % 15);
 
