@@ -243,7 +243,7 @@ namespace TextDemoControl
                             individualBits.Add(false);
 
                         // Calculate blocks to be locked
-                        byte blockNumber = (byte)(_from / blockSize);
+                        byte blockNumber = (byte)(_from / blockSize + Offset);
                         while (individualBits.Count > 0)
                         {
                             bool[] individualBitsInCurrentBlock = individualBits.GetRange(0, blockSize).ToArray();
