@@ -324,6 +324,7 @@ namespace TextDemoControl
                         byte[] optionbytes = new byte[] { (byte)Convert.ToInt16(wrapper[3] | PICOTAG_BIT_SELECT), wrapper[4] };
                         _cmd.Bytes.Clear();
                         _cmd.Bytes.AddRange(m_RFIDReader.get3000Command(operation, optionbytes));                        
+                        wrapper[3] = optionbytes[0]; // the PAGESEL rebuild below keeps the SELECT bit
                         Tracer.WriteLine("PreCommandExecute Read: Pico/iIDG SELECT bit SET");
                     }
                 }
@@ -335,6 +336,7 @@ namespace TextDemoControl
                         byte[] optionbytes = new byte[] { (byte)Convert.ToInt16(wrapper[3] & (0xFF - PICOTAG_BIT_SELECT)), wrapper[4] };
                         _cmd.Bytes.Clear();
                         _cmd.Bytes.AddRange(m_RFIDReader.get3000Command(operation, optionbytes));
+                        wrapper[3] = optionbytes[0]; // the PAGESEL rebuild below keeps the SELECT bit
                         Tracer.WriteLine("PreCommandExecute Read: Pico/iIDG SELECT bit CLEARED");
                     }
                 }
@@ -696,6 +698,7 @@ namespace TextDemoControl
                             optionbytes[0] = (byte)Convert.ToInt16(wrapper[3] | PICOTAG_BIT_SELECT);
                             _cmd.Bytes.Clear();
                             _cmd.Bytes.AddRange(m_RFIDReader.get3000Command(operation, optionbytes.ToArray()));
+                            wrapper[3] = optionbytes[0]; // the PAGESEL rebuild below keeps the SELECT bit
                             Tracer.WriteLine("PreCommandExecute Write: Pico/iIDG SELECT bit SET");
                         }
                     }
@@ -713,6 +716,7 @@ namespace TextDemoControl
                             optionbytes[0] = (byte)Convert.ToInt16(wrapper[3] & (0xFF - PICOTAG_BIT_SELECT));
                             _cmd.Bytes.Clear();
                             _cmd.Bytes.AddRange(m_RFIDReader.get3000Command(operation, optionbytes.ToArray()));
+                            wrapper[3] = optionbytes[0]; // the PAGESEL rebuild below keeps the SELECT bit
                             Tracer.WriteLine("PreCommandExecute Write: Pico/iIDG SELECT bit CLEARED");
                         }
                     }
