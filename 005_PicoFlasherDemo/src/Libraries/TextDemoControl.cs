@@ -39,7 +39,7 @@ namespace TextDemoControl
                 case "search for inside contactless pico-TAG transponder":
                     {
                         // Searchin TAG config block to define size
-                        commandsToSend.Add(new Command("reading PicoTAG config block (3)", m_RFIDReader.get3000Command(ReadCommandBytes.IIDG_ReadBlock8_CMD, new byte[] { 0x03 })));
+                        commandsToSend.Add(new Command("reading PicoTAG config block (3)", m_RFIDReader.get3000Command(ReadCommandBytes.IIDG_ReadBlock8_CMD, new byte[] { 0x01 })));
                         byte _blockID = 0x40;
                         _byteSize = 0x08;
                         _offsetNum = 3;

@@ -27,7 +27,7 @@ namespace TextDemoControl
             switch (e.OperationName)
             {                   
                 case "reading PicoTAG config block (3)":
-                    m_PicoTagParams.Is32k = ((e.Data[6] & 32) != 0) ? true : false;
+                    m_PicoTagParams.Is32k = ((e.Data[5] & 32) != 0) ? true : false;
                     break;
                 case "reading offset bytes":
                     m_localTempBytes.Clear();
