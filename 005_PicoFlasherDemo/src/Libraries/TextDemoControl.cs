@@ -144,7 +144,7 @@ namespace TextDemoControl
                         {
                             if (commandsToSend.Count < 1 || _lastBlock != _firstBlock)
                             {
-                                if ((_firstBlock & 0xFF0000) > 0)
+                                if ((_lastBlock & 0xFF0000) > 0)
                                 {
                                     commandsToSend.Add(new Command("reading bytes to complete block", m_RFIDReader.get3000Command(ReadCommandBytes.IIDL_ReadBlock64_CMD, new byte[] { (byte)(_lastBlock >> 16), (byte)(_lastBlock >> 8), (byte)(_lastBlock & 0xFF) })));
                                 }
@@ -180,7 +180,7 @@ namespace TextDemoControl
                             }                            
                             _dataHandle.Insert(0, (byte)(i & 0xFF));
                             _dataHandle.Insert(0, (byte)(i >> 8));
-                            if ((i & 0xFF000) > 0)
+                            if ((i & 0xFF0000) > 0)
                             {
                                 _dataHandle.Insert(0, (byte)(i >> 16));
                             }                            
