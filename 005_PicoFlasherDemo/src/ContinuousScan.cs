@@ -86,8 +86,7 @@ namespace TextDemoControl
 
         private List<Settings.DataSet> GetDatasetsFromFile(string p)
         {
-            StreamReader file = null;
-            file = new StreamReader(System.IO.File.OpenRead(p));
+            using StreamReader file = new StreamReader(System.IO.File.OpenRead(p)); // closed when the method returns or fails
 
             if (file != null)
             {
