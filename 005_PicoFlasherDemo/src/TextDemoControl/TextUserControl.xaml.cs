@@ -515,6 +515,7 @@ namespace TextDemoControl
 
                         if (Serializer.XML.SaveToXML<TextDemoControl.Settings.TextDemoSettings>(fileName, data) == false)
                         {
+                            MessageBox.Show("Config file could not be saved", "Save error", MessageBoxButton.OK, MessageBoxImage.Error);
                             Tracer.WriteLine(string.Format("ERROR! Config File could not be saved. Location: {0}", fileName));
                             return;
                         }
