@@ -247,6 +247,7 @@ namespace ScanDemoControl
         {        
             //IMPORTANT - CancelOperation cancel the current operation, stop the thread if is running
             this.m_RFIDReader.CancelOperation();
+            m_TagPerformanceTimer.Stop();
 
             //IMPORTANT - Always call function Dispose if the InterfaceControl is not continued
             this.m_RFIDReader.Dispose();
@@ -340,7 +341,7 @@ namespace ScanDemoControl
             if (Platform.IsMSSComputer)
             {
                 int total = this.m_ScanErrorCounter + this.m_ScanOkCounter;
-                double percent = (this.m_ScanOkCounter * 100) / (double)total;
+                double percent = total == 0 ? 0 : (this.m_ScanOkCounter * 100) / (double)total;
                 performanceText += String.Format(" {0} % OK", Math.Round(percent));
             }
             this.m_TagPerformanceCounter = 0;
