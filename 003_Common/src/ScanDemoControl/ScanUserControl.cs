@@ -1906,6 +1906,8 @@ namespace ScanDemoControl
                     if (!Folder.Create(path))
                     {
                         System.Windows.MessageBox.Show(this.WindowOwner, "The Folder can't be created.", "Failed", MessageBoxButton.OK, MessageBoxImage.Warning, MessageBoxResult.None);
+                        if (searchingAfterSave == true)
+                            invokeProv.Invoke();
                         return;
                     }
                 }
@@ -2027,9 +2029,7 @@ namespace ScanDemoControl
                                     return;
                             }
                         }
-                        StreamWriter SWstream;
-
-                        SWstream = new StreamWriter(System.IO.File.Open(path + "\\" + filename + ".csv", FileMode.Create), System.Text.Encoding.UTF8);
+                        using StreamWriter SWstream = new StreamWriter(System.IO.File.Open(path + "\\" + filename + ".csv", FileMode.Create), System.Text.Encoding.UTF8);
 
                         //Set the file to autoflush. All data written to this string is immediately sent to the file so there is no need to use the flush function.
                         SWstream.AutoFlush = true;
