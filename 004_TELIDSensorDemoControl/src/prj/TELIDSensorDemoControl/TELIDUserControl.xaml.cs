@@ -585,11 +585,7 @@ namespace TELIDSensorDemoControl
                                         customExtendedDirectCommand.AddRange(tagUii.GetUIIBytes());
 
                                         commandList.Add(new Command(String.Format("{0}{1}", "TELID432.strip sensor_", HEXString.FromByteArray(tagUii.GetUIIBytes())), m_RFIDReader.getv4Command(0x30, UHF_CMDs.ISO18000_6C_Direct, customExtendedDirectCommand.ToArray()), null, new CommandInfo.ErrorHandling(true, true)));
-
-                                        if (!sensorCommandAdded)
-                                        {
-                                            sensorCommandAdded = true;
-                                        }
+                                        sensorCommandAdded = true;
                                         break;
                                     case 'J':
                                         string command = "TELID441 sensorP-02BA_";
