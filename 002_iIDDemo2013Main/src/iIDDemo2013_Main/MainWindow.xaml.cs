@@ -21,7 +21,7 @@ namespace iIDDemo2013_Main
 		private TextDemoControl.TextUserControl m_TextDemoControl;
 		private Brush m_originalBackground;
 		private double m_originalWidth;
-		private double m_originalHeigth;
+		private double m_originalHeight;
 		public string StringVersion
 		{
 			get { return APPLICATION_VERSION; }
@@ -34,7 +34,7 @@ namespace iIDDemo2013_Main
 		{
 			App.SelectUICulture("en");
 			this.InitializeComponent();
-			this.m_originalHeigth = this.Height;
+			this.m_originalHeight = this.Height;
 			this.m_originalWidth = this.Width;
 			this.WindowStartupLocation = WindowStartupLocation.CenterScreen;
 			m_panel.AddClickEventHandlers(button_ScanDemo_Click,button_TextDemo_Click,button_TELIDDemo_Click);
@@ -57,7 +57,7 @@ namespace iIDDemo2013_Main
 				this.WindowState = WindowState.Normal;
 			}
 			this.Width = this.MinWidth = this.m_originalWidth;
-			this.Height = this.m_originalHeigth;
+			this.Height = this.m_originalHeight;
 			this.ResizeMode = ResizeMode.CanMinimize;
 			try
 			{
