@@ -150,9 +150,9 @@ namespace iIDDemo2013_Main.Properties {
         /// <summary>
         ///   Looks up a localized resource of type System.Drawing.Icon.
         /// </summary>
-        internal static System.Drawing.Icon lorrevex_icon_white {
+        internal static System.Drawing.Icon mss_icon_white {
             get {
-                object obj = ResourceManager.GetObject("lorrevex_icon_white", resourceCulture);
+                object obj = ResourceManager.GetObject("mss_icon_white", resourceCulture);
                 return ((System.Drawing.Icon)(obj));
             }
         }
