@@ -336,7 +336,7 @@ namespace ScanDemoControl
 
         private void m_TagPerformanceTimer_Tick(object sender, EventArgs e)
         {
-            double performance = (double)m_TagPerformanceCounter / ((DateTime.Now - m_TagPerformanceLastTime).TotalSeconds);
+            double performance = m_TagPerformanceCounter / ((DateTime.Now - m_TagPerformanceLastTime).TotalSeconds);
             String performanceText = String.Format("{0:0.0} TAGs/sec", performance);
             if (Platform.IsMSSComputer)
             {
@@ -505,13 +505,6 @@ namespace ScanDemoControl
         /// </summary>
         private void m_RFIDReader_CommandResultChanged(object sender, CommandResultEventArgs e)
         {
-            #region DISPATCHER ACTION OBJECTS
-
-            Action actionHandleReset = null;
-            Action actionHandleCloseNow = null;
-
-            #endregion
-
             try
             {
                 microsensys.DevTools.Tracer.WriteCMD_Result((byte)e.Result, e.OperationName);
@@ -607,7 +600,7 @@ namespace ScanDemoControl
                             return;
                         case "start searching":
                             {
-                                this.Dispatcher.Invoke(actionHandleReset = () =>
+                                this.Dispatcher.Invoke(() =>
                                 {
                                     if (this.m_detectingWindow != null)
                                     {
@@ -680,7 +673,7 @@ namespace ScanDemoControl
                                 microsensys.DevTools.Tracer.WriteLine("Reader is only returning 0x26/0x54/0x56 errors. Unload control");
                                 this.m_RFIDReader.CancelOperation();
                                 //Show message to the user and unload the control after van error
-                                this.Dispatcher.Invoke(actionHandleCloseNow = () =>
+                                this.Dispatcher.Invoke(() =>
                                 {
                                     MessageBox.Show(this.WindowOwner, "Norvalt RFID interface detected. Due to permanent scanning errors it seems, that there are configuration issues.\nPlease check iID® CONNECTIONtool and try again!", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
                                     if (this.ForceRemove != null) //Send event forced remove the UserControl
@@ -1223,7 +1216,7 @@ namespace ScanDemoControl
                             }
                             else
                             {
-                                userControl = new ScanControl((String)null, tidStr, false);
+                                userControl = new ScanControl(null, tidStr, false);
                                 userControl.TagType = "ISO 18000-6";
                             }
                             if (m_ReaderInfo.HasMultipleAntenna)
@@ -2245,7 +2238,7 @@ namespace ScanDemoControl
             if (this.m_RFIDReader.ConnectionSettings.IsPCanReader || this.m_RFIDReader.ConnectionSettings.IsTcpReader || this.m_RFIDReader.ConnectionSettings.IsUdpReader) //If USB/TCP/UDP
             {
                 if ((this.m_RFIDReader.ConnectionSettings.RemotePCanAddr & 0x000000FF) != currentAntenna)
-                    this.m_RFIDReader.ConnectionSettings.RemotePCanAddr = (this.m_RFIDReader.ConnectionSettings.RemotePCanAddr & 0xFFFFFF00) + (uint)currentAntenna;
+                    this.m_RFIDReader.ConnectionSettings.RemotePCanAddr = (this.m_RFIDReader.ConnectionSettings.RemotePCanAddr & 0xFFFFFF00) + currentAntenna;
             }
             else if ((currentAntenna & 0x80) != 0) //If UART and selection Antenna 8
             {
