@@ -380,9 +380,9 @@ namespace ScanDemoControl
             else
             {
                 readerConnectionSettings = new ReaderConnectionSettings();
-                readerConnectionSettings.InterfaceType = 1356;
-                readerConnectionSettings.PortType = 4;
-                readerConnectionSettings.ProtocolType = 3;
+                readerConnectionSettings.InterfaceType = ReaderConnectionSettings.InterfaceTypeEnum.HF;
+                readerConnectionSettings.PortType = ReaderConnectionSettings.PortTypeEnum.Serial;
+                readerConnectionSettings.ProtocolType = ReaderConnectionSettings.ProtocolTypeEnum.TCL_HF;
             }
 
             m_ReaderInfo = new ReaderInfo();
@@ -428,7 +428,7 @@ namespace ScanDemoControl
             microsensys.DevTools.Tracer.WriteLine("InterfaceControl Communication Thread started");
             microsensys.DevTools.Tracer.WriteLine(string.Format("AutoOff set: {0}", this.m_RFIDReader.SetAutoOffBeforeStart));
 
-            if (readerConnectionSettings.InterfaceType == 868)
+            if (readerConnectionSettings.InterfaceType == ReaderConnectionSettings.InterfaceTypeEnum.UHF)
             {
                 this.button_SettingsMask.IsEnabled = false;
                 microsensys.DevTools.Tracer.WriteLine("UHF selected -> Settings SystemMask disabled");
@@ -481,7 +481,7 @@ namespace ScanDemoControl
                                              this.m_RFIDReader.getv4Command(0x10, Reader_CMDs.SelectAntenna, StdParams.GET),
                                              null,
                                              new CommandInfo.ErrorHandling(true, true)));
-                    if (this.m_ReaderInfo.InterfaceType == 868)
+                    if (this.m_ReaderInfo.InterfaceType == ReaderConnectionSettings.InterfaceTypeEnum.UHF)
                         commands.Add(new Command("get UHF parameters",
                                                  this.m_RFIDReader.get3000Command(0xE3, new byte[] { 0x00, 0x01, 0x40, 0x10 }),
                                                  null,
@@ -1346,7 +1346,7 @@ namespace ScanDemoControl
                 switch (this.m_RFIDReader.ConnectionSettings.InterfaceType)
                 {
                     //Open Selection for UHF
-                    case 868:
+                    case ReaderConnectionSettings.InterfaceTypeEnum.UHF:
                     {
                         SelectExtendedUhfInventoryWindow select = new SelectExtendedUhfInventoryWindow(this.m_ReaderInfo.ExtendedUhfScanSelected);
                         if (this.WindowOwner != null)
@@ -1360,7 +1360,7 @@ namespace ScanDemoControl
                     }
                     break;
                     //Open Selection for HF
-                    case 1356:
+                    case ReaderConnectionSettings.InterfaceTypeEnum.HF:
                     {
                         MaskWindow popup = new MaskWindow(this.m_RFIDReader.ConnectionSettings.InterfaceType, this.m_RFIDReader.ConnectionSettings.TagSystem);
                         if (this.WindowOwner != null)
@@ -1541,7 +1541,7 @@ namespace ScanDemoControl
 
             List<Command> commands = new List<Command>();
 
-            if (m_RFIDReader.ConnectionSettings.InterfaceType == 868)
+            if (m_RFIDReader.ConnectionSettings.InterfaceType == ReaderConnectionSettings.InterfaceTypeEnum.UHF)
             {
                 commands.Add(new Command("reading Reader-ID",
                                          m_RFIDReader.getv4Command(0x10, Reader_CMDs.GetReaderInformation, StdParams.GET)));
@@ -1607,7 +1607,7 @@ namespace ScanDemoControl
             {
                 switch (m_RFIDReader.ConnectionSettings.ProtocolType)
                 {
-                    case 3:
+                    case (int)ProtocolTypes.P3000:
                         commands.Add(new Command("reading Reader-ID", m_RFIDReader.get3000Command(0xF6, null)));
                         if ((m_RFIDReader.ConnectionSettings.TagSystem & MaskValues.Mask_ISO15693) != 0)
                             commands.Add(new Command("search for ISO15693 transponder",
@@ -1660,7 +1660,7 @@ namespace ScanDemoControl
                                                      null,
                                                      new CommandInfo.ErrorHandling(false, false, true)));
                         break;
-                    case 4:
+                    case (int)ProtocolTypes.Pv4:
                         commands.Add(new Command("reading Reader-ID",
                                                  m_RFIDReader.getv4Command(0x10, Reader_CMDs.GetReaderInformation, StdParams.GET)));
                         if ((m_RFIDReader.ConnectionSettings.TagSystem & MaskValues.Mask_ISO15693) != 0)
@@ -1787,7 +1787,7 @@ namespace ScanDemoControl
                 labelReaderID.Content = String.Format("{0}", m_ReaderInfo.IdNumber);
                 labelReaderID.Tag = m_ReaderInfo.IdNumber;
 
-                if (m_RFIDReader.ConnectionSettings.InterfaceType == 868 && m_ReaderInfo.IsUhfExtendedInventorySupported)
+                if (m_RFIDReader.ConnectionSettings.InterfaceType == ReaderConnectionSettings.InterfaceTypeEnum.UHF && m_ReaderInfo.IsUhfExtendedInventorySupported)
                     button_SettingsMask.IsEnabled = true;
 
                 if (m_ReaderInfo.HasMultipleAntenna)
@@ -2040,7 +2040,7 @@ namespace ScanDemoControl
 
                         SWstream.WriteLine("Transponder Read:");
                         //Write the title of the columns
-                        bool hasUII = this.m_RFIDReader.ConnectionSettings.InterfaceType == 868 ? true : false;
+                        bool hasUII = this.m_RFIDReader.ConnectionSettings.InterfaceType == ReaderConnectionSettings.InterfaceTypeEnum.UHF ? true : false;
                         String title = hasUII ? "Scan Number;Timestamps;UII;TagType" : "Scan Number;Timestamps;UID;TagType";
                         if (Platform.IsMSSComputer)
                         {
