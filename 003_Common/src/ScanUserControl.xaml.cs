@@ -47,7 +47,7 @@ namespace ScanDemoControl
         private bool m_repeatedErrors = false;
         private bool m_BeepEnabled = false;
 
-        private ScanControl m_temporalControl = null;
+        private ScanControl m_lastFoundControl = null;
 
         private volatile bool m_stoppedByUser = false;
         private volatile bool m_searchingUntilSuccess = false;
@@ -734,13 +734,13 @@ namespace ScanDemoControl
             else
                 uidStr = HEXString.FromByteArray(_uid, " ");
 
-            m_temporalControl = findCustomControl(uidStr);
-            if (m_temporalControl != null)
+            m_lastFoundControl = findCustomControl(uidStr);
+            if (m_lastFoundControl != null)
             {
                 this.Dispatcher.Invoke(new Action(() =>
                 {
-                    m_temporalControl.setFound();
-                    m_temporalControl.BringIntoView();
+                    m_lastFoundControl.setFound();
+                    m_lastFoundControl.BringIntoView();
                 }));
             }
             else
@@ -789,7 +789,7 @@ namespace ScanDemoControl
                     panelScroll.Children.Add(userControl);
                     userControl.BringIntoView();
                 }));
-                m_temporalControl = userControl;
+                m_lastFoundControl = userControl;
                 microsensys.DevTools.Tracer.WriteLine("New control for the Transponder added");
             }
 
@@ -829,10 +829,10 @@ namespace ScanDemoControl
                 else
                     idStr = HEXString.FromByteArray(epc.ToArray(), " ");
 
-                m_temporalControl = findCustomControl(epc.ToArray());
-                if (m_temporalControl != null)
+                m_lastFoundControl = findCustomControl(epc.ToArray());
+                if (m_lastFoundControl != null)
                 {
-                    m_temporalControl.setFound();
+                    m_lastFoundControl.setFound();
                 }
                 else
                 {
@@ -846,7 +846,7 @@ namespace ScanDemoControl
                         scrollViewerTELIDs.ScrollToBottom();
                         userControl.BringIntoView();
                     }));
-                    m_temporalControl = userControl;
+                    m_lastFoundControl = userControl;
                     microsensys.DevTools.Tracer.WriteLine("New control for the Transponder added");
                 }
                 index++;
@@ -893,13 +893,13 @@ namespace ScanDemoControl
                     else
                         idStr = HEXString.FromByteArray(epc.ToArray(), " ");
 
-                    m_temporalControl = findCustomControl(idStr);
-                    if (m_temporalControl != null)
+                    m_lastFoundControl = findCustomControl(idStr);
+                    if (m_lastFoundControl != null)
                     {
                         if (m_ReaderInfo.HasMultipleAntenna)
-                            m_temporalControl.setAntenna(currentAntenna);
+                            m_lastFoundControl.setAntenna(currentAntenna);
                         else
-                            m_temporalControl.setFound();
+                            m_lastFoundControl.setFound();
                     }
                     else
                     {
@@ -916,7 +916,7 @@ namespace ScanDemoControl
                             scrollViewerTELIDs.ScrollToBottom();
                             userControl.BringIntoView();
                         }));
-                        m_temporalControl = userControl;
+                        m_lastFoundControl = userControl;
                         microsensys.DevTools.Tracer.WriteLine("New control for the Transponder added");
                     }
                 }
@@ -964,13 +964,13 @@ namespace ScanDemoControl
                     else
                         idTag = "";
 
-                    m_temporalControl = findCustomControl(idTag);
-                    if (m_temporalControl != null)
+                    m_lastFoundControl = findCustomControl(idTag);
+                    if (m_lastFoundControl != null)
                     {
                         if (m_ReaderInfo.HasMultipleAntenna)
-                            m_temporalControl.setAntenna(currentAntenna);
+                            m_lastFoundControl.setAntenna(currentAntenna);
                         else
-                            m_temporalControl.setFound();
+                            m_lastFoundControl.setFound();
                     }
                     else
                     {
@@ -989,7 +989,7 @@ namespace ScanDemoControl
                             scrollViewerTELIDs.ScrollToBottom();
                             userControl.BringIntoView();
                         }));
-                        m_temporalControl = userControl;
+                        m_lastFoundControl = userControl;
                         microsensys.DevTools.Tracer.WriteLine("New control for the Transponder added");
                     }
                 }
@@ -1077,14 +1077,14 @@ namespace ScanDemoControl
                     else
                         idTag = "";
 
-                    m_temporalControl = findCustomControl(idTag);
-                    if (m_temporalControl != null)
+                    m_lastFoundControl = findCustomControl(idTag);
+                    if (m_lastFoundControl != null)
                     {
                         if (m_ReaderInfo.HasMultipleAntenna)
-                            m_temporalControl.setAntenna(currentAntenna);
+                            m_lastFoundControl.setAntenna(currentAntenna);
                         else
-                            m_temporalControl.setFound();
-                        m_temporalControl.setRssiValue(rssiValue, m_ReaderInfo.UhfRssiMin, m_ReaderInfo.UhfRssiMax, currentAntenna);
+                            m_lastFoundControl.setFound();
+                        m_lastFoundControl.setRssiValue(rssiValue, m_ReaderInfo.UhfRssiMin, m_ReaderInfo.UhfRssiMax, currentAntenna);
                     }
                     else
                     {
@@ -1104,7 +1104,7 @@ namespace ScanDemoControl
                             scrollViewerTELIDs.ScrollToBottom();
                             userControl.BringIntoView();
                         }));
-                        m_temporalControl = userControl;
+                        m_lastFoundControl = userControl;
                         microsensys.DevTools.Tracer.WriteLine("New control for the Transponder added");
                     }
                 }
@@ -1192,15 +1192,15 @@ namespace ScanDemoControl
                         tidStr = HEXString.FromByteArray(buffer.ToArray(), " ");
                     }
 
-                    m_temporalControl = findCustomControlUhf(tidStr, epcUidStr);
-                    if (m_temporalControl != null)
+                    m_lastFoundControl = findCustomControlUhf(tidStr, epcUidStr);
+                    if (m_lastFoundControl != null)
                     {
                         if (m_ReaderInfo.HasMultipleAntenna)
-                            m_temporalControl.setAntenna(currentAntenna);
+                            m_lastFoundControl.setAntenna(currentAntenna);
                         else
-                            m_temporalControl.setFound();
-                        m_temporalControl.setRssiValue(rssiValue, m_ReaderInfo.UhfRssiMin, m_ReaderInfo.UhfRssiMax, currentAntenna);
-                        m_temporalControl.UpdateEpcUidTid(tidStr, epcUidStr);
+                            m_lastFoundControl.setFound();
+                        m_lastFoundControl.setRssiValue(rssiValue, m_ReaderInfo.UhfRssiMin, m_ReaderInfo.UhfRssiMax, currentAntenna);
+                        m_lastFoundControl.UpdateEpcUidTid(tidStr, epcUidStr);
                     }
                     else
                     {
@@ -1228,7 +1228,7 @@ namespace ScanDemoControl
                             scrollViewerTELIDs.ScrollToBottom();
                             userControl.BringIntoView();
                         }));
-                        m_temporalControl = userControl;
+                        m_lastFoundControl = userControl;
                         microsensys.DevTools.Tracer.WriteLine("New control for the Transponder added");
                     }
                 }
@@ -1326,19 +1326,19 @@ namespace ScanDemoControl
             {
                 microsensys.DevTools.Tracer.WriteLine("Settings [Mask] button pressed");
                 //Pause Searching, but only if is scripting..
-                AutomationPeer peer1 = new ButtonAutomationPeer(button_SearchUntilSuccess);
-                IInvokeProvider invokeProv = peer1.GetPattern(PatternInterface.Invoke) as IInvokeProvider;
+                AutomationPeer searchUntilSuccessPeer = new ButtonAutomationPeer(button_SearchUntilSuccess);
+                IInvokeProvider invokeSearchUntilSuccess = searchUntilSuccessPeer.GetPattern(PatternInterface.Invoke) as IInvokeProvider;
                 if (IsSearchUntilFound)
                 {
-                    invokeProv.Invoke();
+                    invokeSearchUntilSuccess.Invoke();
                     microsensys.DevTools.Tracer.WriteLine("Procedure paused from Settings button");
                 }
-                AutomationPeer peer2 = new ButtonAutomationPeer(button_Start);
-                IInvokeProvider invokeProv2 = peer2.GetPattern(PatternInterface.Invoke) as IInvokeProvider;
+                AutomationPeer startPeer = new ButtonAutomationPeer(button_Start);
+                IInvokeProvider invokeStart = startPeer.GetPattern(PatternInterface.Invoke) as IInvokeProvider;
                 bool scriptingAfterShow = false;
                 if (IsSearchContinuous)
                 {
-                    invokeProv2.Invoke();
+                    invokeStart.Invoke();
                     scriptingAfterShow = true;
                     microsensys.DevTools.Tracer.WriteLine("Procedure paused from Settings button");
                 }
@@ -1375,7 +1375,7 @@ namespace ScanDemoControl
 
                 if (scriptingAfterShow == true)//If continuous search was paused to show the window, restart the scanning
                 {
-                    invokeProv2.Invoke();                    
+                    invokeStart.Invoke();                    
                     microsensys.DevTools.Tracer.WriteLine("Procedure re-started from Settings button");
                 }
             }
@@ -1504,8 +1504,8 @@ namespace ScanDemoControl
                 myAnim.From = Colors.Gray;
                 myAnim.To = Colors.Transparent;
                 myAnim.Duration = new Duration(TimeSpan.FromSeconds(3));
-                if (m_temporalControl != null)
-                    m_temporalControl.Background.BeginAnimation(SolidColorBrush.ColorProperty, myAnim);
+                if (m_lastFoundControl != null)
+                    m_lastFoundControl.Background.BeginAnimation(SolidColorBrush.ColorProperty, myAnim);
             }
             catch (Exception exc)
             {
@@ -1985,10 +1985,10 @@ namespace ScanDemoControl
                         }
 
                         
-                        String m_msg = "";
-                        if (microsensys.DevTools.Serializer.XML.SaveToXML<xml.XMLInfo>(path + "\\" + filename + ".xml", info, out m_msg) == false)
+                        String msg = "";
+                        if (microsensys.DevTools.Serializer.XML.SaveToXML<xml.XMLInfo>(path + "\\" + filename + ".xml", info, out msg) == false)
                         {
-                            microsensys.DevTools.Tracer.WriteLine("XML File can't saved " + m_msg);
+                            microsensys.DevTools.Tracer.WriteLine("XML File can't saved " + msg);
                             System.Windows.MessageBox.Show(this.WindowOwner, "Failed to save file. The file can't be save.", "Failed", MessageBoxButton.OK, MessageBoxImage.Warning, MessageBoxResult.None);
                         }
 
@@ -2215,40 +2215,40 @@ namespace ScanDemoControl
 
         private void PerformSelectAntenna()
         {
-            byte currentAntenna = 0;
+            byte antennaMask = 0;
             if (this.checkBox_Ant1.IsChecked == true)
-                currentAntenna |= 0x01;
+                antennaMask |= 0x01;
             if (this.checkBox_Ant2.IsChecked == true)
-                currentAntenna |= 0x02;
+                antennaMask |= 0x02;
             if (this.checkBox_Ant3.IsChecked == true)
-                currentAntenna |= 0x04;
+                antennaMask |= 0x04;
             if (this.checkBox_Ant4.IsChecked == true)
-                currentAntenna |= 0x08;
+                antennaMask |= 0x08;
             if (this.checkBox_Ant5.IsChecked == true)
-                currentAntenna |= 0x10;
+                antennaMask |= 0x10;
             if (this.checkBox_Ant6.IsChecked == true)
-                currentAntenna |= 0x20;
+                antennaMask |= 0x20;
             if (this.checkBox_Ant7.IsChecked == true)
-                currentAntenna |= 0x40;
+                antennaMask |= 0x40;
             if (this.checkBox_Ant8.IsChecked == true)
-                currentAntenna |= 0x80;
+                antennaMask |= 0x80;
 
             List<Command> commands = new List<Command>();
 
             if (this.m_RFIDReader.ConnectionSettings.IsPCanReader || this.m_RFIDReader.ConnectionSettings.IsTcpReader || this.m_RFIDReader.ConnectionSettings.IsUdpReader) //If USB/TCP/UDP
             {
-                if ((this.m_RFIDReader.ConnectionSettings.RemotePCanAddr & 0x000000FF) != currentAntenna)
-                    this.m_RFIDReader.ConnectionSettings.RemotePCanAddr = (this.m_RFIDReader.ConnectionSettings.RemotePCanAddr & 0xFFFFFF00) + currentAntenna;
+                if ((this.m_RFIDReader.ConnectionSettings.RemotePCanAddr & 0x000000FF) != antennaMask)
+                    this.m_RFIDReader.ConnectionSettings.RemotePCanAddr = (this.m_RFIDReader.ConnectionSettings.RemotePCanAddr & 0xFFFFFF00) + antennaMask;
             }
-            else if ((currentAntenna & 0x80) != 0) //If UART and selection Antenna 8
+            else if ((antennaMask & 0x80) != 0) //If UART and selection Antenna 8
             {
                 commands.Add(new Command("select IND 0906 Antenna",
-                                         this.m_RFIDReader.getv4Command(0x10, ScanCommandBytes.setANTENNA, new byte[] { StdParams.SET_byte, currentAntenna, 0x01 })));
+                                         this.m_RFIDReader.getv4Command(0x10, ScanCommandBytes.setANTENNA, new byte[] { StdParams.SET_byte, antennaMask, 0x01 })));
             }
             else
             {
                 commands.Add(new Command("select IND 0906 Antenna",
-                                         this.m_RFIDReader.getv4Command(0x10, ScanCommandBytes.setANTENNA, new byte[] { StdParams.SET_byte, currentAntenna })));
+                                         this.m_RFIDReader.getv4Command(0x10, ScanCommandBytes.setANTENNA, new byte[] { StdParams.SET_byte, antennaMask })));
             }
             //Added to send always after select antenna
             commands.Add(new Command("select IND 0906 Antenna completed", new CommandInfo.FixedWaitTime(100)));
