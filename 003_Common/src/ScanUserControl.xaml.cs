@@ -675,7 +675,7 @@ namespace ScanDemoControl
                                 //Show message to the user and unload the control after van error
                                 this.Dispatcher.Invoke(() =>
                                 {
-                                    MessageBox.Show(this.WindowOwner, "Norvalt RFID interface detected. Due to permanent scanning errors it seems, that there are configuration issues.\nPlease check iID® CONNECTIONtool and try again!", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
+                                    MessageBox.Show(this.WindowOwner, "microsensys RFID interface detected. Due to permanent scanning errors it seems, that there are configuration issues.\nPlease check iID® CONNECTIONtool and try again!", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
                                     if (this.ForceRemove != null) //Send event forced remove the UserControl
                                         this.ForceRemove(this);
                                 });
