@@ -117,14 +117,12 @@ namespace CustomControls
                     return this.ExtendedUhfScanSelected;
                 }
 
-                int hwConfig = HwConfig;
-                switch (hwConfig)
+                switch (HwConfig)
                 {
                     case 0xAB:
                     case 0xC8:
                         {
-                            int fwConfig = FwConfig;
-                            if (fwConfig != 0x98)
+                            if (FwConfig != 0x98)
                             {
                                 // A3 Old FS4ABXX FW without PC support
                                 return UHFScanType.Ant;
@@ -518,12 +516,12 @@ namespace CustomControls
                 List<byte> list = new List<byte>();
                 list.AddRange(_getHwInfoBytes);
 
-                int z = 9;
+                int headerLength = 9;
                 int i;
-                for (i = 7; (list[i] & (byte)0x80) != 0; i++)
-                    z++;
+                for (i = 7; (list[i] & 0x80) != 0; i++)
+                    headerLength++;
 
-                list.RemoveRange(0, z);
+                list.RemoveRange(0, headerLength);
 
                 bool more = false;
                 for (int j = 0; j < nrInterface; j++)
@@ -544,17 +542,17 @@ namespace CustomControls
 
                         do
                         {
-                            more = ((list[i] & (byte)0x80) != 0);
+                            more = ((list[i] & 0x80) != 0);
 
-                            if ((list[i] & (byte)0x01) != 0)
+                            if ((list[i] & 0x01) != 0)
                             {
                                 this.SupportedFrequencies.Add(125);
                             }
-                            if ((list[i] & (byte)0x02) != 0)
+                            if ((list[i] & 0x02) != 0)
                             {
                                 this.SupportedFrequencies.Add(1356);
                             }
-                            if ((list[i] & (byte)0x04) != 0)
+                            if ((list[i] & 0x04) != 0)
                             {
                                 this.SupportedFrequencies.Add(868);
                             }
