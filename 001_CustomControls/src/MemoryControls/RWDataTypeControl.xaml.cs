@@ -972,47 +972,47 @@ namespace CustomControls.MemoryControls
                         case DataTypeEnum.num_sbyte:
                             if (value.Length > 0)
                             {
-                                sbyte v1 = (sbyte)value[0];
-                                textBox_Data.Text = v1.ToString();
+                                sbyte tSByte = (sbyte)value[0];
+                                textBox_Data.Text = tSByte.ToString();
                             }
                             break;
 
                         case DataTypeEnum.num_ushort:
                             if (value.Length > 1)
                             {
-                                ushort v2 = (ushort)((value[0] * 256 + value[1]) & 0xFFFF);
-                                textBox_Data.Text = v2.ToString();
+                                ushort tUShort = (ushort)((value[0] * 256 + value[1]) & 0xFFFF);
+                                textBox_Data.Text = tUShort.ToString();
                             }
                             break;
 
                         case DataTypeEnum.num_short:
                             if (value.Length > 1)
                             {
-                                short v3 = (short)((value[0] * 256 + value[1]) & 0xFFFF);
-                                textBox_Data.Text = v3.ToString();
+                                short tShort = (short)((value[0] * 256 + value[1]) & 0xFFFF);
+                                textBox_Data.Text = tShort.ToString();
                             }
                             break;
 
                         case DataTypeEnum.num_uint:
                             if (value.Length > 3)
                             {
-                                uint v4 = (uint)((value[0] * 16777216 + value[1] * 65536 + value[2] * 256 + value[3]) & 0xFFFFFFFFL);
-                                textBox_Data.Text = v4.ToString();
+                                uint tUint = (uint)((value[0] * 16777216 + value[1] * 65536 + value[2] * 256 + value[3]) & 0xFFFFFFFFL);
+                                textBox_Data.Text = tUint.ToString();
                             }
                             break;
 
                         case DataTypeEnum.num_int:
                             if (value.Length > 3)
                             {
-                                int v5 = (int)((value[0] * 16777216 + value[1] * 65536 + value[2] * 256 + value[3]) & 0xFFFFFFFFL);
-                                textBox_Data.Text = v5.ToString();
+                                int tInt = (int)((value[0] * 16777216 + value[1] * 65536 + value[2] * 256 + value[3]) & 0xFFFFFFFFL);
+                                textBox_Data.Text = tInt.ToString();
                             }
                             break;
 
                         case DataTypeEnum.num_ulong:
                             if (value.Length > 7)
                             {
-                                ulong v6 = ((uint)value[0] * (ulong)72057594037927936) +
+                                ulong tULong = ((uint)value[0] * (ulong)72057594037927936) +
                                             ((uint)value[1] * (ulong)281474976710656) +
                                             ((uint)value[2] * (ulong)1099511627776) +
                                             ((uint)value[3] * (ulong)4294967296) +
@@ -1020,14 +1020,14 @@ namespace CustomControls.MemoryControls
                                             ((ulong)value[5] * 65536) +
                                             ((ulong)value[6] * 256) +
                                             value[7];
-                                textBox_Data.Text = v6.ToString();
+                                textBox_Data.Text = tULong.ToString();
                             }
                             break;
 
                         case DataTypeEnum.num_long:
                             if (value.Length > 7)
                             {
-                                long v7 = (value[0] * 72057594037927936L) +
+                                long tLong = (value[0] * 72057594037927936L) +
                                             (value[1] * 281474976710656L) +
                                             (value[2] * 1099511627776L) +
                                             (value[3] * 4294967296L) +
@@ -1035,7 +1035,7 @@ namespace CustomControls.MemoryControls
                                             ((long)value[5] * 65536) +
                                             ((long)value[6] * 256) +
                                             value[7];
-                                textBox_Data.Text = v7.ToString();
+                                textBox_Data.Text = tLong.ToString();
                             }
                             break;
 
@@ -1043,8 +1043,8 @@ namespace CustomControls.MemoryControls
                             if (value.Length > 3)
                             {
                                 Array.Reverse(value);
-                                float v9 = BitConverter.ToSingle(value, 0);
-                                textBox_Data.Text = v9.ToString();
+                                float tFloat = BitConverter.ToSingle(value, 0);
+                                textBox_Data.Text = tFloat.ToString();
                             }
                             break;
 

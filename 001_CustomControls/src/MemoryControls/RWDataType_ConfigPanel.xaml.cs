@@ -155,11 +155,11 @@ namespace CustomControls
                     }
                 }
 
-                int _insertInsertAdd = -1;
+                int _clickedIndex = -1;
 
                 if (_clicked != null)
                 {
-                    _insertInsertAdd = _inserts.IndexOf(_clicked);
+                    _clickedIndex = _inserts.IndexOf(_clicked);
                 }
 
                 foreach (InsertButton _ib in _inserts)
@@ -167,16 +167,16 @@ namespace CustomControls
                     stackPanel.Children.Remove(_ib);
                 }
 
-                return _insertInsertAdd;
+                return _clickedIndex;
             }
 
             private void AddInsertButtons()
             {
                 InsertButton _new;
 
-                int _insertIndex = GetControls().Length;
+                int _controlCount = GetControls().Length;
 
-                for (int _index = _insertIndex - 1; _index >= 0; _index--)
+                for (int _index = _controlCount - 1; _index >= 0; _index--)
                 {
                     _new = new InsertButton();
                     _new.InsertButtonPressed += new InsertButton.InsertButtonPressedEventHandler(ib_InsertButtonPressed);
