@@ -54,7 +54,7 @@ namespace CustomControls
         public ValueInfo()
         {
             this.Axis = "";
-            this.Value = (double)0;
+            this.Value = 0;
             this.Unit = "";
         }
 

@@ -17,10 +17,10 @@ namespace CustomControls.SensorControls
         /// <summary>
         /// constructor which accepts ID variable
         /// </summary>
-        /// <param name="_i"></param>
-        public ButtonDelArg(string _i)
+        /// <param name="_id"></param>
+        public ButtonDelArg(string _id)
         {
-            ID = _i;
+            ID = _id;
         }
 
     }

@@ -48,10 +48,10 @@ namespace CustomControls.SensorControls
             {
                 throw new Exception(" Error Sensor Typ Calib");
             }
-            UInt16 tmp = (UInt16)(_calibBytes[2] * 256 + _calibBytes[3]);
+            UInt16 dateAndMode = (UInt16)(_calibBytes[2] * 256 + _calibBytes[3]);
 
-            CalibrationTime = new DateTime((((tmp & 0xf800) >> 11) + 2010), ((tmp & 0x0780) >> 7), ((tmp & 0x007c) >> 2));
-            switch (tmp & 0x0003)
+            CalibrationTime = new DateTime((((dateAndMode & 0xf800) >> 11) + 2010), ((dateAndMode & 0x0780) >> 7), ((dateAndMode & 0x007c) >> 2));
+            switch (dateAndMode & 0x0003)
             {
                 case 0:
                     CalibrationMode = "PR";

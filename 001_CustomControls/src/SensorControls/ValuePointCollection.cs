@@ -14,10 +14,10 @@ namespace CustomControls.SensorControls
     {
         public DateTime Date { get; set; }
         public double Value { get; set; }
-        public ValuePoint(double voltage, DateTime date)
+        public ValuePoint(double value, DateTime date)
         {
             Date = date;
-            Value = voltage;
+            Value = value;
         }
     }
 }
