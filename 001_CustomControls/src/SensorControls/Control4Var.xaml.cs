@@ -409,7 +409,7 @@ namespace CustomControls.SensorControls
             labelValue3.Content = this.m_symbol3 + (_value3).ToString() + this.m_unit3;
             values3.Add(new ValuePoint(_value3, DateTime.Now));
 
-            if (TELID_HF_BytesCodes != null && (TELID_HF_BytesCodes.ProductCode == 40)) //TELID 281/282
+            if (TELID_HF_BytesCodes != null && (TELID_HF_BytesCodes.ProductCode == TELIDProductCodes.TELID28x)) //TELID 281/282
             {
                 // We need to adjust the graphs manually as the all the data of the graph may not be visible once the graph are loaded for the first time
                 double minValue1 = dateAxis.ConvertToDouble(values[0].Date);
@@ -544,9 +544,9 @@ namespace CustomControls.SensorControls
 
                 switch (TELID_HF_BytesCodes.ProductCode)
                 {
-                    case 0x00:  //TELID D8101A (OBREVIO)
-                    case 0x27:  //TELID 271
-                    case 0x28:  //TELID 281/282
+                    case TELIDProductCodes.TELID_D8101A:  //TELID D8101A (OBREVIO)
+                    case TELIDProductCodes.TELID271:  //TELID 271
+                    case TELIDProductCodes.TELID28x:  //TELID 281/282
                         plotter.Visibility = System.Windows.Visibility.Visible;
                         plotter2.Visibility = System.Windows.Visibility.Visible;
                         plotter3.Visibility = System.Windows.Visibility.Visible;
@@ -558,7 +558,7 @@ namespace CustomControls.SensorControls
                             this.gridComboBox.ColumnDefinitions.RemoveAt(this.gridComboBox.ColumnDefinitions.Count - 1);
                         }
                         break;
-                    case 0x20:  //TELID 211/203/201
+                    case TELIDProductCodes.TELID211_203:  //TELID 211/203/201
                         if (TELID_HF_BytesCodes.VersionCode == 5)
                         {
                             plotter.Visibility = System.Windows.Visibility.Visible;
@@ -580,10 +580,10 @@ namespace CustomControls.SensorControls
                             }
                         }
                         break;
-                    case 0x23:  //TELID 231
-                    case 0x24:  //TELID 241/243
-                    case 0x50:  //TELID 343.02
-                    case 0x51:  //TELID 343.02
+                    case TELIDProductCodes.TELID23x:  //TELID 231
+                    case TELIDProductCodes.TELID24x:  //TELID 241/243
+                    case TELIDProductCodes.TELID34x:  //TELID 343.02
+                    case TELIDProductCodes.TELID343_02:  //TELID 343.02
                         plotter.Visibility = System.Windows.Visibility.Visible;
                         plotter2.Visibility = System.Windows.Visibility.Visible;
                         labelValue.Visibility = System.Windows.Visibility.Visible;
@@ -593,7 +593,7 @@ namespace CustomControls.SensorControls
                             this.gridComboBox.ColumnDefinitions.RemoveAt(this.gridComboBox.ColumnDefinitions.Count - 1);
                         }
                         break;
-                    case 0x25:  //TELID 251
+                    case TELIDProductCodes.TELID25x:  //TELID 251
                         if (TELID_HF_BytesCodes.VersionCode == 0x23 && TELID_HF_BytesCodes.SubVerCode == 0x03 && TELID_HF_BytesCodes.AppCode == 0x00)
                         {
                             plotter.Visibility = System.Windows.Visibility.Visible;
@@ -616,7 +616,7 @@ namespace CustomControls.SensorControls
                             }
                         }
                         break;
-                    case 0x26:  //TELID InUse 3
+                    case TELIDProductCodes.TELIDInUse3:  //TELID InUse 3
                         plotter.Visibility = System.Windows.Visibility.Visible;
                         plotter2.Visibility = System.Windows.Visibility.Visible;
                         plotter3.Visibility = System.Windows.Visibility.Visible;
@@ -626,7 +626,7 @@ namespace CustomControls.SensorControls
                         label_MiniValue3.Visibility = System.Windows.Visibility.Visible;
                         label_MiniValue4.Visibility = System.Windows.Visibility.Visible;
                         break;
-                    case 0x59:  //Weight module
+                    case TELIDProductCodes.WeightModule:  //Weight module
                         switch (TELID_HF_BytesCodes.VersionCode)
                         {
                             case 0x00:
@@ -671,7 +671,7 @@ namespace CustomControls.SensorControls
                 {
                     switch (TELID_HF_BytesCodes.ProductCode)
                     {
-                        case 0x00:  //TELID D8101A (OBREVIO)
+                        case TELIDProductCodes.TELID_D8101A:  //TELID D8101A (OBREVIO)
                             LineGraph planeD8101 = null;
                             for (int i = 0; i < plotter2.Children.Count; i++)
                             {
@@ -696,7 +696,7 @@ namespace CustomControls.SensorControls
                             this.Symbol3 = Symbols.Pressure;
                             this.Unit3 = m_ConfigUnitPress;
                             break;
-                        case 0x20: //TELID 211
+                        case TELIDProductCodes.TELID211_203: //TELID 211
                             this.m_symbol = Symbols.Temperature;
                             this.m_unit = m_ConfigUnitTemp;
                             if (TELID_HF_BytesCodes.VersionCode < 0x10)
@@ -742,7 +742,7 @@ namespace CustomControls.SensorControls
                                 graph.LinePen = new Pen(Brushes.Green, 1);
                             }
                             break;
-                        case 0x23: //TELID 231
+                        case TELIDProductCodes.TELID23x: //TELID 231
                             graph.LinePen = new Pen(Brushes.Blue, 1);
                             this.ProductName = "TELID® 231 - Humidity transponder";
                             m_symbol = Symbols.Humidity;
@@ -751,7 +751,7 @@ namespace CustomControls.SensorControls
                             this.Unit2 = m_ConfigUnitTemp;
                             imageTELID.Source = (ImageSource)this.FindResource("T231");
                             break;
-                        case 0x24: //TELID 241/243
+                        case TELIDProductCodes.TELID24x: //TELID 241/243
                             if (TELID_HF_BytesCodes.VersionCode == 0x11)
                             {
                                 this.ProductName = "TELID® 241 - Pressure transponder";
@@ -775,7 +775,7 @@ namespace CustomControls.SensorControls
                             this.Symbol2 = Symbols.Temperature;
                             Unit2 = m_ConfigUnitTemp;
                             break;
-                        case 0x25: //TELID 251
+                        case TELIDProductCodes.TELID25x: //TELID 251
                             if (TELID_HF_BytesCodes.AppCode == 0x00)
                             {
                                 graph.LinePen = new Pen(Brushes.Blue, 1);
@@ -847,7 +847,7 @@ namespace CustomControls.SensorControls
                                 imageTELID.Source = (ImageSource)this.FindResource("T251");
                             }
                             break;
-                        case 0x26:  //TELID InUse 3
+                        case TELIDProductCodes.TELIDInUse3:  //TELID InUse 3
                             LineGraph planeInUse = null;
                             for (int i = 0; i < plotter2.Children.Count; i++)
                             {
@@ -883,7 +883,7 @@ namespace CustomControls.SensorControls
                             this.m_unit3 = "kΩ";
                             this.m_unit4 = "kΩ";
                             break;
-                        case 0x27:   //TELID 271
+                        case TELIDProductCodes.TELID271:   //TELID 271
                             LineGraph plane271 = null;
                             for (int i = 0; i < plotter2.Children.Count; i++)
                             {
@@ -910,7 +910,7 @@ namespace CustomControls.SensorControls
                             this.m_unit2 = "µT";
                             this.m_unit3 = "µT";
                             break;
-                        case 0x28:   //TELID 281/282
+                        case TELIDProductCodes.TELID28x:   //TELID 281/282
                             LineGraph plane281 = null;
                             for (int i = 0; i < plotter2.Children.Count; i++)
                             {
@@ -955,7 +955,7 @@ namespace CustomControls.SensorControls
                             this.m_unit2 = "g";
                             this.m_unit3 = "g";
                             break;
-                        case 0x50:  //TELID 343.02
+                        case TELIDProductCodes.TELID34x:  //TELID 343.02
                             if (TELID_HF_BytesCodes.VersionCode == 0x33)
                             {
                                 this.ProductName = "TELID® 343.02 - Pressure transponder";
@@ -972,7 +972,7 @@ namespace CustomControls.SensorControls
                                 this.ProductName = String.Format("TELID® unknown - PC 0x{0:X}, VC 0x{1:X}", _bytes[0], _bytes[1]);
                             }
                             break;
-                        case 0x51:  //TELID 343.02
+                        case TELIDProductCodes.TELID343_02:  //TELID 343.02
                             this.ProductName = "TELID® 343.02 - Pressure transponder";
                             this.m_unit = "bar";
                             imageTELID.Source = (ImageSource)this.FindResource("T343");
@@ -981,7 +981,7 @@ namespace CustomControls.SensorControls
                             this.Symbol2 = Symbols.Temperature;
                             this.m_unit2 = m_ConfigUnitTemp;
                             break;
-                        case 0x59:  //Weight module
+                        case TELIDProductCodes.WeightModule:  //Weight module
                             if (TELID_HF_BytesCodes.VersionCode == 0x00)
                             {
                                 LineGraph planeWeight = null;
@@ -1036,15 +1036,15 @@ namespace CustomControls.SensorControls
 
                 switch (_pgroup)
                 {
-                    case 'K':
+                    case TELIDProductCodes.DIN_PGroup_T4xx_Rocky:
                         if (microsensys.DevTools.Platform.IsMSSComputer)
                         {
                             labelValue3.Visibility = System.Windows.Visibility.Visible;
                         }
                         switch (_pcode)
                         {
-                            case 'C':
-                            case 'D':
+                            case TELIDProductCodes.DIN_PCode_T400R_T432:
+                            case TELIDProductCodes.DIN_PCode_T400R_T442:
                                 plotter.Visibility = System.Windows.Visibility.Visible;
                                 plotter2.Visibility = System.Windows.Visibility.Visible;
                                 labelValue.Visibility = System.Windows.Visibility.Visible;
@@ -1054,7 +1054,7 @@ namespace CustomControls.SensorControls
                                     this.gridComboBox.ColumnDefinitions.RemoveAt(this.gridComboBox.ColumnDefinitions.Count - 1);
                                 }
                                 break;
-                            case 'E':
+                            case TELIDProductCodes.DIN_PCode_T400R_T452:
                                 switch (_pversion)
                                 {
                                     case '9':
@@ -1077,8 +1077,8 @@ namespace CustomControls.SensorControls
                                         break;
                                 }
                                 break;
-                            case 'K':
-                            case 'L':
+                            case TELIDProductCodes.DIN_PCode_T400R_T482:
+                            case TELIDProductCodes.DIN_PCode_T400R_T492:
                                 plotter.Visibility = System.Windows.Visibility.Visible;
                                 plotter2.Visibility = System.Windows.Visibility.Visible;
                                 plotter3.Visibility = System.Windows.Visibility.Visible;
@@ -1090,7 +1090,7 @@ namespace CustomControls.SensorControls
                                     this.gridComboBox.ColumnDefinitions.RemoveAt(this.gridComboBox.ColumnDefinitions.Count - 1);
                                 }
                                 break;
-                            case 'M':
+                            case TELIDProductCodes.DIN_PCode_T400R_T422:
                                 switch (_pversion)
                                 {
                                     case '2':
@@ -1123,10 +1123,10 @@ namespace CustomControls.SensorControls
                                 break;
                         }
                         break;
-                    case 'M':
+                    case TELIDProductCodes.DIN_PGroup_T4xx:
                         switch (_pcode)
                         {
-                            case 'Z':
+                            case TELIDProductCodes.DIN_PCode_T4xxRockyTESTS:
                                 switch (_pversion)
                                 {
                                     case '3':
@@ -1151,7 +1151,7 @@ namespace CustomControls.SensorControls
                                         break;
                                 }
                                 break;
-                            case 'Y':
+                            case TELIDProductCodes.DIN_PCode_T4xxEmTESTS:
                                 switch (_pversion)
                                 {
                                     case '0':
@@ -1175,7 +1175,7 @@ namespace CustomControls.SensorControls
                                         break;
                                 }
                                 break;
-                            case 'A':
+                            case TELIDProductCodes.DIN_PCode_T402:
                                 switch (_pversion)
                                 {
                                     case '1':
@@ -1202,7 +1202,7 @@ namespace CustomControls.SensorControls
                                         break;
                                 }
                                 break;
-                            case 'J':
+                            case TELIDProductCodes.DIN_PCode_T441:
                                 if (microsensys.DevTools.Platform.IsMSSComputer)
                                 {
                                     labelValue3.Visibility = System.Windows.Visibility.Visible;
@@ -1216,7 +1216,7 @@ namespace CustomControls.SensorControls
                                     this.gridComboBox.ColumnDefinitions.RemoveAt(this.gridComboBox.ColumnDefinitions.Count - 1);
                                 }
                                 break;
-                            case 'H':
+                            case TELIDProductCodes.DIN_PCode_T451:
                                 switch (_pversion)
                                 {
                                     case '1':
@@ -1253,12 +1253,12 @@ namespace CustomControls.SensorControls
                                 break;
                         }
                         break;
-                    case 'L':
+                    case TELIDProductCodes.DIN_PGroup_T2xx_MAX:
                         switch (_pcode)
                         {
-                            case 'C':
-                            case 'D':
-                            case 'F':
+                            case TELIDProductCodes.DIN_PCode_T235_MAX:
+                            case TELIDProductCodes.DIN_PCode_T241_MAX:
+                            case TELIDProductCodes.DIN_PCode_T231_MAX:
                                 plotter.Visibility = System.Windows.Visibility.Visible;
                                 plotter2.Visibility = System.Windows.Visibility.Visible;
                                 labelValue.Visibility = System.Windows.Visibility.Visible;
@@ -1298,22 +1298,22 @@ namespace CustomControls.SensorControls
                 {
                     switch (_pgroup)
                     {
-                        case 'K':
+                        case TELIDProductCodes.DIN_PGroup_T4xx_Rocky:
                             switch (_pcode)
                             {
-                                case 'A':
+                                case TELIDProductCodes.DIN_PCode_T400R_T402:
                                     this.ProductName = "TELID® 402.R - Temperature transponder";
                                     graph.LinePen = new Pen(Brushes.Black, 1);
                                     imageTELID.Source = (ImageSource)this.FindResource("Tx0x");
                                     break;
-                                case 'B':
+                                case TELIDProductCodes.DIN_PCode_T400R_T412:
                                     graph.LinePen = new Pen(Brushes.Green, 1);
                                     this.m_symbol = Symbols.Temperature;
                                     this.m_unit = m_ConfigUnitTemp;
                                     this.ProductName = "TELID® 412.R - Temperature transponder";
                                     imageTELID.Source = (ImageSource)this.FindResource("Tx1x");
                                     break;
-                                case 'C':
+                                case TELIDProductCodes.DIN_PCode_T400R_T432:
                                     this.ProductName = "TELID® 432.R - T+RH transponder";
                                     this.Symbol = Symbols.Temperature;
                                     this.m_unit = m_ConfigUnitTemp;
@@ -1330,7 +1330,7 @@ namespace CustomControls.SensorControls
                                         plane432R.LinePen = new Pen(Brushes.Blue, 1);
                                     graph.LinePen = new Pen(Brushes.Green, 1);
                                     break;
-                                case 'D':
+                                case TELIDProductCodes.DIN_PCode_T400R_T442:
                                     this.ProductName = "TELID® 442.R - P+T transponder";
                                     this.Symbol = Symbols.Pressure;
                                     this.m_unit = m_ConfigUnitPress;
@@ -1347,7 +1347,7 @@ namespace CustomControls.SensorControls
                                         plane442R.LinePen = new Pen(Brushes.Green, 1);
                                     graph.LinePen = new Pen(Brushes.Purple, 1);
                                     break;
-                                case 'E':
+                                case TELIDProductCodes.DIN_PCode_T400R_T452:
                                     switch (_pversion)
                                     {
                                         case '0':
@@ -1365,7 +1365,7 @@ namespace CustomControls.SensorControls
                                     this.Symbol = Symbols.Voltage;
                                     this.m_unit = "V";
                                     break;
-                                case 'K':
+                                case TELIDProductCodes.DIN_PCode_T400R_T482:
                                     this.ProductName = "TELID® 482.R - Vibration transponder";
                                     this.Symbol = Symbols.xAxis;
                                     this.Symbol2 = Symbols.yAxis;
@@ -1391,7 +1391,7 @@ namespace CustomControls.SensorControls
                                         plane482R.LinePen = new Pen(Brushes.Green, 1);
                                     graph.LinePen = new Pen(Brushes.Red, 1);
                                     break;
-                                case 'L':
+                                case TELIDProductCodes.DIN_PCode_T400R_T492:
                                     this.ProductName = "TELID® 492.R - T+RH+P transponder";
                                     this.Symbol = Symbols.Temperature;
                                     this.m_unit = m_ConfigUnitTemp;
@@ -1417,7 +1417,7 @@ namespace CustomControls.SensorControls
                                         plane492R.LinePen = new Pen(Brushes.Purple, 1);
                                     graph.LinePen = new Pen(Brushes.Green, 1);
                                     break;
-                                case 'M':
+                                case TELIDProductCodes.DIN_PCode_T400R_T422:
                                     switch (_pversion)
                                     {
                                         case '0':
@@ -1454,13 +1454,13 @@ namespace CustomControls.SensorControls
                                     break;
                             }
                             break;
-                        case 'M':
+                        case TELIDProductCodes.DIN_PGroup_T4xx:
                             graph.LinePen = new Pen(Brushes.Green, 1);
                             this.m_symbol = Symbols.Temperature;
                             this.m_unit = m_ConfigUnitTemp;
                             switch (_pcode)
                             {
-                                case 'A':
+                                case TELIDProductCodes.DIN_PCode_T402:
                                     graph.LinePen = new Pen(Brushes.Black, 1);
                                     this.m_symbol = Symbols.IO;
                                     this.m_unit = "";
@@ -1489,21 +1489,21 @@ namespace CustomControls.SensorControls
                                             break;
                                     }
                                     break;
-                                case 'B':
+                                case TELIDProductCodes.DIN_PCode_T403:
                                     graph.LinePen = new Pen(Brushes.Black, 1);
                                     this.m_symbol = Symbols.IO;
                                     this.m_unit = "";
                                     this.ProductName = "TELID® 403 - I/O transponder";
                                     imageTELID.Source = (ImageSource)this.FindResource("T403_2");
                                     break;
-                                case 'C':
+                                case TELIDProductCodes.DIN_PCode_T412:
                                     graph.LinePen = new Pen(Brushes.Green, 1);
                                     this.m_symbol = Symbols.Temperature;
                                     this.m_unit = m_ConfigUnitTemp;
                                     this.ProductName = "TELID® 412 - Temperature transponder";
                                     imageTELID.Source = (ImageSource)this.FindResource("T412");
                                     break;
-                                case 'D':
+                                case TELIDProductCodes.DIN_PCode_T412_02:
                                     graph.LinePen = new Pen(Brushes.Green, 1);
                                     this.m_symbol = Symbols.Temperature;
                                     this.m_unit = m_ConfigUnitTemp;
@@ -1518,7 +1518,7 @@ namespace CustomControls.SensorControls
                                             break;
                                     }
                                     break;
-                                case 'I':
+                                case TELIDProductCodes.DIN_PCode_T432stripe:
                                     this.ProductName = "TELID® 432.stripe - RH Index transponder";
                                     this.Symbol = Symbols.HumState;
                                     imageTELID.Source = (ImageSource)this.FindResource("Tx3x");
@@ -1548,28 +1548,28 @@ namespace CustomControls.SensorControls
                                         plane492.LinePen = new Pen(Brushes.Blue, 1);
                                     graph.LinePen = new Pen(Brushes.Green, 1);
                                     break;
-                                case 'E':
+                                case TELIDProductCodes.DIN_PCode_T472:
                                     graph.LinePen = new Pen(Brushes.Black, 1);
                                     this.m_symbol = Symbols.IO;
                                     this.m_unit = "";
                                     this.ProductName = "TELID® 472.R1 - Proximity transponder";
                                     imageTELID.Source = (ImageSource)this.FindResource("T472r1");
                                     break;
-                                case 'F':
+                                case TELIDProductCodes.DIN_PCode_T473:
                                     graph.LinePen = new Pen(Brushes.Black, 1);
                                     this.m_symbol = Symbols.IO;
                                     this.m_unit = "";
                                     this.ProductName = "TELID® 473.R1 - Proximity transponder";
                                     imageTELID.Source = (ImageSource)this.FindResource("T473r1");
                                     break;
-                                case 'G':
+                                case TELIDProductCodes.DIN_PCode_T412_02r:
                                     graph.LinePen = new Pen(Brushes.Green, 1);
                                     this.m_symbol = Symbols.Temperature;
                                     this.m_unit = m_ConfigUnitTemp;
                                     this.ProductName = "TELID® 412.02r - Temperature transponder";
                                     imageTELID.Source = (ImageSource)this.FindResource("Tx1x");
                                     break;
-                                case 'H':
+                                case TELIDProductCodes.DIN_PCode_T451:
                                     graph.LinePen = new Pen(Brushes.Blue, 1);
                                     this.Symbol = Symbols.Voltage;
                                     this.m_unit = "V";
@@ -1599,13 +1599,13 @@ namespace CustomControls.SensorControls
                                     }
                                     imageTELID.Source = (ImageSource)this.FindResource("Tx5x");
                                     break;
-                                case 'P':
+                                case TELIDProductCodes.DIN_PCode_T412_Brilanix:
                                     graph.LinePen = new Pen(Brushes.Green, 1);
                                     this.m_symbol = Symbols.Temperature;
                                     this.m_unit = m_ConfigUnitTemp;
                                     this.ProductName = "TELID® 412 (Brilanix) - Temperature transponder";
                                     break;
-                                case 'J':
+                                case TELIDProductCodes.DIN_PCode_T441:
                                     this.ProductName = "TELID® 441 - T+P transponder";
                                     this.Symbol = Symbols.Pressure;
                                     this.Symbol2 = Symbols.Temperature;
@@ -1622,19 +1622,19 @@ namespace CustomControls.SensorControls
                                         plane441.LinePen = new Pen(Brushes.Green, 1);
                                     graph.LinePen = new Pen(Brushes.Purple, 1);
                                     break;
-                                case 'S':
+                                case TELIDProductCodes.DIN_PCode_T512:
                                     graph.LinePen = new Pen(Brushes.Black, 1);
                                     this.ProductName = "TELID® 512 - Temperature Logger (Not supported)";
                                     break;
-                                case 'T':
+                                case TELIDProductCodes.DIN_PCode_T511:
                                     graph.LinePen = new Pen(Brushes.Black, 1);
                                     this.ProductName = "TELID® 511 - Temperature logger (Not supported)";
                                     break;
-                                case 'U':
+                                case TELIDProductCodes.DIN_PCode_T521:
                                     graph.LinePen = new Pen(Brushes.Black, 1);
                                     this.ProductName = "TELID® 521 - Schock logger (Not supported)";
                                     break;
-                                case 'Z':
+                                case TELIDProductCodes.DIN_PCode_T4xxRockyTESTS:
                                     graph.LinePen = new Pen(Brushes.Green, 1);
                                     this.m_symbol = Symbols.Temperature;
                                     this.m_unit = m_ConfigUnitTemp;
@@ -1677,7 +1677,7 @@ namespace CustomControls.SensorControls
                                             break;
                                     }
                                     break;
-                                case 'Y':
+                                case TELIDProductCodes.DIN_PCode_T4xxEmTESTS:
                                     graph.LinePen = new Pen(Brushes.Green, 1);
                                     this.m_symbol = Symbols.Temperature;
                                     this.m_unit = m_ConfigUnitTemp;
@@ -1714,19 +1714,19 @@ namespace CustomControls.SensorControls
                                     break;
                             }
                             break;
-                        case 'L':
+                        case TELIDProductCodes.DIN_PGroup_T2xx_MAX:
                             graph.LinePen = new Pen(Brushes.Green, 1);
                             this.m_symbol = Symbols.Temperature;
                             this.m_unit = m_ConfigUnitTemp;
                             switch (_pcode)
                             {
-                                case 'A':
+                                case TELIDProductCodes.DIN_PCode_T211_MAX:
                                     this.ProductName = "TELID® 211.03 - Temperature transponder";
                                     this.Symbol = Symbols.Temperature;
                                     this.m_unit = m_ConfigUnitTemp;
                                     imageTELID.Source = (ImageSource)this.FindResource("T211.01");
                                     break;
-                                case 'F':
+                                case TELIDProductCodes.DIN_PCode_T231_MAX:
                                     graph.LinePen = new Pen(Brushes.Blue, 1);
                                     this.ProductName = "TELID® 231 - Humidity transponder";
                                     this.Symbol = Symbols.Humidity;
@@ -1735,7 +1735,7 @@ namespace CustomControls.SensorControls
                                     this.Unit2 = m_ConfigUnitTemp;
                                     imageTELID.Source = (ImageSource)this.FindResource("T231");
                                     break;
-                                case 'C':
+                                case TELIDProductCodes.DIN_PCode_T235_MAX:
                                     graph.LinePen = new Pen(Brushes.Blue, 1);
                                     this.ProductName = "TELID® 235 - Humidity transponder";
                                     this.Symbol = Symbols.Humidity;
@@ -1744,7 +1744,7 @@ namespace CustomControls.SensorControls
                                     this.Unit2 = m_ConfigUnitTemp;
                                     imageTELID.Source = (ImageSource)this.FindResource("T235");
                                     break;
-                                case 'D':
+                                case TELIDProductCodes.DIN_PCode_T241_MAX:
                                     graph.LinePen = new Pen(Brushes.Purple, 1);
                                     this.ProductName = "TELID® 241.02 - Pressure transponder";
                                     this.Symbol = Symbols.Pressure;
@@ -1978,12 +1978,12 @@ namespace CustomControls.SensorControls
         {
             if (this.TELID_HF_BytesCodes != null)
             {
-                if ((this.TELID_HF_BytesCodes.ProductCode == 0x28) && (this.TELID_HF_BytesCodes.VersionCode == 0x10))
+                if ((this.TELID_HF_BytesCodes.ProductCode == TELIDProductCodes.TELID28x) && (this.TELID_HF_BytesCodes.VersionCode == 0x10))
                     return null;
                 if (ProductName.IndexOf("unknown") >= 0)
                     return null;
                 TELIDLogInfo info = new TELIDLogInfo();
-                if ((this.TELID_HF_BytesCodes.ProductCode == 0x24) && (this.TELID_HF_BytesCodes.VersionCode == 0x31) && (this.Calibration != null) && (this.Calibration is T243CalibrationValues))
+                if ((this.TELID_HF_BytesCodes.ProductCode == TELIDProductCodes.TELID24x) && (this.TELID_HF_BytesCodes.VersionCode == 0x31) && (this.Calibration != null) && (this.Calibration is T243CalibrationValues))
                 {
                     info.CalibrationTime = (this.Calibration as T243CalibrationValues).CalibrationTime.ToString("yyyy-MM-dd");
                 }
