@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media.Animation;
 using microsensys.DevTools;
+using CustomControls.SensorControls;
 
 namespace CustomControls
 {
@@ -466,71 +467,71 @@ namespace CustomControls
                 {
                     string tagtypeDPI = "";
                     string[] splitTagID = this.TagID.Split(' ');
-                    char male = splitTagID[splitTagID.Length - 4][(splitTagID[splitTagID.Length - 4].Length) - 1]; //  ID[2] = AA  10123456789A013B AA K24 M3 B HK
-                    switch (male)
+                    char productGroup = splitTagID[splitTagID.Length - 4][(splitTagID[splitTagID.Length - 4].Length) - 1]; //  ID[2] = AA  10123456789A013B AA K24 M3 B HK
+                    switch (productGroup)
                     {
-                        case 'K':
+                        case TELIDProductCodes.DIN_PGroup_T4xx_Rocky:
                             {
                                 tagtypeDPI = "400"; break;
                             }
 
-                        case 'M':
+                        case TELIDProductCodes.DIN_PGroup_T4xx:
                             {
                                 // test HardwareInfo 10123456789A013B AA K24 M3 B HK
-                                char modell = splitTagID[splitTagID.Length - 3][0];
-                                switch (modell)
+                                char productCode = splitTagID[splitTagID.Length - 3][0];
+                                switch (productCode)
                                 {
-                                    case 'A':
+                                    case TELIDProductCodes.DIN_PCode_T402:
                                         {
                                             tagtypeDPI = "402"; // 402 H02.00
                                             break;
                                         }
-                                    case 'B':
+                                    case TELIDProductCodes.DIN_PCode_T403:
                                         {
                                             tagtypeDPI = "403"; // 403 H03.00 Strain
                                             break;
                                         }
-                                    case 'C':
+                                    case TELIDProductCodes.DIN_PCode_T412:
                                         {
                                             tagtypeDPI = "412"; // 412 H12.00
                                             break;
                                         }
-                                    case 'D':
+                                    case TELIDProductCodes.DIN_PCode_T412_02:
                                         {
                                             tagtypeDPI = "412.HT"; // 412.HT H12.00 HighTemperature
                                             break;
                                         }
-                                    case 'G':
+                                    case TELIDProductCodes.DIN_PCode_T412_02r:
                                         {
                                             tagtypeDPI = "412.02r"; // 412.2r H12.02r
                                             break;
                                         }
-                                    case 'H':
+                                    case TELIDProductCodes.DIN_PCode_T451:
                                         {
                                             tagtypeDPI = "451"; // 451 H51.00
                                             break;
                                         }
-                                    case 'E':
+                                    case TELIDProductCodes.DIN_PCode_T472:
                                         {
                                             tagtypeDPI = "472.R1"; // 472.R1 H51.00
                                             break;
                                         }
-                                    case 'F':
+                                    case TELIDProductCodes.DIN_PCode_T473:
                                         {
                                             tagtypeDPI = "473.R1"; // 473.R1 H53.00
                                             break;
                                         }
-                                    case 'T':
+                                    case TELIDProductCodes.DIN_PCode_T511:
                                         {
                                             tagtypeDPI = "511"; // 511 H11.00
                                             break;
                                         }
-                                    case 'S':
+                                    case TELIDProductCodes.DIN_PCode_T512:
                                         {
                                             tagtypeDPI = "512"; // 512 H12.00
                                             break;
                                         }
-                                    case 'U':
+                                    case TELIDProductCodes.DIN_PCode_T521:
                                         {
                                             tagtypeDPI = "521"; // 521 H21.00
                                             break;

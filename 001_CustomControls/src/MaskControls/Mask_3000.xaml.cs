@@ -60,9 +60,9 @@ namespace CustomControls.MaskControls
             this.m_Mask |= System.Convert.ToUInt32((string)(sender as CheckBox).Tag, 16);
 
             // uncheck fore/counter parts
-            if (System.Convert.ToUInt32((string)(sender as CheckBox).Tag, 16) == 0x008)
+            if (System.Convert.ToUInt32((string)(sender as CheckBox).Tag, 16) == MaskValues.Mask_iIDG)
                 this.checkBox_PicoTAG.IsChecked = false;
-            if (System.Convert.ToUInt32((string)(sender as CheckBox).Tag, 16) == 0x200)
+            if (System.Convert.ToUInt32((string)(sender as CheckBox).Tag, 16) == MaskValues.Mask_PICOTAG)
                 this.checkBox_iIDG.IsChecked = false;
         }
 
