@@ -328,16 +328,16 @@ namespace CustomControls.SensorControls
                 minValue1 -= 0.0005;
                 maxValue1 += 0.0005;
 
-                ViewportAxesRangeRestriction dr1 = new ViewportAxesRangeRestriction();
-                dr1.MaxX = maxValue1;
-                dr1.MaxY = 1.1;
-                dr1.MinX = minValue1;
-                dr1.MinY = -0.1;
+                ViewportAxesRangeRestriction restriction = new ViewportAxesRangeRestriction();
+                restriction.MaxX = maxValue1;
+                restriction.MaxY = 1.1;
+                restriction.MinX = minValue1;
+                restriction.MinY = -0.1;
                 this.plotter.Viewport.Restrictions.Clear();
-                this.plotter.Viewport.Restrictions.Add(dr1);
+                this.plotter.Viewport.Restrictions.Add(restriction);
 
                 this.plotter2.Viewport.Restrictions.Clear();
-                this.plotter2.Viewport.Restrictions.Add(dr1);
+                this.plotter2.Viewport.Restrictions.Add(restriction);
             }
             else if (this.Symbol == Symbols.HumState)
             {
@@ -455,18 +455,18 @@ namespace CustomControls.SensorControls
                 lowestTemp -= 0.5;
                 highestTemp += 0.5;
 
-                ViewportAxesRangeRestriction dr1 = new ViewportAxesRangeRestriction();
-                dr1.MaxX = maxValue1;
-                dr1.MaxY = highestTemp;
-                dr1.MinX = minValue1;
-                dr1.MinY = lowestTemp;
+                ViewportAxesRangeRestriction restriction = new ViewportAxesRangeRestriction();
+                restriction.MaxX = maxValue1;
+                restriction.MaxY = highestTemp;
+                restriction.MinX = minValue1;
+                restriction.MinY = lowestTemp;
                 this.plotter.Viewport.Restrictions.Clear();
                 this.plotter2.Viewport.Restrictions.Clear();
                 this.plotter3.Viewport.Restrictions.Clear();
 
-                this.plotter.Viewport.Restrictions.Add(dr1);
-                this.plotter2.Viewport.Restrictions.Add(dr1);
-                this.plotter3.Viewport.Restrictions.Add(dr1);
+                this.plotter.Viewport.Restrictions.Add(restriction);
+                this.plotter2.Viewport.Restrictions.Add(restriction);
+                this.plotter3.Viewport.Restrictions.Add(restriction);
                 
             }
         }
