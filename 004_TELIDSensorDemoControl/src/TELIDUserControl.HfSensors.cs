@@ -28,7 +28,7 @@ namespace TELIDSensorDemoControl
         {
             Tracer.WriteLine(string.Format("FoundUhfCalib. OpName: {0}, {1}", _operationName, microsensys.DevTools.Converter.HEXString.FromByteArray(_response, " ")));
 
-            string prodInfo = _operationName.Substring(0, _operationName.IndexOf("_") + 1);
+            string operationPrefix = _operationName.Substring(0, _operationName.IndexOf("_") + 1);
             string fullStringUID = _operationName.Substring(_operationName.IndexOf("_") + 1);
             int start = 0;
             string UID = ASCII_6bit.ToASCIIString(HEXString.ToByteArray(fullStringUID), start);
@@ -40,10 +40,10 @@ namespace TELIDSensorDemoControl
             Control4Var dev = findCustomControl_UHF(prdInfo.ProductGroup, prdInfo.ProductCode, prdInfo.ProductVersion, prdInfo.SerNum);
             if (dev == null) return;
 
-            List<byte> tmpBytes = new List<byte>();
-            tmpBytes.AddRange(_response);
+            List<byte> responseBytes = new List<byte>();
+            responseBytes.AddRange(_response);
 
-            switch (prodInfo)
+            switch (operationPrefix)
             {
                 case "TELID412.Rfmicron calib_":
                     dev.Calibration = new T412RfMicronCalibrationValues(_response);
@@ -52,44 +52,44 @@ namespace TELIDSensorDemoControl
                 case "TELID492.R calib1_":
                 case "TELID432.R calib1_":
                 case "TELID442.R calib1_":
-                    dev.Calibration = BME280CalibrationValues.InitUhf_FirstPart(tmpBytes.GetRange(3, tmpBytes.Count - 3).ToArray());
+                    dev.Calibration = BME280CalibrationValues.InitUhf_FirstPart(responseBytes.GetRange(3, responseBytes.Count - 3).ToArray());
                     break;
 
                 case "TELID492.R calib2_":
                 case "TELID432.R calib2_":
                 case "TELID442.R calib2_":
                     if (dev.Calibration != null)
-                        (dev.Calibration as BME280CalibrationValues).InitUhf_SecondPart(tmpBytes.GetRange(3, tmpBytes.Count - 3).ToArray());
+                        (dev.Calibration as BME280CalibrationValues).InitUhf_SecondPart(responseBytes.GetRange(3, responseBytes.Count - 3).ToArray());
                     break;
 
                 case "TELID441 calib1_":
                     if (dev.Calibration == null) dev.Calibration = new MSxxxx_CalibrationValues();
-                    (dev.Calibration as MSxxxx_CalibrationValues).InitUhf_Wordx(0xA2, tmpBytes.ToArray());
+                    (dev.Calibration as MSxxxx_CalibrationValues).InitUhf_Wordx(0xA2, responseBytes.ToArray());
                     break;
 
                 case "TELID441 calib2_":
                     if (dev.Calibration == null) dev.Calibration = new MSxxxx_CalibrationValues();
-                    (dev.Calibration as MSxxxx_CalibrationValues).InitUhf_Wordx(0xA4, tmpBytes.ToArray());
+                    (dev.Calibration as MSxxxx_CalibrationValues).InitUhf_Wordx(0xA4, responseBytes.ToArray());
                     break;
 
                 case "TELID441 calib3_":
                     if (dev.Calibration == null) dev.Calibration = new MSxxxx_CalibrationValues();
-                    (dev.Calibration as MSxxxx_CalibrationValues).InitUhf_Wordx(0xA6, tmpBytes.ToArray());
+                    (dev.Calibration as MSxxxx_CalibrationValues).InitUhf_Wordx(0xA6, responseBytes.ToArray());
                     break;
 
                 case "TELID441 calib4_":
                     if (dev.Calibration == null) dev.Calibration = new MSxxxx_CalibrationValues();
-                    (dev.Calibration as MSxxxx_CalibrationValues).InitUhf_Wordx(0xA8, tmpBytes.ToArray());
+                    (dev.Calibration as MSxxxx_CalibrationValues).InitUhf_Wordx(0xA8, responseBytes.ToArray());
                     break;
 
                 case "TELID441 calib5_":
                     if (dev.Calibration == null) dev.Calibration = new MSxxxx_CalibrationValues();
-                    (dev.Calibration as MSxxxx_CalibrationValues).InitUhf_Wordx(0xAA, tmpBytes.ToArray());
+                    (dev.Calibration as MSxxxx_CalibrationValues).InitUhf_Wordx(0xAA, responseBytes.ToArray());
                     break;
 
                 case "TELID441 calib6_":
                     if (dev.Calibration == null) dev.Calibration = new MSxxxx_CalibrationValues();
-                    (dev.Calibration as MSxxxx_CalibrationValues).InitUhf_Wordx(0xAC, tmpBytes.ToArray());
+                    (dev.Calibration as MSxxxx_CalibrationValues).InitUhf_Wordx(0xAC, responseBytes.ToArray());
                     break;
             }
         }
@@ -624,5 +624,5 @@ namespace TELIDSensorDemoControl
 
             return tempResult;
         }
-    } //class {...}
-} //namespace {...}
+    } // class TELIDUserControl
+} // namespace TELIDSensorDemoControl

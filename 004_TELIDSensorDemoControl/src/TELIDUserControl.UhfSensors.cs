@@ -18,21 +18,21 @@ namespace TELIDSensorDemoControl
 
             double calcValue;
 
-            string OperationSubString = _operationName.Substring(0, _operationName.IndexOf("_") + 1);
-            string CaptionAndNamePrefix = _operationName.Substring(_operationName.IndexOf("_") + 1);
+            string operationPrefix = _operationName.Substring(0, _operationName.IndexOf("_") + 1);
+            string uidHexString = _operationName.Substring(_operationName.IndexOf("_") + 1);
 
             int HeaderLen = 0;
-            string UID_String = microsensys.DevTools.Converter.ASCII_6bit.ToASCIIString(microsensys.DevTools.Converter.HEXString.ToByteArray(CaptionAndNamePrefix), HeaderLen);
+            string UID_String = microsensys.DevTools.Converter.ASCII_6bit.ToASCIIString(microsensys.DevTools.Converter.HEXString.ToByteArray(uidHexString), HeaderLen);
             // uid 
             microsensys.DevTools.DataStructures.UHF.UHF_TagUID_MSS Tag_UID = new microsensys.DevTools.DataStructures.UHF.UHF_TagUID_MSS(UID_String);
             if (Tag_UID == null)
             {
                 return;
             }
-            CustomControls.SensorControls.Control4Var Variable = findCustomControl_UHF(Tag_UID.ProductGroup,
+            CustomControls.SensorControls.Control4Var control = findCustomControl_UHF(Tag_UID.ProductGroup,
                       Tag_UID.ProductCode, Tag_UID.ProductVersion, Tag_UID.SerNum);
 
-            switch(OperationSubString)
+            switch(operationPrefix)
             {
                 #region SENS sensor: is sensor touched
                 case "TELID403 sensor_":
@@ -43,9 +43,9 @@ namespace TELIDSensorDemoControl
 
                         }
                         calcValue = (_response[0] & 0x80) != 0 ? 1 : 0;
-                        if (Variable != null)
+                        if (control != null)
                         {
-                            Variable.AddNewValues(new double[] { calcValue }, m_beepEnabled);
+                            control.AddNewValues(new double[] { calcValue }, m_beepEnabled);
                             TracerLogResults(new double[] { calcValue });
                             StartValueLEDStoryboard();
                         }
@@ -62,8 +62,8 @@ namespace TELIDSensorDemoControl
 
                         }
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Temperature, 0, Variable?.TELID_UHF_ProductInfo);
-                        if (Variable != null)
+                             (int)ModeDescriptions.Index.Temperature, 0, control?.TELID_UHF_ProductInfo);
+                        if (control != null)
                         {
                             uint temperatureValue = _response[0] * 256u + _response[1];
                             // Only use the lower 10 bits
@@ -76,7 +76,7 @@ namespace TELIDSensorDemoControl
                             // SENS411: ndig = 1
                             calcValue = RoundValue(calcValue, null, ndig, 0, 1);
 
-                            Variable.AddNewValues(new double[] { calcValue }, m_beepEnabled);
+                            control.AddNewValues(new double[] { calcValue }, m_beepEnabled);
                             TracerLogResults(new double[] { calcValue });
                             
                             StartValueLEDStoryboard();
@@ -94,8 +94,8 @@ namespace TELIDSensorDemoControl
 
                         }
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Temperature, 0, Variable?.TELID_UHF_ProductInfo);
-                        if (Variable != null)
+                             (int)ModeDescriptions.Index.Temperature, 0, control?.TELID_UHF_ProductInfo);
+                        if (control != null)
                         {
                             uint temperatureValue = _response[0] * 256u + _response[1];
 
@@ -118,17 +118,17 @@ namespace TELIDSensorDemoControl
 
                             // Only use first 9 bits
                             temperatureValue &= 0x1FF;
-                            double factorializedDecimal = (temperatureValue & 0x03) * 0.25;
+                            double fractionalPart = (temperatureValue & 0x03) * 0.25;
                             temperatureValue >>= 2;
 
-                            calcValue = sign * (temperatureValue + factorializedDecimal);
+                            calcValue = sign * (temperatureValue + fractionalPart);
                             // convert the temperature in selected unit(C/K/F)
                             calcValue = GetTemperatureNewUnit(calcValue);
 
                             // ndig = 1
                             calcValue = RoundValue(calcValue, null, ndig, 0, 1);
 
-                            Variable.AddNewValues(new double[] { calcValue }, m_beepEnabled);
+                            control.AddNewValues(new double[] { calcValue }, m_beepEnabled);
                             TracerLogResults(new double[] { calcValue });
                             StartValueLEDStoryboard();
                         }
@@ -145,8 +145,8 @@ namespace TELIDSensorDemoControl
 
                         }
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Temperature, 1, Variable?.TELID_UHF_ProductInfo);
-                        if (Variable != null)
+                             (int)ModeDescriptions.Index.Temperature, 1, control?.TELID_UHF_ProductInfo);
+                        if (control != null)
                         {
                             uint temperatureValue = _response[0] * 256u + _response[1];
 
@@ -185,7 +185,7 @@ namespace TELIDSensorDemoControl
                             // ndig = 1
                             calcValue = RoundValue(calcValue, null, ndig, 0, 1);
 
-                            Variable.AddNewValues(new double[] { calcValue }, m_beepEnabled);
+                            control.AddNewValues(new double[] { calcValue }, m_beepEnabled);
                             TracerLogResults(new double[] { calcValue });
                             StartValueLEDStoryboard();
                         }
@@ -206,8 +206,8 @@ namespace TELIDSensorDemoControl
                             break;
 
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Temperature, 2, Variable?.TELID_UHF_ProductInfo);
-                        if (Variable != null)
+                             (int)ModeDescriptions.Index.Temperature, 2, control?.TELID_UHF_ProductInfo);
+                        if (control != null)
                         {
                             Int16 temperatureValue = 0;
                             temperatureValue = (Int16)(_response[2] * 256 + _response[3]);
@@ -225,7 +225,7 @@ namespace TELIDSensorDemoControl
                             // ndig = 1
                             calcValue = RoundValue(calcValue, null, ndig, 0, 1);
 
-                            Variable.AddNewValues(new double[] { calcValue }, m_beepEnabled);
+                            control.AddNewValues(new double[] { calcValue }, m_beepEnabled);
                             TracerLogResults(new double[] { calcValue });
                             StartValueLEDStoryboard();
                         }
@@ -251,9 +251,9 @@ namespace TELIDSensorDemoControl
                             calcValue = 255;
                         }
 
-                        if (Variable != null)
+                        if (control != null)
                         {
-                            Variable.AddNewValues(new double[] { calcValue }, m_beepEnabled);
+                            control.AddNewValues(new double[] { calcValue }, m_beepEnabled);
                             TracerLogResults(new double[] { calcValue });
                             StartValueLEDStoryboard();
                         }
@@ -274,9 +274,9 @@ namespace TELIDSensorDemoControl
 
                         }
                         calcValue = (_response[0] & 0x80) != 0 ? 1 : 0;
-                        if (Variable != null)
+                        if (control != null)
                         {
-                            Variable.AddNewValues(new double[] { calcValue }, m_beepEnabled);
+                            control.AddNewValues(new double[] { calcValue }, m_beepEnabled);
                             TracerLogResults(new double[] { calcValue });
                             StartValueLEDStoryboard();
                         }
@@ -293,15 +293,15 @@ namespace TELIDSensorDemoControl
 
                         }
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Temperature, 0, Variable?.TELID_UHF_ProductInfo);
-                        if (Variable != null && Variable.Calibration != null)
+                             (int)ModeDescriptions.Index.Temperature, 0, control?.TELID_UHF_ProductInfo);
+                        if (control != null && control.Calibration != null)
                         {
                             int adc;
                             if (_response.Length > 3)
                             {
                                 if (microsensys.DevTools.Platform.IsMSSComputer)
                                 {
-                                    Variable.Set_RFmicron_DataQuality(_response[0]);
+                                    control.Set_RFmicron_DataQuality(_response[0]);
                                 }
                                 adc = _response[2] * 256 + _response[3];
                             }
@@ -312,7 +312,7 @@ namespace TELIDSensorDemoControl
 
                             if (adc == 0)
                                 break;
-                            var ActiveCalibration = Variable.Calibration as CustomControls.SensorControls.T412RfMicronCalibrationValues;
+                            var ActiveCalibration = control.Calibration as CustomControls.SensorControls.T412RfMicronCalibrationValues;
                             calcValue = ActiveCalibration.TEMP2 - ActiveCalibration.TEMP1;
 
                             calcValue /= (ActiveCalibration.CODE2 - ActiveCalibration.CODE1);
@@ -329,7 +329,7 @@ namespace TELIDSensorDemoControl
                             calcValue = GetTemperatureNewUnit(calcValue);
                             calcValue = RoundValue(calcValue, null, ndig, 0, 1);
                             
-                            Variable.AddNewValues(new double[] { calcValue }, m_beepEnabled);
+                            control.AddNewValues(new double[] { calcValue }, m_beepEnabled);
                             TracerLogResults(new double[] { calcValue });
                             StartValueLEDStoryboard();
                         }
@@ -347,8 +347,8 @@ namespace TELIDSensorDemoControl
                         }
                         microsensys.DevTools.Tracer.WriteLine(microsensys.DevTools.Converter.HEXString.FromByteArray(_response, " "));
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Battery, 0, Variable?.TELID_UHF_ProductInfo);
-                        if (Variable != null)
+                             (int)ModeDescriptions.Index.Battery, 0, control?.TELID_UHF_ProductInfo);
+                        if (control != null)
                         {
                             Int16 RawTemp = 0;
 
@@ -365,7 +365,7 @@ namespace TELIDSensorDemoControl
                             calcValue = calcValue * 1.8;
                             calcValue = RoundValue(calcValue, null, ndig, 0, 2);
 
-                            Variable.AddNewValues(new double[] { calcValue }, m_beepEnabled);
+                            control.AddNewValues(new double[] { calcValue }, m_beepEnabled);
                             TracerLogResults(new double[] { calcValue });
                             StartValueLEDStoryboard();
                         }
@@ -387,8 +387,8 @@ namespace TELIDSensorDemoControl
                             return;
                         }
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Temperature, 2, Variable?.TELID_UHF_ProductInfo);
-                        if (Variable != null)
+                             (int)ModeDescriptions.Index.Temperature, 2, control?.TELID_UHF_ProductInfo);
+                        if (control != null)
                         {
                             Int16 RawTemp = 0;
 
@@ -407,7 +407,7 @@ namespace TELIDSensorDemoControl
                             // ndig = 1
                             calcValue = RoundValue(calcValue, null, ndig, 0, 1);
 
-                            Variable.AddNewValues(new double[] { calcValue }, m_beepEnabled);
+                            control.AddNewValues(new double[] { calcValue }, m_beepEnabled);
                             TracerLogResults(new double[] { calcValue });
                             StartValueLEDStoryboard();
                         }
@@ -434,12 +434,12 @@ namespace TELIDSensorDemoControl
                             return;
                         }
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Temperature, 2, Variable?.TELID_UHF_ProductInfo);
-                        if (Variable != null)
+                             (int)ModeDescriptions.Index.Temperature, 2, control?.TELID_UHF_ProductInfo);
+                        if (control != null)
                         {
                             try
                             {
-                                Variable.SetNewTextRocky(string.Format("{0:X2}{1:X2}", _response[2], _response[3]));
+                                control.SetNewTextRocky(string.Format("{0:X2}{1:X2}", _response[2], _response[3]));
                             }
                             catch
                             {
@@ -461,7 +461,7 @@ namespace TELIDSensorDemoControl
                             // ndig = 1
                             calcValue = RoundValue(calcValue, null, ndig, 0, 1);
 
-                            Variable.AddNewValues(new double[] { calcValue }, m_beepEnabled);
+                            control.AddNewValues(new double[] { calcValue }, m_beepEnabled);
                             TracerLogResults(new double[] { calcValue });
                             StartValueLEDStoryboard();
                         }
@@ -488,12 +488,12 @@ namespace TELIDSensorDemoControl
                             return;
                         }
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Battery, 2, Variable?.TELID_UHF_ProductInfo);
-                        if (Variable != null)
+                             (int)ModeDescriptions.Index.Battery, 2, control?.TELID_UHF_ProductInfo);
+                        if (control != null)
                         {
                             try
                             {
-                                Variable.SetNewTextRocky(string.Format("{0:X2}{1:X2}", _response[2], _response[3]));
+                                control.SetNewTextRocky(string.Format("{0:X2}{1:X2}", _response[2], _response[3]));
                             }
                             catch
                             {
@@ -506,7 +506,7 @@ namespace TELIDSensorDemoControl
 
                             calcValue = RoundValue(calcValue, null, ndig, 0, 4);
 
-                            Variable.AddNewValues(new double[] { calcValue }, m_beepEnabled);
+                            control.AddNewValues(new double[] { calcValue }, m_beepEnabled);
                             TracerLogResults(new double[] { calcValue });
                             StartValueLEDStoryboard();
                         }
@@ -532,8 +532,8 @@ namespace TELIDSensorDemoControl
                             return;
                         }
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Battery, 2, Variable?.TELID_UHF_ProductInfo);
-                        if (Variable != null)
+                             (int)ModeDescriptions.Index.Battery, 2, control?.TELID_UHF_ProductInfo);
+                        if (control != null)
                         {
                             int RawValue = _response[10] * 256 + _response[11];
                             if (RawValue == 0)
@@ -546,7 +546,7 @@ namespace TELIDSensorDemoControl
                             calcValue = RawValue / 2048.0;
                             calcValue = RoundValue(calcValue, null, ndig, 0, 1);
 
-                            Variable.AddNewValues(new double[] { calcValue, double.NaN }, m_beepEnabled);
+                            control.AddNewValues(new double[] { calcValue, double.NaN }, m_beepEnabled);
                             TracerLogResults(new double[] { calcValue });
                             StartValueLEDStoryboard();
                         }
@@ -576,8 +576,8 @@ namespace TELIDSensorDemoControl
                             return;
                         }
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Battery, 2, Variable?.TELID_UHF_ProductInfo);
-                        if (Variable != null)
+                             (int)ModeDescriptions.Index.Battery, 2, control?.TELID_UHF_ProductInfo);
+                        if (control != null)
                         {
                             Int16 RawTemp = 0;
 
@@ -598,7 +598,7 @@ namespace TELIDSensorDemoControl
                             // ndig = 1
                             calcValue = RoundValue(calcValue, null, ndig, 0, 1);
 
-                            Variable.AddNewValues(new double[] { double.NaN, calcValue }, m_beepEnabled);
+                            control.AddNewValues(new double[] { double.NaN, calcValue }, m_beepEnabled);
                             TracerLogResults(new double[] { calcValue });
                             StartValueLEDStoryboard();
                         }
@@ -624,12 +624,12 @@ namespace TELIDSensorDemoControl
                             return;
                         }
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Environment, 2, Variable?.TELID_UHF_ProductInfo);
-                        if (Variable != null)
+                             (int)ModeDescriptions.Index.Environment, 2, control?.TELID_UHF_ProductInfo);
+                        if (control != null)
                         {
                             try
                             {
-                                Variable.SetNewTextRocky(string.Format("{0:X2}{1:X2}{2:X2}", _response[6], _response[7], _response[8]));
+                                control.SetNewTextRocky(string.Format("{0:X2}{1:X2}{2:X2}", _response[6], _response[7], _response[8]));
                             }
                             catch
                             {
@@ -642,7 +642,7 @@ namespace TELIDSensorDemoControl
                             calcValue = RawValue;
                             calcValue = RoundValue(calcValue, null, ndig, 0, 1);
 
-                            Variable.AddNewValues(new double[] { calcValue }, m_beepEnabled);
+                            control.AddNewValues(new double[] { calcValue }, m_beepEnabled);
                             TracerLogResults(new double[] { calcValue });
                             StartValueLEDStoryboard();
                         }
@@ -670,12 +670,12 @@ namespace TELIDSensorDemoControl
                                 break;
 
                             var ndig = m_Settings.GetDecimalDigits_UHF(
-                                 (int)ModeDescriptions.Index.Temperature, 2, Variable?.TELID_UHF_ProductInfo);
-                            if (Variable != null)
+                                 (int)ModeDescriptions.Index.Temperature, 2, control?.TELID_UHF_ProductInfo);
+                            if (control != null)
                             {
                                 try
                                 {
-                                    Variable.SetNewTextRocky(string.Format("{0:X2}{1:X2}{2:X2}", _response[4], _response[5], _response[6]));
+                                    control.SetNewTextRocky(string.Format("{0:X2}{1:X2}{2:X2}", _response[4], _response[5], _response[6]));
                                 }
                                 catch
                                 {
@@ -697,7 +697,7 @@ namespace TELIDSensorDemoControl
                                     measurements[axis] = RoundValue(measurements[axis], null, ndig, axis, 1);
                                 }
 
-                                Variable.AddNewValues(measurements, m_beepEnabled);
+                                control.AddNewValues(measurements, m_beepEnabled);
                                 TracerLogResults(measurements);
                                 StartValueLEDStoryboard();
                             }
@@ -735,9 +735,9 @@ namespace TELIDSensorDemoControl
                             return;
                         }
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Environment, 2, Variable?.TELID_UHF_ProductInfo);
-                        var ActiveCalibration = Variable?.Calibration as CustomControls.SensorControls.BME280CalibrationValues;
-                        if (Variable != null && Variable.Calibration is CustomControls.SensorControls.BME280CalibrationValues && ActiveCalibration != null && ActiveCalibration.IsValid)
+                             (int)ModeDescriptions.Index.Environment, 2, control?.TELID_UHF_ProductInfo);
+                        var ActiveCalibration = control?.Calibration as CustomControls.SensorControls.BME280CalibrationValues;
+                        if (control != null && control.Calibration is CustomControls.SensorControls.BME280CalibrationValues && ActiveCalibration != null && ActiveCalibration.IsValid)
                         {
                             // Temperature
                             int rawTemperature = _response[6] * 65536 + _response[7] * 256 + (_response[8] & 0xF0);
@@ -787,7 +787,7 @@ namespace TELIDSensorDemoControl
                                 measurements[0] = RoundValue(temperature, null, ndig, 0, 1);
                                 measurements[1] = RoundValue(humidity, null, ndig, 1, 0);
                                 measurements[2] = GetPressureNewUnit(pressure / 100.0, null, ndig, 2);
-                                Variable.AddNewValues(measurements, m_beepEnabled);
+                                control.AddNewValues(measurements, m_beepEnabled);
                                 TracerLogResults(measurements);
                             }
                             if (Tag_UID.ProductCode == 'C')
@@ -795,7 +795,7 @@ namespace TELIDSensorDemoControl
                                 double[] measurements = new double[2];
                                 measurements[0] = RoundValue(temperature, null, ndig, 0, 1);
                                 measurements[1] = RoundValue(humidity, null, ndig, 1, 0);
-                                Variable.AddNewValues(measurements, m_beepEnabled);
+                                control.AddNewValues(measurements, m_beepEnabled);
                                 TracerLogResults(measurements);
                             }
                             if (Tag_UID.ProductCode == 'D')
@@ -803,7 +803,7 @@ namespace TELIDSensorDemoControl
                                 double[] measurements = new double[2];
                                 measurements[0] = GetPressureNewUnit(pressure / 100.0, null, ndig, 1);
                                 measurements[1] = RoundValue(temperature, null, ndig, 0, 1);
-                                Variable.AddNewValues(measurements, m_beepEnabled);
+                                control.AddNewValues(measurements, m_beepEnabled);
                                 TracerLogResults(measurements);
                             }
                             StartValueLEDStoryboard();
@@ -830,12 +830,12 @@ namespace TELIDSensorDemoControl
                             return;
                         }
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Light, 1, Variable?.TELID_UHF_ProductInfo);
-                        if (Variable != null)
+                             (int)ModeDescriptions.Index.Light, 1, control?.TELID_UHF_ProductInfo);
+                        if (control != null)
                         {
                             try
                             {
-                                Variable.SetNewTextRocky(string.Format("{0:X2}{1:X2}", _response[10], _response[11]));
+                                control.SetNewTextRocky(string.Format("{0:X2}{1:X2}", _response[10], _response[11]));
                             }
                             catch
                             {
@@ -847,7 +847,7 @@ namespace TELIDSensorDemoControl
 
                             calcValue = RoundValue(calcValue, null, ndig, 0, 0);
 
-                            Variable.AddNewValues(new double[] { calcValue }, m_beepEnabled);
+                            control.AddNewValues(new double[] { calcValue }, m_beepEnabled);
                             TracerLogResults(new double[] { calcValue });
                             StartValueLEDStoryboard();
                         }
@@ -873,12 +873,12 @@ namespace TELIDSensorDemoControl
                             return;
                         }
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Light, 2, Variable?.TELID_UHF_ProductInfo);
-                        if (Variable != null)
+                             (int)ModeDescriptions.Index.Light, 2, control?.TELID_UHF_ProductInfo);
+                        if (control != null)
                         {
                             try
                             {
-                                Variable.SetNewTextRocky(string.Format("{0:X2}{1:X2}", _response[10], _response[11]));
+                                control.SetNewTextRocky(string.Format("{0:X2}{1:X2}", _response[10], _response[11]));
                             }
                             catch
                             {
@@ -897,7 +897,7 @@ namespace TELIDSensorDemoControl
 
                             calcValue = RoundValue(calcValue, null, ndig, 0, 1);
 
-                            Variable.AddNewValues(new double[] { calcValue }, m_beepEnabled);
+                            control.AddNewValues(new double[] { calcValue }, m_beepEnabled);
                             TracerLogResults(new double[] { calcValue });
                             StartValueLEDStoryboard();
                         }
@@ -923,12 +923,12 @@ namespace TELIDSensorDemoControl
                             return;
                         }
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Light, 1, Variable?.TELID_UHF_ProductInfo);
-                        if (Variable != null)
+                             (int)ModeDescriptions.Index.Light, 1, control?.TELID_UHF_ProductInfo);
+                        if (control != null)
                         {
                             try
                             {
-                                Variable.SetNewTextRocky(string.Format("{0:X2}{1:X2}", _response[10], _response[11]));
+                                control.SetNewTextRocky(string.Format("{0:X2}{1:X2}", _response[10], _response[11]));
                             }
                             catch
                             {
@@ -944,7 +944,7 @@ namespace TELIDSensorDemoControl
                             calcValue *= value;
                             calcValue = RoundValue(calcValue, null, ndig, 0, 0);
 
-                            Variable.AddNewValues(new double[] { calcValue, double.NaN }, m_beepEnabled);
+                            control.AddNewValues(new double[] { calcValue, double.NaN }, m_beepEnabled);
                             TracerLogResults(new double[] { calcValue });
                             StartValueLEDStoryboard();
                         }
@@ -971,12 +971,12 @@ namespace TELIDSensorDemoControl
                             return;
                         }
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Light, 2, Variable?.TELID_UHF_ProductInfo);
-                        if (Variable != null)
+                             (int)ModeDescriptions.Index.Light, 2, control?.TELID_UHF_ProductInfo);
+                        if (control != null)
                         {
                             try
                             {
-                                Variable.SetNewTextRocky(string.Format("{0:X2}{1:X2}", _response[10], _response[11]));
+                                control.SetNewTextRocky(string.Format("{0:X2}{1:X2}", _response[10], _response[11]));
                             }
                             catch
                             {
@@ -992,7 +992,7 @@ namespace TELIDSensorDemoControl
 
                             calcValue = RoundValue(calcValue, null, ndig, 0, 1);
 
-                            Variable.AddNewValues(new double[] { double.NaN, calcValue }, m_beepEnabled);
+                            control.AddNewValues(new double[] { double.NaN, calcValue }, m_beepEnabled);
                             TracerLogResults(new double[] { calcValue });
                             StartValueLEDStoryboard();
                         }
@@ -1010,10 +1010,10 @@ namespace TELIDSensorDemoControl
                         }
                         microsensys.DevTools.Tracer.WriteLine(microsensys.DevTools.Converter.HEXString.FromByteArray(_response, " "));
 
-                        if (Variable != null)
+                        if (control != null)
                         {
-                            Variable.T441_TBytes = new byte[3];
-                            Array.Copy(_response, Variable.T441_TBytes, 3);
+                            control.T441_TBytes = new byte[3];
+                            Array.Copy(_response, control.T441_TBytes, 3);
                         }
                         break;
                     }
@@ -1028,17 +1028,17 @@ namespace TELIDSensorDemoControl
 
                         }
                         microsensys.DevTools.Tracer.WriteLine(microsensys.DevTools.Converter.HEXString.FromByteArray(_response, " "));
-                        if (Variable != null && Variable.T441_TBytes == null)
+                        if (control != null && control.T441_TBytes == null)
                         {
                             throw new Exception("Temp bytes not read!");
 
                         }
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Pressure, 0, Variable?.TELID_UHF_ProductInfo);
-                        var ActiveCalibration = Variable?.Calibration as CustomControls.SensorControls.MSxxxx_CalibrationValues;
-                        if (Variable != null && Variable.Calibration is CustomControls.SensorControls.MSxxxx_CalibrationValues && ActiveCalibration != null && ActiveCalibration.IsValid)
+                             (int)ModeDescriptions.Index.Pressure, 0, control?.TELID_UHF_ProductInfo);
+                        var ActiveCalibration = control?.Calibration as CustomControls.SensorControls.MSxxxx_CalibrationValues;
+                        if (control != null && control.Calibration is CustomControls.SensorControls.MSxxxx_CalibrationValues && ActiveCalibration != null && ActiveCalibration.IsValid)
                         {
-                            uint TxByteTemperatures = Variable.T441_TBytes[0] * 65536u + Variable.T441_TBytes[1] * 256u + Variable.T441_TBytes[2];
+                            uint TxByteTemperatures = control.T441_TBytes[0] * 65536u + control.T441_TBytes[1] * 256u + control.T441_TBytes[2];
                             uint TxReceived = _response[0] * 65536u + _response[1] * 256u + _response[2];
                             var tempDeltaT = (int)(TxReceived - ActiveCalibration.C5 * Math.Pow(2, 8));
                             var temperatureInDeciDegr = (int)(2000 + tempDeltaT * (ActiveCalibration.C6 / Math.Pow(2, 23)));
@@ -1073,7 +1073,7 @@ namespace TELIDSensorDemoControl
 
                             measurements[0] = GetPressureNewUnit(pressure / 100.0, null, ndig, 0);
 
-                            Variable.AddNewValues(measurements, m_beepEnabled);
+                            control.AddNewValues(measurements, m_beepEnabled);
                             TracerLogResults(measurements);
                             StartValueLEDStoryboard();
                         }
@@ -1090,17 +1090,17 @@ namespace TELIDSensorDemoControl
 
                         }
                         microsensys.DevTools.Tracer.WriteLine(microsensys.DevTools.Converter.HEXString.FromByteArray(_response, " "));
-                        if (Variable != null && Variable.T441_TBytes == null)
+                        if (control != null && control.T441_TBytes == null)
                         {
                             throw new Exception("Temp bytes not read!");
 
                         }
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Pressure, 0, Variable?.TELID_UHF_ProductInfo);
-                        var ActiveCalibration = Variable?.Calibration as CustomControls.SensorControls.MSxxxx_CalibrationValues;
-                        if (Variable != null && Variable.Calibration is CustomControls.SensorControls.MSxxxx_CalibrationValues && ActiveCalibration != null && ActiveCalibration.IsValid)
+                             (int)ModeDescriptions.Index.Pressure, 0, control?.TELID_UHF_ProductInfo);
+                        var ActiveCalibration = control?.Calibration as CustomControls.SensorControls.MSxxxx_CalibrationValues;
+                        if (control != null && control.Calibration is CustomControls.SensorControls.MSxxxx_CalibrationValues && ActiveCalibration != null && ActiveCalibration.IsValid)
                         {
-                            uint TxByteTemperatures = Variable.T441_TBytes[0] * 65536u + Variable.T441_TBytes[1] * 256u + Variable.T441_TBytes[2];
+                            uint TxByteTemperatures = control.T441_TBytes[0] * 65536u + control.T441_TBytes[1] * 256u + control.T441_TBytes[2];
                             uint TxReceived = _response[0] * 65536u + _response[1] * 256u + _response[2];
                             var tempDeltaT = (int)(TxReceived - ActiveCalibration.C5 * Math.Pow(2, 8));
                             var temperatureInDeciDegr = (int)(2000 + tempDeltaT * (ActiveCalibration.C6 / Math.Pow(2, 23)));
@@ -1133,7 +1133,7 @@ namespace TELIDSensorDemoControl
                             int pressure = (int)((TxByteTemperatures * tempSense / Math.Pow(2, 21) - tempOffset) / Math.Pow(2, 15));
                             measurements[0] = GetPressureNewUnit(pressure / 100.0, null, ndig, 0);
 
-                            Variable.AddNewValues(measurements, m_beepEnabled);
+                            control.AddNewValues(measurements, m_beepEnabled);
                             TracerLogResults(measurements);
                             StartValueLEDStoryboard();
                         }
@@ -1150,17 +1150,17 @@ namespace TELIDSensorDemoControl
 
                         }
                         microsensys.DevTools.Tracer.WriteLine(microsensys.DevTools.Converter.HEXString.FromByteArray(_response, " "));
-                        if (Variable != null && Variable.T441_TBytes == null)
+                        if (control != null && control.T441_TBytes == null)
                         {
                             throw new Exception("Temp bytes not read!");
 
                         }
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Pressure, 0, Variable?.TELID_UHF_ProductInfo);
-                        var ActiveCalibration = Variable?.Calibration as CustomControls.SensorControls.MSxxxx_CalibrationValues;
-                        if (Variable != null && Variable.Calibration is CustomControls.SensorControls.MSxxxx_CalibrationValues && ActiveCalibration != null && ActiveCalibration.IsValid)
+                             (int)ModeDescriptions.Index.Pressure, 0, control?.TELID_UHF_ProductInfo);
+                        var ActiveCalibration = control?.Calibration as CustomControls.SensorControls.MSxxxx_CalibrationValues;
+                        if (control != null && control.Calibration is CustomControls.SensorControls.MSxxxx_CalibrationValues && ActiveCalibration != null && ActiveCalibration.IsValid)
                         {
-                            uint TxByteTemperatures = Variable.T441_TBytes[0] * 65536u + Variable.T441_TBytes[1] * 256u + Variable.T441_TBytes[2];
+                            uint TxByteTemperatures = control.T441_TBytes[0] * 65536u + control.T441_TBytes[1] * 256u + control.T441_TBytes[2];
 
                             uint TxReceived = _response[0] * 65536u + _response[1] * 256u + _response[2];
                             var tempDeltaT = (int)(TxReceived - ActiveCalibration.C5 * Math.Pow(2, 8));
@@ -1202,7 +1202,7 @@ namespace TELIDSensorDemoControl
                             int pressure = (int)((TxByteTemperatures * tempSense / Math.Pow(2, 21) - tempOffset) / Math.Pow(2, 15));
                             measurements[0] = GetPressureNewUnit(pressure / 10.0, null, ndig, 0);
 
-                            Variable.AddNewValues(measurements, m_beepEnabled);
+                            control.AddNewValues(measurements, m_beepEnabled);
                             TracerLogResults(measurements);
                             StartValueLEDStoryboard();
                         }
@@ -1219,17 +1219,17 @@ namespace TELIDSensorDemoControl
 
                         }
                         microsensys.DevTools.Tracer.WriteLine(microsensys.DevTools.Converter.HEXString.FromByteArray(_response, " "));
-                        if (Variable != null && Variable.T441_TBytes == null)
+                        if (control != null && control.T441_TBytes == null)
                         {
                             throw new Exception("Temp bytes not read!");
 
                         }
                         var ndig = m_Settings.GetDecimalDigits_UHF(
-                             (int)ModeDescriptions.Index.Pressure, 0, Variable?.TELID_UHF_ProductInfo);
-                        var ActiveCalibration = Variable?.Calibration as CustomControls.SensorControls.MSxxxx_CalibrationValues;
-                        if (Variable != null && Variable.Calibration is CustomControls.SensorControls.MSxxxx_CalibrationValues && ActiveCalibration != null && ActiveCalibration.IsValid)
+                             (int)ModeDescriptions.Index.Pressure, 0, control?.TELID_UHF_ProductInfo);
+                        var ActiveCalibration = control?.Calibration as CustomControls.SensorControls.MSxxxx_CalibrationValues;
+                        if (control != null && control.Calibration is CustomControls.SensorControls.MSxxxx_CalibrationValues && ActiveCalibration != null && ActiveCalibration.IsValid)
                         {
-                            uint TxByteTemperatures = Variable.T441_TBytes[0] * 65536u + Variable.T441_TBytes[1] * 256u + Variable.T441_TBytes[2];
+                            uint TxByteTemperatures = control.T441_TBytes[0] * 65536u + control.T441_TBytes[1] * 256u + control.T441_TBytes[2];
                             uint TxReceived = _response[0] * 65536u + _response[1] * 256u + _response[2];
                             var tempDeltaT = (int)(TxReceived - ActiveCalibration.C5 * Math.Pow(2, 8));
                             var temperatureInDeciDegr = (int)(2000 + tempDeltaT * (ActiveCalibration.C6 / Math.Pow(2, 23)));
@@ -1270,7 +1270,7 @@ namespace TELIDSensorDemoControl
                             int pressure = (int)((TxByteTemperatures * tempSense / Math.Pow(2, 21) - tempOffset) / Math.Pow(2, 13));
                             measurements[0] = GetPressureNewUnit(pressure / 10.0, null, ndig, 0);
 
-                            Variable.AddNewValues(measurements, m_beepEnabled);
+                            control.AddNewValues(measurements, m_beepEnabled);
                             TracerLogResults(measurements);
                             StartValueLEDStoryboard();
                         }
@@ -1289,7 +1289,7 @@ namespace TELIDSensorDemoControl
                         }
                         microsensys.DevTools.Tracer.WriteLine(microsensys.DevTools.Converter.HEXString.FromByteArray(_response, " "));
                         TELIDSensorDemoControl.Settings.DecimalDigits_UHF ndig = null;
-                        if (Variable != null)
+                        if (control != null)
                         {
                             Int16 RawTemp = 0;
                             RawTemp = (Int16)(_response[2] * 256 + _response[3]);
@@ -1298,7 +1298,7 @@ namespace TELIDSensorDemoControl
 
                             calcValue = RawTemp;
                             calcValue = RoundValue(calcValue, null, ndig, 0, 2);
-                            Variable.AddNewValues(new double[] { calcValue, double.NaN }, m_beepEnabled);
+                            control.AddNewValues(new double[] { calcValue, double.NaN }, m_beepEnabled);
                             TracerLogResults(new double[] { calcValue });
                             StartValueLEDStoryboard();
                         }
@@ -1318,7 +1318,7 @@ namespace TELIDSensorDemoControl
                         }
                         microsensys.DevTools.Tracer.WriteLine(microsensys.DevTools.Converter.HEXString.FromByteArray(_response, " "));
                         TELIDSensorDemoControl.Settings.DecimalDigits_UHF ndig = null;
-                        if (Variable != null)
+                        if (control != null)
                         {
                             Int16 RawTemp = 0;
                             RawTemp = (Int16)(_response[2] * 256 + _response[3]);
@@ -1327,7 +1327,7 @@ namespace TELIDSensorDemoControl
 
                             calcValue = RawTemp;
                             calcValue = RoundValue(calcValue, null, ndig, 0, 2);
-                            Variable.AddNewValues(new double[] { double.NaN, calcValue }, m_beepEnabled);
+                            control.AddNewValues(new double[] { double.NaN, calcValue }, m_beepEnabled);
                             TracerLogResults(new double[] { calcValue });
                             StartValueLEDStoryboard();
                         }
@@ -1345,7 +1345,7 @@ namespace TELIDSensorDemoControl
 
                         }
                         microsensys.DevTools.Tracer.WriteLine(microsensys.DevTools.Converter.HEXString.FromByteArray(_response, " "));
-                        if (Variable != null)
+                        if (control != null)
                         {
                             if ((_response[0] & 0x08) != 0)
                             {
@@ -1355,7 +1355,7 @@ namespace TELIDSensorDemoControl
                             {
                                 calcValue = 0;
                             }
-                            Variable.AddNewValues(new double[] { calcValue, double.NaN }, m_beepEnabled);
+                            control.AddNewValues(new double[] { calcValue, double.NaN }, m_beepEnabled);
                             TracerLogResults(new double[] { calcValue });
                         }
                         break;
@@ -1372,7 +1372,7 @@ namespace TELIDSensorDemoControl
 
                         }
                         microsensys.DevTools.Tracer.WriteLine(microsensys.DevTools.Converter.HEXString.FromByteArray(_response, " "));
-                        if (Variable != null)
+                        if (control != null)
                         {
                             if ((_response[0] & 0x08) != 0)
                             {
@@ -1382,7 +1382,7 @@ namespace TELIDSensorDemoControl
                             {
                                 calcValue = 0;
                             }
-                            Variable.AddNewValues(new double[] { double.NaN, calcValue }, m_beepEnabled);
+                            control.AddNewValues(new double[] { double.NaN, calcValue }, m_beepEnabled);
                             TracerLogResults(new double[] { calcValue });
                         }
                         break;
