@@ -138,14 +138,14 @@ namespace TELIDSensorDemoControl
             if (_data.Length < 3) throw new Exception("Wrong length! Should be at least 3");
             if (_data[0] != 0) throw new Exception("Wrong Phy. Größe! Should be 0");
             if (_data[1] != 0) throw new Exception("Sensor bigger than 0 still not implemented!");
-            double[] tempResult = new double[1];
+            double[] result = new double[1];
 
             //temp for another Sensor or own protocol
-            tempResult[0] = Convert.ToDouble(_data[2]);
+            result[0] = Convert.ToDouble(_data[2]);
 
-            TracerLogResults(tempResult);
+            TracerLogResults(result);
 
-            return tempResult;
+            return result;
         }
 
         private double[] getSensor_1(byte[] _data)
@@ -155,7 +155,7 @@ namespace TELIDSensorDemoControl
             if (_data[0] != 1) throw new Exception("Wrong Phy. Größe! Should be 1");
             if (_data[1] > 0x01 && _data[1] < 0x80) throw new Exception("Sensor in range 0x02-0x7F still not implemented!");
             if (_data[1] > 0x80) throw new Exception("Sensor bigger than 0x80 still not implemented!");
-            double[] tempResult = new double[1];
+            double[] result = new double[1];
 
             ushort temp = (ushort)((_data[2] * 256) + _data[3]);
 
@@ -168,14 +168,14 @@ namespace TELIDSensorDemoControl
                     {
                         temp >>= 4;
                         temp &= 0x7ff;
-                        tempResult[0] = GetTemperatureNewUnit((temp - 2048) * 0.0625);
-                        tempResult[0] = RoundValue(tempResult[0], digits, null, 0, 1);
+                        result[0] = GetTemperatureNewUnit((temp - 2048) * 0.0625);
+                        result[0] = RoundValue(result[0], digits, null, 0, 1);
                     }
                     else
                     {
                         temp >>= 4;
-                        tempResult[0] = GetTemperatureNewUnit(temp * 0.0625);
-                        tempResult[0] = RoundValue(tempResult[0], digits, null, 0, 1);
+                        result[0] = GetTemperatureNewUnit(temp * 0.0625);
+                        result[0] = RoundValue(result[0], digits, null, 0, 1);
                     }
                     break;
 
@@ -185,14 +185,14 @@ namespace TELIDSensorDemoControl
                         temp--;
                         temp = (ushort)((~temp) & 0x7FFF);
                         temp >>= 4;
-                        tempResult[0] = GetTemperatureNewUnit(-(temp * 0.125));
-                        tempResult[0] = RoundValue(tempResult[0], digits, null, 0, 1);
+                        result[0] = GetTemperatureNewUnit(-(temp * 0.125));
+                        result[0] = RoundValue(result[0], digits, null, 0, 1);
                     }
                     else
                     {
                         temp = (ushort)((temp & 0x7FFF) >> 4);
-                        tempResult[0] = GetTemperatureNewUnit(temp * 0.125);
-                        tempResult[0] = RoundValue(tempResult[0], digits, null, 0, 1);
+                        result[0] = GetTemperatureNewUnit(temp * 0.125);
+                        result[0] = RoundValue(result[0], digits, null, 0, 1);
                     }
                     break;
 
@@ -201,21 +201,21 @@ namespace TELIDSensorDemoControl
                     {
                         temp >>= 4;
                         temp &= 0x7ff;
-                        tempResult[0] = GetTemperatureNewUnit((temp - 2048) * 0.0625);
-                        tempResult[0] = RoundValue(tempResult[0], digits, null, 0, 1);
+                        result[0] = GetTemperatureNewUnit((temp - 2048) * 0.0625);
+                        result[0] = RoundValue(result[0], digits, null, 0, 1);
                     }
                     else
                     {
                         temp >>= 4;
-                        tempResult[0] = GetTemperatureNewUnit(temp * 0.0625);
-                        tempResult[0] = RoundValue(tempResult[0], digits, null, 0, 1);
+                        result[0] = GetTemperatureNewUnit(temp * 0.0625);
+                        result[0] = RoundValue(result[0], digits, null, 0, 1);
                     }
                     break;
             }
 
-            TracerLogResults(tempResult);
+            TracerLogResults(result);
 
-            return tempResult;
+            return result;
         }
 
         private double[] getSensor_3(byte[] _data)
@@ -223,13 +223,13 @@ namespace TELIDSensorDemoControl
             Tracer.WriteLine("getSensor_3");
             if (_data.Length != 6) throw new Exception("Wrong length! Should be 6");
             if (_data[0] != 3) throw new Exception("Wrong Phy. Größe! Should be 3");
-            double[] tempResult;
+            double[] result;
             switch (_data[1])
             {
                 case 0x00://TELID341 Sensiron Humidity and Temp
                 case 0x80://TELID681 Sensiron Humidity and Temp
                     {
-                        tempResult = new double[2];
+                        result = new double[2];
                         DecimalDigits digits = m_Settings.GetDecimalDigits(_data[0], _data[1], m_temporalControl.TELID_HF_BytesCodes);
                         ushort temp;
                         switch (_data[1])
@@ -237,28 +237,28 @@ namespace TELIDSensorDemoControl
                             case 0x00://TELID341 Sensiron Humidity and Temp
                                 temp = (ushort)((_data[4] * 256) + _data[5]);
                                 temp &= 0xFFFC;
-                                tempResult[0] = (-6.0 + (125.0 * (temp / Math.Pow(2, 16))));
-                                tempResult[0] = RoundValue(tempResult[0], digits, null, 0, 1);
+                                result[0] = (-6.0 + (125.0 * (temp / Math.Pow(2, 16))));
+                                result[0] = RoundValue(result[0], digits, null, 0, 1);
 
                                 temp = (ushort)((_data[2] * 256) + _data[3]);
                                 temp &= 0xFFFC;
-                                tempResult[1] = GetTemperatureNewUnit(-46.85 + (175.72 * (temp / Math.Pow(2, 16))));
-                                tempResult[1] = RoundValue(tempResult[1], digits, null, 1, 1);
+                                result[1] = GetTemperatureNewUnit(-46.85 + (175.72 * (temp / Math.Pow(2, 16))));
+                                result[1] = RoundValue(result[1], digits, null, 1, 1);
                                 break;
 
                             case 0x80://TELID681 Sensiron Humidity and Temp
                                 temp = (ushort)((_data[4] * 256) + _data[5]);
-                                tempResult[0] = (100.0 * (temp / Math.Pow(2, 16)));
-                                tempResult[0] = RoundValue(tempResult[0], digits, null, 0, 1);
+                                result[0] = (100.0 * (temp / Math.Pow(2, 16)));
+                                result[0] = RoundValue(result[0], digits, null, 0, 1);
 
                                 temp = (ushort)((_data[2] * 256) + _data[3]);
-                                tempResult[1] = GetTemperatureNewUnit(-45.0 + (175.0 * (temp / Math.Pow(2, 16))));
-                                tempResult[1] = RoundValue(tempResult[1], digits, null, 1, 1);
+                                result[1] = GetTemperatureNewUnit(-45.0 + (175.0 * (temp / Math.Pow(2, 16))));
+                                result[1] = RoundValue(result[1], digits, null, 1, 1);
                                 break;
                         }
 
-                        TracerLogResults(tempResult);
-                        return tempResult;
+                        TracerLogResults(result);
+                        return result;
                     }
 
                 default:
@@ -275,7 +275,7 @@ namespace TELIDSensorDemoControl
             if (_data[1] > 0x80) throw new Exception("Sensor bigger than 2 still not implemented!");
 
             DecimalDigits digits = m_Settings.GetDecimalDigits(_data[0], _data[1], m_temporalControl.TELID_HF_BytesCodes);
-            double[] tempResult = new double[2];
+            double[] result = new double[2];
 
             switch (_data[1])
             {
@@ -333,11 +333,11 @@ namespace TELIDSensorDemoControl
                                                 temperature = temperature - T2;
                                                 OFF = OFF - OFF2;
                                                 SENS = SENS - SENS2;
-                                                tempResult[1] = GetTemperatureNewUnit(temperature / 100.0);
-                                                tempResult[1] = RoundValue(tempResult[1], digits, null, 1, 1);
+                                                result[1] = GetTemperatureNewUnit(temperature / 100.0);
+                                                result[1] = RoundValue(result[1], digits, null, 1, 1);
 
                                                 P = (int)((((long)adc_P * SENS) / Math.Pow(2, 21) - OFF) / Math.Pow(2, 15));
-                                                tempResult[0] = GetPressureNewUnit(P / 100.0, digits, null, 0);
+                                                result[0] = GetPressureNewUnit(P / 100.0, digits, null, 0);
                                                 break;
 
                                             case 0x21:
@@ -364,11 +364,11 @@ namespace TELIDSensorDemoControl
                                                 temperature = temperature - T2;
                                                 OFF = OFF - OFF2;
                                                 SENS = SENS - SENS2;
-                                                tempResult[1] = GetTemperatureNewUnit(temperature / 100.0);
-                                                tempResult[1] = RoundValue(tempResult[1], digits, null, 1, 1);
+                                                result[1] = GetTemperatureNewUnit(temperature / 100.0);
+                                                result[1] = RoundValue(result[1], digits, null, 1, 1);
 
                                                 P = (int)((((long)adc_P * SENS) / Math.Pow(2, 21) - OFF) / Math.Pow(2, 15));
-                                                tempResult[0] = GetPressureNewUnit(P / 100.0, digits, null, 0);
+                                                result[0] = GetPressureNewUnit(P / 100.0, digits, null, 0);
                                                 break;
 
                                             case 0x22:
@@ -394,11 +394,11 @@ namespace TELIDSensorDemoControl
                                                 temperature = temperature - T2;
                                                 OFF = OFF - OFF2;
                                                 SENS = SENS - SENS2;
-                                                tempResult[1] = GetTemperatureNewUnit(temperature / 100.0);
-                                                tempResult[1] = RoundValue(tempResult[1], digits, null, 1, 1);
+                                                result[1] = GetTemperatureNewUnit(temperature / 100.0);
+                                                result[1] = RoundValue(result[1], digits, null, 1, 1);
 
                                                 P = (int)((((long)adc_P * SENS) / Math.Pow(2, 21) - OFF) / Math.Pow(2, 15));
-                                                tempResult[0] = GetPressureNewUnit(P / 10.0, digits, null, 0);
+                                                result[0] = GetPressureNewUnit(P / 10.0, digits, null, 0);
                                                 break;
 
                                             case 0x23:
@@ -424,11 +424,11 @@ namespace TELIDSensorDemoControl
                                                 temperature = temperature - T2;
                                                 OFF = OFF - OFF2;
                                                 SENS = SENS - SENS2;
-                                                tempResult[1] = GetTemperatureNewUnit(temperature / 100.0);
-                                                tempResult[1] = RoundValue(tempResult[1], digits, null, 1, 1);
+                                                result[1] = GetTemperatureNewUnit(temperature / 100.0);
+                                                result[1] = RoundValue(result[1], digits, null, 1, 1);
 
                                                 P = (int)((((long)adc_P * SENS) / Math.Pow(2, 21) - OFF) / Math.Pow(2, 15));
-                                                tempResult[0] = GetPressureNewUnit(P / 10.0, digits, null, 0);
+                                                result[0] = GetPressureNewUnit(P / 10.0, digits, null, 0);
                                                 break;
 
                                             default:
@@ -459,11 +459,11 @@ namespace TELIDSensorDemoControl
                                         temperature = temperature - T2;
                                         OFF = OFF - OFF2;
                                         SENS = SENS - SENS2;
-                                        tempResult[1] = GetTemperatureNewUnit(temperature / 100.0);
-                                        tempResult[1] = RoundValue(tempResult[1], digits, null, 1, 1);
+                                        result[1] = GetTemperatureNewUnit(temperature / 100.0);
+                                        result[1] = RoundValue(result[1], digits, null, 1, 1);
 
                                         P = (int)((((long)adc_P * SENS) / Math.Pow(2, 21) - OFF) / Math.Pow(2, 15));
-                                        tempResult[0] = GetPressureNewUnit(P / 10.0, digits, null, 0);
+                                        result[0] = GetPressureNewUnit(P / 10.0, digits, null, 0);
                                         break;
 
                                     default:
@@ -499,14 +499,14 @@ namespace TELIDSensorDemoControl
 
                             //Obtain modified Raw Data
                             double RawPress = _data[2] * 256 + _data[3];
-                            tempResult[0] = ((RawPress - 16384) * (calib.Pmax - calib.Pmin) / (32768) + calib.Pmin);
-                            tempResult[0] = calib.Amp * tempResult[0] + calib.Offset;
-                            tempResult[0] = RoundValue(tempResult[0], digits, null, 0, 3);
+                            result[0] = ((RawPress - 16384) * (calib.Pmax - calib.Pmin) / (32768) + calib.Pmin);
+                            result[0] = calib.Amp * result[0] + calib.Offset;
+                            result[0] = RoundValue(result[0], digits, null, 0, 3);
 
                             double RawTemp = ((_data[4] * 256 + _data[5]) >> 4);
-                            tempResult[1] = (((RawTemp - 24) * 0.05) + calib.Tmin);
-                            tempResult[1] = GetTemperatureNewUnit(tempResult[1]);
-                            tempResult[1] = RoundValue(tempResult[1], digits, null, 1, 1);
+                            result[1] = (((RawTemp - 24) * 0.05) + calib.Tmin);
+                            result[1] = GetTemperatureNewUnit(result[1]);
+                            result[1] = RoundValue(result[1], digits, null, 1, 1);
                         }
                         else
                         {
@@ -568,13 +568,13 @@ namespace TELIDSensorDemoControl
                                         temperature = temperature - T2;
                                         OFF = OFF - OFF2;
                                         SENS = SENS - SENS2;
-                                        tempResult[1] = GetTemperatureNewUnit(temperature / 100.0);
-                                        tempResult[1] = RoundValue(tempResult[1], digits, null, 1, 1);
+                                        result[1] = GetTemperatureNewUnit(temperature / 100.0);
+                                        result[1] = RoundValue(result[1], digits, null, 1, 1);
 
                                         #endregion
                                         var P = (int)((((adc_P * SENS) / Math.Pow(2, 21)) - OFF) / Math.Pow(2, 13));
 
-                                        tempResult[0] = GetPressureNewUnit(P / 10.0, digits, null, 0);
+                                        result[0] = GetPressureNewUnit(P / 10.0, digits, null, 0);
                                         break;
                                     }
                                 case '1':
@@ -599,13 +599,13 @@ namespace TELIDSensorDemoControl
                                         temperature = temperature - T2;
                                         OFF = OFF - OFF2;
                                         SENS = SENS - SENS2;
-                                        tempResult[1] = GetTemperatureNewUnit(temperature / 100.0);
-                                        tempResult[1] = RoundValue(tempResult[1], digits, null, 1, 1);
+                                        result[1] = GetTemperatureNewUnit(temperature / 100.0);
+                                        result[1] = RoundValue(result[1], digits, null, 1, 1);
 
                                         #endregion
                                         var P = (int)((((adc_P * SENS) / Math.Pow(2, 21)) - OFF) / Math.Pow(2, 15));
 
-                                        tempResult[0] = GetPressureNewUnit(P / 100.0, digits, null, 0);
+                                        result[0] = GetPressureNewUnit(P / 100.0, digits, null, 0);
                                         break;
                                     }
                             }
@@ -620,9 +620,9 @@ namespace TELIDSensorDemoControl
                 default:
                     throw new Exception("Not supported");
             }
-            TracerLogResults(tempResult);
+            TracerLogResults(result);
 
-            return tempResult;
+            return result;
         }
     } // class TELIDUserControl
 } // namespace TELIDSensorDemoControl
