@@ -622,7 +622,7 @@ namespace TELIDSensorDemoControl
                 return;
             }
 
-            commands.Add(new Command("WAIT", new CommandInfo.FixedWaitTime((int)(10 * _readData[14]))));
+            commands.Add(new Command("WAIT", new CommandInfo.FixedWaitTime(10 * _readData[14])));
             commands.Add(new Command("get TELID sensor values", m_RFIDReader.get3000Command(CommandBytes.get_iIDL_Sensor_CMD, CommandBytes.get_iIDL_SensorData_Param)));
 
             if (m_temporalControl.TELID_HF_BytesCodes != null && m_temporalControl.TELID_HF_BytesCodes.ProductCode == 0x20 && m_temporalControl.TELID_HF_BytesCodes.VersionCode == 0x05)

@@ -83,7 +83,7 @@ namespace TELIDSensorDemoControl
                     switch (m_RFIDReader.ConnectionSettings.InterfaceType)
                     {
                         case 868:
-                            stopPollCommand.Add(new Command("Set RF State OFF", m_RFIDReader.getv4Command((byte)0x10, iIDv4.Reader_CMDs.GetSetRFState, new byte[] { 0x10, 0 }), null, new CommandInfo.ErrorHandling(true, true)));
+                            stopPollCommand.Add(new Command("Set RF State OFF", m_RFIDReader.getv4Command(0x10, iIDv4.Reader_CMDs.GetSetRFState, new byte[] { 0x10, 0 }), null, new CommandInfo.ErrorHandling(true, true)));
                             stopPollCommand.Add(new Command("Stopped by user", iIDv4.CMDs.Reader_ReadReaderID()));
                             break;
                         case 1356:
@@ -303,17 +303,17 @@ namespace TELIDSensorDemoControl
                         if ((antSelect & 0x80) != 0)
                         {
                             initSearchCommand.Add(new Command(string.Format("{0}0x{1:X2}", "select IND 0906 Antenna_", antSelect),
-                                m_RFIDReader.getv4Command((byte)0x10, iIDv4.Reader_CMDs.SelectAntenna, new byte[] { iIDv4.StdParams.SET_byte, antSelect, 0x01 })));
+                                m_RFIDReader.getv4Command(0x10, iIDv4.Reader_CMDs.SelectAntenna, new byte[] { iIDv4.StdParams.SET_byte, antSelect, 0x01 })));
                         }
                         else
                         {
                             initSearchCommand.Add(new Command(string.Format("{0}0x{1:X2}", "select IND 0906 Antenna_", antSelect),
-                                m_RFIDReader.getv4Command((byte)0x10, iIDv4.Reader_CMDs.SelectAntenna, new byte[] { iIDv4.StdParams.SET_byte, antSelect })));
+                                m_RFIDReader.getv4Command(0x10, iIDv4.Reader_CMDs.SelectAntenna, new byte[] { iIDv4.StdParams.SET_byte, antSelect })));
                         }
                     }
                 }
 
-                initSearchCommand.Insert(0, new Command("Reader-ID", m_RFIDReader.getv4Command((byte)0x10, iIDv4.Reader_CMDs.GetReaderInformation, iIDv4.StdParams.GET)));
+                initSearchCommand.Insert(0, new Command("Reader-ID", m_RFIDReader.getv4Command(0x10, iIDv4.Reader_CMDs.GetReaderInformation, iIDv4.StdParams.GET)));
                 if (this.IsSearchEnabled)
                 {
                     int maxDurationExpected_ms = m_ReaderInfo.GetMaxReadEpcDuration_ms();
@@ -323,11 +323,11 @@ namespace TELIDSensorDemoControl
                     switch (m_ReaderInfo.SupportedUhfScan)
                     {
                         case UHFScanType.Ant_PC_RSSI:
-                            initSearchCommand.Add(new Command("search for a TELID", m_RFIDReader.getv4Command((byte)0x30, iIDv4.UHF_CMDs.ReadEPCCode, new byte[] { 0x09, 0x01, 0x05 }), new CommandInfo.MaxWaitTime(maxDurationExpected_ms), new CommandInfo.ErrorHandling(true, false)));
+                            initSearchCommand.Add(new Command("search for a TELID", m_RFIDReader.getv4Command(0x30, iIDv4.UHF_CMDs.ReadEPCCode, new byte[] { 0x09, 0x01, 0x05 }), new CommandInfo.MaxWaitTime(maxDurationExpected_ms), new CommandInfo.ErrorHandling(true, false)));
                             break;
                         default:
                         case UHFScanType.Ant_PC:
-                            initSearchCommand.Add(new Command("search for a TELID", m_RFIDReader.getv4Command((byte)0x30, iIDv4.UHF_CMDs.ReadEPCCode, new byte[] { 0x09, 0x01, 0x01 }), new CommandInfo.MaxWaitTime(maxDurationExpected_ms), new CommandInfo.ErrorHandling(true, false)));
+                            initSearchCommand.Add(new Command("search for a TELID", m_RFIDReader.getv4Command(0x30, iIDv4.UHF_CMDs.ReadEPCCode, new byte[] { 0x09, 0x01, 0x01 }), new CommandInfo.MaxWaitTime(maxDurationExpected_ms), new CommandInfo.ErrorHandling(true, false)));
                             break;
                     }
                 }
@@ -335,7 +335,7 @@ namespace TELIDSensorDemoControl
             else
             {
                 // Reader-ID
-                initSearchCommand.Add(new Command("Reader-ID", m_RFIDReader.get3000Command((byte)0xF6, null)));
+                initSearchCommand.Add(new Command("Reader-ID", m_RFIDReader.get3000Command(0xF6, null)));
 
                 if (this.IsSearchEnabled)
                 {
@@ -356,7 +356,7 @@ namespace TELIDSensorDemoControl
             List<Command> initSearchCommand = new List<Command>();
 
             initSearchCommand.Add(new Command("Stop SCRIPT", 
-                m_RFIDReader.getv4Command((byte)0x10, iIDv4.Reader_CMDs.StopScript, iIDv4.StdParams.SET),
+                m_RFIDReader.getv4Command(0x10, iIDv4.Reader_CMDs.StopScript, iIDv4.StdParams.SET),
                 null,
                 new CommandInfo.ErrorHandling(true, true)));
             initSearchCommand.Add(new Command("reader Detected"));

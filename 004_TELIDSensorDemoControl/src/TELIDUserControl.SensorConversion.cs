@@ -368,7 +368,7 @@ namespace TELIDSensorDemoControl
                             lResult[2] = GetTemperatureNewUnit(lResult[2]);
 
 
-                            int P = (int)(((((UInt32)lD1 * SENS) / Math.Pow(2, 21)) - OFF) / Math.Pow(2, 15));
+                            int P = (int)((((lD1 * SENS) / Math.Pow(2, 21)) - OFF) / Math.Pow(2, 15));
 
                             lResult[1] = P / 100.0;
 

@@ -233,7 +233,7 @@ namespace TELIDSensorDemoControl
 
                                         if (control != null)
                                         {
-                                            if (((control as Control4Var).Calibration == null || !((BME280CalibrationValues)(control as Control4Var).Calibration).IsValid))
+                                            if ((control.Calibration == null || !((BME280CalibrationValues)control.Calibration).IsValid))
                                             {
                                                 Tracer.WriteLine("TELID 432 calibration still not read --> Read calibration");
                                                 // first get calibration
@@ -261,7 +261,7 @@ namespace TELIDSensorDemoControl
 
                                         if (control != null)
                                         {
-                                            if ((((control as Control4Var).Calibration == null || !((BME280CalibrationValues)(control as Control4Var).Calibration).IsValid)))
+                                            if (((control.Calibration == null || !((BME280CalibrationValues)control.Calibration).IsValid)))
                                             {
                                                 Tracer.WriteLine("TELID 432 calibration still not read --> Read calibration");
                                                 // first get calibration
@@ -311,7 +311,7 @@ namespace TELIDSensorDemoControl
                                         //first we need to get the config memory --> for calibration values
                                         if (control != null)
                                         {
-                                            if ((((control as Control4Var).Calibration == null || !((BME280CalibrationValues)(control as Control4Var).Calibration).IsValid)))
+                                            if (((control.Calibration == null || !((BME280CalibrationValues)control.Calibration).IsValid)))
                                             {
                                                 Tracer.WriteLine("TELID 492 calibration still not read --> Read calibration");
                                                 // first get calibration
@@ -472,7 +472,7 @@ namespace TELIDSensorDemoControl
 
                                                 Control4Var control2 = findCustomControl_UHF(mssUID.ProductGroup, mssUID.ProductCode, mssUID.ProductVersion, mssUID.SerNum);
 
-                                                if ((control2 as Control4Var).Calibration == null)
+                                                if (control2.Calibration == null)
                                                 {
                                                     customExtendedDirectCommand.AddRange(CommandBytes.getSensor412rfmicronCalib_Params);
                                                     customExtendedDirectCommand.AddRange(tagUii.GetUIIBytes());
@@ -625,7 +625,7 @@ namespace TELIDSensorDemoControl
 
                                         if (control != null)
                                         {
-                                            if ((control as Control4Var).Calibration == null || !((MSxxxx_CalibrationValues)(control as Control4Var).Calibration).IsValid)
+                                            if (control.Calibration == null || !((MSxxxx_CalibrationValues)control.Calibration).IsValid)
                                             {
                                                 Tracer.WriteLine("TELID 432 calibration still not read --> Read calibration");
                                                 commandList.Add(new Command(String.Format("{0}{1}", "TELID441 calib1_", HEXString.FromByteArray(tagUii.GetUIIBytes())), m_RFIDReader.getv4Command(0x30, UHF_CMDs.ExtendedDirectCustomCommands, new byte[] { 0x01, 0x02, 0x02, 0x00, 0x31, 0x04, 0x04, 0xE0, 0x02, 0x2B, 0x0A, 0x20 }), null, new CommandInfo.ErrorHandling(true, true)));

@@ -161,7 +161,7 @@ namespace TELIDSensorDemoControl
                                 }
                                 else // Positive
                                 {
-                                    calcValue = (double)temperatureValue * 0.0625;
+                                    calcValue = temperatureValue * 0.0625;
                                 }
 
                             }
@@ -176,7 +176,7 @@ namespace TELIDSensorDemoControl
                                 }
                                 else // Positive
                                 {
-                                    calcValue = (double)temperatureValue * 0.0625;
+                                    calcValue = temperatureValue * 0.0625;
                                 }
                             }
                             // convert the temperature in selected unit(C/K/F)
@@ -936,7 +936,7 @@ namespace TELIDSensorDemoControl
                             }
                             Int16 RawTemp = 0;
                             RawTemp = (Int16)(_response[10] * 256 + _response[11]);
-                            double value = (Int16)RawTemp;
+                            double value = RawTemp;
                             value *= 2.048 / Math.Pow(2, 16);
 
                             calcValue = Math.Pow(10, 6) / 10.0;

@@ -296,15 +296,15 @@ namespace TELIDSensorDemoControl
             if (m_RFIDReader.ConnectionSettings.InterfaceType == 868)
             {
                 L_closeCommands.Add(new Command("Custom Ext Close"
-                    , m_RFIDReader.getv4Command((byte)0x30, UHF_CMDs.ExtendedDirectCustomCommands
+                    , m_RFIDReader.getv4Command(0x30, UHF_CMDs.ExtendedDirectCustomCommands
                         , new byte[] { 0x01, 0x01 }), null, new ErrorHandling(true, true)));
 
                 L_closeCommands.Add(new Command("Set RF State OFF"
-                    , m_RFIDReader.getv4Command((byte)0x10, Reader_CMDs.GetSetRFState
+                    , m_RFIDReader.getv4Command(0x10, Reader_CMDs.GetSetRFState
                         , new byte[] { 0x10, 0x00 }), null, new ErrorHandling(true, true)));
 
                 L_closeCommands.Add(new Command("Set AutoOff"
-                    , m_RFIDReader.getv4Command((byte)0x10, Reader_CMDs.AutoOffUhf
+                    , m_RFIDReader.getv4Command(0x10, Reader_CMDs.AutoOffUhf
                         , new byte[] { 0x10, m_ReaderInfo.AutoOffValue }), null, new ErrorHandling(true, true)));
 
                 L_closeCommands.Add(new Command("DISPOSE"));
@@ -317,7 +317,7 @@ namespace TELIDSensorDemoControl
                     , CMDs.Reader_ReadReaderID(m_RFIDReader.IsBTDevice), null, new ErrorHandling(true, true)));
 
                 L_closeCommands.Add(new Command("ReSet AutoOff"
-                    , m_RFIDReader.get3000Command((byte)0xF5, new byte[] { m_ReaderInfo.AutoOffValue }), null, new ErrorHandling(true, true)));
+                    , m_RFIDReader.get3000Command(0xF5, new byte[] { m_ReaderInfo.AutoOffValue }), null, new ErrorHandling(true, true)));
 
                 L_closeCommands.Add(new Command("DISPOSE"));
                 Tracer.WriteLine("InterfaceControl sent CMDs to turn off HF Field, reset AutoOff & dispose communication thread");
@@ -457,7 +457,7 @@ namespace TELIDSensorDemoControl
                     L_L4payload[5] = (byte)(L_L4payload.Count - 7);
 
                     _cmd.Bytes.Clear();
-                    _cmd.Bytes.AddRange(m_RFIDReader.getv4Command((byte)0x30, UHF_CMDs.ExtendedDirectCustomCommands, L_L4payload.ToArray()));
+                    _cmd.Bytes.AddRange(m_RFIDReader.getv4Command(0x30, UHF_CMDs.ExtendedDirectCustomCommands, L_L4payload.ToArray()));
                 }
             }
 
