@@ -231,28 +231,28 @@ namespace TELIDSensorDemoControl
                     {
                         result = new double[2];
                         DecimalDigits digits = m_Settings.GetDecimalDigits(_data[0], _data[1], m_temporalControl.TELID_HF_BytesCodes);
-                        ushort temp;
+                        ushort rawValue;
                         switch (_data[1])
                         {
                             case 0x00://TELID341 Sensiron Humidity and Temp
-                                temp = (ushort)((_data[4] * 256) + _data[5]);
-                                temp &= 0xFFFC;
-                                result[0] = (-6.0 + (125.0 * (temp / Math.Pow(2, 16))));
+                                rawValue = (ushort)((_data[4] * 256) + _data[5]);
+                                rawValue &= 0xFFFC;
+                                result[0] = (-6.0 + (125.0 * (rawValue / Math.Pow(2, 16))));
                                 result[0] = RoundValue(result[0], digits, null, 0, 1);
 
-                                temp = (ushort)((_data[2] * 256) + _data[3]);
-                                temp &= 0xFFFC;
-                                result[1] = GetTemperatureNewUnit(-46.85 + (175.72 * (temp / Math.Pow(2, 16))));
+                                rawValue = (ushort)((_data[2] * 256) + _data[3]);
+                                rawValue &= 0xFFFC;
+                                result[1] = GetTemperatureNewUnit(-46.85 + (175.72 * (rawValue / Math.Pow(2, 16))));
                                 result[1] = RoundValue(result[1], digits, null, 1, 1);
                                 break;
 
                             case 0x80://TELID681 Sensiron Humidity and Temp
-                                temp = (ushort)((_data[4] * 256) + _data[5]);
-                                result[0] = (100.0 * (temp / Math.Pow(2, 16)));
+                                rawValue = (ushort)((_data[4] * 256) + _data[5]);
+                                result[0] = (100.0 * (rawValue / Math.Pow(2, 16)));
                                 result[0] = RoundValue(result[0], digits, null, 0, 1);
 
-                                temp = (ushort)((_data[2] * 256) + _data[3]);
-                                result[1] = GetTemperatureNewUnit(-45.0 + (175.0 * (temp / Math.Pow(2, 16))));
+                                rawValue = (ushort)((_data[2] * 256) + _data[3]);
+                                result[1] = GetTemperatureNewUnit(-45.0 + (175.0 * (rawValue / Math.Pow(2, 16))));
                                 result[1] = RoundValue(result[1], digits, null, 1, 1);
                                 break;
                         }

@@ -220,10 +220,10 @@ namespace TELIDSensorDemoControl
                 throw new Exception("Sensor bigger than 0 still not implemented!");
 
             double[] lAccel = new double[3];
-            int temp;
+            int rawValue;
             for (int dim = 0; dim < 3; dim++)
             {
-                temp = (_data[2 + 2 * dim] * 256 + _data[2 + 2 * dim + 1]);
+                rawValue = (_data[2 + 2 * dim] * 256 + _data[2 + 2 * dim + 1]);
 
                 int isNumberNeg;
 
@@ -232,7 +232,7 @@ namespace TELIDSensorDemoControl
                 else
                     isNumberNeg = unchecked((int)0xFFFF0000); //minus number
 
-                lAccel[dim] = temp +  isNumberNeg;
+                lAccel[dim] = rawValue +  isNumberNeg;
             }
 
             TracerLogResults(lAccel);
@@ -259,21 +259,21 @@ namespace TELIDSensorDemoControl
             Settings.DecimalDigits lDecimals = m_Settings.GetDecimalDigits(_data[0], _data[1], null);
 
 
-            int temp;
+            int rawValue;
             for (int dim = 0; dim < 3; dim++)
             {
-                temp = (_data[2 + 2 * dim + 1] * 256 + _data[2 + 2 * dim]);
+                rawValue = (_data[2 + 2 * dim + 1] * 256 + _data[2 + 2 * dim]);
 
                 int isNumberNeg;
 
-                if ((temp & 0x3000) == 0)
+                if ((rawValue & 0x3000) == 0)
                     isNumberNeg = 0; //zero
                 else
                     isNumberNeg = unchecked((int)0xFFFFF800); //minus number
 
-                temp &= 0x7FF;
+                rawValue &= 0x7FF;
 
-                lAccel[dim] = Math.Round((temp + isNumberNeg) * 0.001, 3);
+                lAccel[dim] = Math.Round((rawValue + isNumberNeg) * 0.001, 3);
                 lAccel[dim] = RoundValue(lAccel[dim],lDecimals,null, dim, 3);
             }
 

@@ -84,8 +84,7 @@ namespace TELIDSensorDemoControl
                     numberOfBytesInUII = responseBytes[0];
                     responseBytes.RemoveAt(0);
 
-                    UHFScanType rssiFrame = m_ReaderInfo.SupportedUhfScan;
-                    if (rssiFrame == UHFScanType.Ant_PC_RSSI)
+                    if (m_ReaderInfo.SupportedUhfScan == UHFScanType.Ant_PC_RSSI)
                     {
                         if (numberOfBytesInUII % 2 == 0)
                         {

@@ -86,12 +86,12 @@ namespace TELIDSensorDemoControl
         {
             get
             {
-                bool tmp = false;
+                bool searchEnabled = false;
                 Dispatcher.Invoke((Action)(() =>
                     {
-                        tmp = ((string)button_Start.Tag).CompareTo("Pause") == 0;
+                        searchEnabled = ((string)button_Start.Tag).CompareTo("Pause") == 0;
                     }));
-                return tmp;
+                return searchEnabled;
             }
         }
 
