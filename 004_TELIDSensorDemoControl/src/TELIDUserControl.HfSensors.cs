@@ -37,8 +37,8 @@ namespace TELIDSensorDemoControl
 
             if (prdInfo == null) return;
 
-            Control4Var dev = findCustomControl_UHF(prdInfo.ProductGroup, prdInfo.ProductCode, prdInfo.ProductVersion, prdInfo.SerNum);
-            if (dev == null) return;
+            Control4Var control = findCustomControl_UHF(prdInfo.ProductGroup, prdInfo.ProductCode, prdInfo.ProductVersion, prdInfo.SerNum);
+            if (control == null) return;
 
             List<byte> responseBytes = new List<byte>();
             responseBytes.AddRange(_response);
@@ -46,50 +46,50 @@ namespace TELIDSensorDemoControl
             switch (operationPrefix)
             {
                 case "TELID412.Rfmicron calib_":
-                    dev.Calibration = new T412RfMicronCalibrationValues(_response);
+                    control.Calibration = new T412RfMicronCalibrationValues(_response);
                     break;
 
                 case "TELID492.R calib1_":
                 case "TELID432.R calib1_":
                 case "TELID442.R calib1_":
-                    dev.Calibration = BME280CalibrationValues.InitUhf_FirstPart(responseBytes.GetRange(3, responseBytes.Count - 3).ToArray());
+                    control.Calibration = BME280CalibrationValues.InitUhf_FirstPart(responseBytes.GetRange(3, responseBytes.Count - 3).ToArray());
                     break;
 
                 case "TELID492.R calib2_":
                 case "TELID432.R calib2_":
                 case "TELID442.R calib2_":
-                    if (dev.Calibration != null)
-                        (dev.Calibration as BME280CalibrationValues).InitUhf_SecondPart(responseBytes.GetRange(3, responseBytes.Count - 3).ToArray());
+                    if (control.Calibration != null)
+                        (control.Calibration as BME280CalibrationValues).InitUhf_SecondPart(responseBytes.GetRange(3, responseBytes.Count - 3).ToArray());
                     break;
 
                 case "TELID441 calib1_":
-                    if (dev.Calibration == null) dev.Calibration = new MSxxxx_CalibrationValues();
-                    (dev.Calibration as MSxxxx_CalibrationValues).InitUhf_Wordx(0xA2, responseBytes.ToArray());
+                    if (control.Calibration == null) control.Calibration = new MSxxxx_CalibrationValues();
+                    (control.Calibration as MSxxxx_CalibrationValues).InitUhf_Wordx(0xA2, responseBytes.ToArray());
                     break;
 
                 case "TELID441 calib2_":
-                    if (dev.Calibration == null) dev.Calibration = new MSxxxx_CalibrationValues();
-                    (dev.Calibration as MSxxxx_CalibrationValues).InitUhf_Wordx(0xA4, responseBytes.ToArray());
+                    if (control.Calibration == null) control.Calibration = new MSxxxx_CalibrationValues();
+                    (control.Calibration as MSxxxx_CalibrationValues).InitUhf_Wordx(0xA4, responseBytes.ToArray());
                     break;
 
                 case "TELID441 calib3_":
-                    if (dev.Calibration == null) dev.Calibration = new MSxxxx_CalibrationValues();
-                    (dev.Calibration as MSxxxx_CalibrationValues).InitUhf_Wordx(0xA6, responseBytes.ToArray());
+                    if (control.Calibration == null) control.Calibration = new MSxxxx_CalibrationValues();
+                    (control.Calibration as MSxxxx_CalibrationValues).InitUhf_Wordx(0xA6, responseBytes.ToArray());
                     break;
 
                 case "TELID441 calib4_":
-                    if (dev.Calibration == null) dev.Calibration = new MSxxxx_CalibrationValues();
-                    (dev.Calibration as MSxxxx_CalibrationValues).InitUhf_Wordx(0xA8, responseBytes.ToArray());
+                    if (control.Calibration == null) control.Calibration = new MSxxxx_CalibrationValues();
+                    (control.Calibration as MSxxxx_CalibrationValues).InitUhf_Wordx(0xA8, responseBytes.ToArray());
                     break;
 
                 case "TELID441 calib5_":
-                    if (dev.Calibration == null) dev.Calibration = new MSxxxx_CalibrationValues();
-                    (dev.Calibration as MSxxxx_CalibrationValues).InitUhf_Wordx(0xAA, responseBytes.ToArray());
+                    if (control.Calibration == null) control.Calibration = new MSxxxx_CalibrationValues();
+                    (control.Calibration as MSxxxx_CalibrationValues).InitUhf_Wordx(0xAA, responseBytes.ToArray());
                     break;
 
                 case "TELID441 calib6_":
-                    if (dev.Calibration == null) dev.Calibration = new MSxxxx_CalibrationValues();
-                    (dev.Calibration as MSxxxx_CalibrationValues).InitUhf_Wordx(0xAC, responseBytes.ToArray());
+                    if (control.Calibration == null) control.Calibration = new MSxxxx_CalibrationValues();
+                    (control.Calibration as MSxxxx_CalibrationValues).InitUhf_Wordx(0xAC, responseBytes.ToArray());
                     break;
             }
         }

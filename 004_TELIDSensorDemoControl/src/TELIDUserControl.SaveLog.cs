@@ -179,14 +179,14 @@ namespace TELIDSensorDemoControl
         {
             List<TELIDLogInfo> lResults = new List<TELIDLogInfo>();
             TELIDLogInfo lLog;
-            DateTime lST = DateTime.Now;
+            DateTime lSaveTime = DateTime.Now;
             foreach (CustomControls.SensorControls.Control4Var child in panelScroll.Children)
             {
                 lLog = child.GetLogInfo();
                 if (lLog != null)
                 {
                     lLog.ReaderID = labelReaderID.Content.ToString();
-                    lLog.SaveTime = lST.ToString("yyyy-MM-dd HH:mm:ss");
+                    lLog.SaveTime = lSaveTime.ToString("yyyy-MM-dd HH:mm:ss");
                     lResults.Add(lLog);
                 }
             }
