@@ -382,7 +382,7 @@ namespace ScanDemoControl
                 readerConnectionSettings = new ReaderConnectionSettings();
                 readerConnectionSettings.InterfaceType = ReaderConnectionSettings.InterfaceTypeEnum.HF;
                 readerConnectionSettings.PortType = ReaderConnectionSettings.PortTypeEnum.Serial;
-                readerConnectionSettings.ProtocolType = ReaderConnectionSettings.ProtocolTypeEnum.TCL_HF;
+                readerConnectionSettings.ProtocolType = ReaderConnectionSettings.ProtocolTypeEnum.P3000;
             }
 
             m_ReaderInfo = new ReaderInfo();

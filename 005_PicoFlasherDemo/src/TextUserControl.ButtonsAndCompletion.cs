@@ -218,10 +218,10 @@ namespace TextDemoControl
                 MaskWindow maskDialog = new MaskWindow(m_RFIDReader.ConnectionSettings.InterfaceType, m_RFIDReader.ConnectionSettings.TagSystem);
                 if (WindowOwner != null)
                     maskDialog.Owner = WindowOwner;
-                if (m_RFIDReader.ConnectionSettings.ProtocolType == microsensys.DevTools.Communication.ProtocolController.Protocol.ISO15693_SLIX)
+                if (m_RFIDReader.ConnectionSettings.ProtocolType == (int)ProtocolTypes.P3000)
                     maskDialog.SetSupportedMask(m_currentlySupportedMask_3000);
-                if (m_RFIDReader.ConnectionSettings.ProtocolType == microsensys.DevTools.Communication.ProtocolController.Protocol.ISO15693_CUSTOM_IDS_UCCODE)
-                    maskDialog.SetSupportedMask(0x01);
+                if (m_RFIDReader.ConnectionSettings.ProtocolType == (int)ProtocolTypes.Pv4)
+                    maskDialog.SetSupportedMask(m_currentlySupportedMask_v4);
 
                 Tracer.WriteLine("Supported Mask set");
 

@@ -276,7 +276,7 @@ namespace TextDemoControl
                     }
 
                     // For Version 3 -> Add Command to set the Option Flag according to the Tag type
-                    if (m_RFIDReader.ConnectionSettings.ProtocolType == 3)
+                    if (m_RFIDReader.ConnectionSettings.ProtocolType == (int)ProtocolTypes.P3000)
                     {
                         // Add command to set the TAG Type flag
                         commandList.Add(new Command("setting ISO15693 Option Flag",
@@ -291,7 +291,7 @@ namespace TextDemoControl
 
                     }
                     // For Version 4 -> Add Command to set the Option Flag according to the Tag type                    
-                    if (m_RFIDReader.ConnectionSettings.ProtocolType == 4)
+                    if (m_RFIDReader.ConnectionSettings.ProtocolType == (int)ProtocolTypes.Pv4)
                     {
                         // Add command to set the TAG Type flag
                         commandList.Add(new Command("setting ISO15693 Option Flag",

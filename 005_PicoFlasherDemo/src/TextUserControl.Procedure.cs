@@ -218,7 +218,7 @@ namespace TextDemoControl
             {
                 switch (m_RFIDReader.ConnectionSettings.ProtocolType)
                 {
-                    case 3: // protocol 3000
+                    case (int)ProtocolTypes.P3000: // protocol 3000
                         commandList.Add(new Command("reading Reader-ID", m_RFIDReader.get3000Command(0xF6, null)));
                         if ((m_RFIDReader.ConnectionSettings.TagSystem & MaskControls.MaskValues.Mask_ISO15693) != 0)
                             commandList.Add(new Command("search for ISO15693 transponder", m_RFIDReader.get3000Command(ScanCommandBytes.getISO15693_CMD, null), null, new CommandInfo.ErrorHandling(false, true)));
@@ -240,7 +240,7 @@ namespace TextDemoControl
                             commandList.Add(new Command("search for ISO14443-A transponder", m_RFIDReader.get3000Command(ScanCommandBytes.getISO14443A_CMD, null), null, new CommandInfo.ErrorHandling(false, true)));
                         break;
 
-                    case 4: // protocol iIDv4
+                    case (int)ProtocolTypes.Pv4: // protocol iIDv4
                         commandList.Add(new Command("reading Reader-ID", m_RFIDReader.getv4Command(0x10, Reader_CMDs.GetReaderInformation, StdParams.GET)));
                         if ((m_RFIDReader.ConnectionSettings.TagSystem & MaskControls.MaskValues.Mask_ISO15693) != 0)
                             commandList.Add(new Command("search for ISO15693 transponder", m_RFIDReader.getv4Command(0x50, ScanCommandBytes.getHF_ISO15693_CMDs, StdParams.GET), null, new CommandInfo.ErrorHandling(false, true)));

@@ -318,7 +318,7 @@ namespace TextDemoControl
                 }
                 if (m_PicoTagParams.LastResult == 0)
                 {
-                    if (m_RFIDReader.ConnectionSettings.ProtocolType == 3 && (wrapper[3] & PICOTAG_BIT_SELECT) == 0)// SELECT 0x10
+                    if (m_RFIDReader.ConnectionSettings.ProtocolType == (int)ProtocolTypes.P3000 && (wrapper[3] & PICOTAG_BIT_SELECT) == 0)// SELECT 0x10
                     {
                         byte operation = wrapper[1];
                         byte[] optionbytes = new byte[] { (byte)Convert.ToInt16(wrapper[3] | PICOTAG_BIT_SELECT), wrapper[4] };
@@ -330,7 +330,7 @@ namespace TextDemoControl
                 }
                 else
                 {
-                    if (m_RFIDReader.ConnectionSettings.ProtocolType == 3 && (wrapper[3] & PICOTAG_BIT_SELECT) != 0)// SELECT  0x10                    
+                    if (m_RFIDReader.ConnectionSettings.ProtocolType == (int)ProtocolTypes.P3000 && (wrapper[3] & PICOTAG_BIT_SELECT) != 0)// SELECT  0x10                    
                     {
                         byte operation = wrapper[1];
                         byte[] optionbytes = new byte[] { (byte)Convert.ToInt16(wrapper[3] & (0xFF - PICOTAG_BIT_SELECT)), wrapper[4] };
@@ -340,7 +340,7 @@ namespace TextDemoControl
                         Tracer.WriteLine("PreCommandExecute Read: Pico/iIDG SELECT bit CLEARED");
                     }
                 }
-                if (m_PicoTagParams.Is32k && m_RFIDReader.ConnectionSettings.ProtocolType == 3)
+                if (m_PicoTagParams.Is32k && m_RFIDReader.ConnectionSettings.ProtocolType == (int)ProtocolTypes.P3000)
                 {
                     byte operation = wrapper[1];
                     byte[] optionbytes = new byte[] { (byte)Convert.ToInt16(wrapper[3] | PICOTAG_BIT_HIFLANK), wrapper[4] };
@@ -379,7 +379,7 @@ namespace TextDemoControl
                         {
                             m_localTempBytes.RemoveAt(m_localTempBytes.Count - 1);
                         }
-                        if (m_RFIDReader.ConnectionSettings.ProtocolType == 3)
+                        if (m_RFIDReader.ConnectionSettings.ProtocolType == (int)ProtocolTypes.P3000)
                         {
                             if (m_RFIDReader.IsBTDevice)
                             {
@@ -466,7 +466,7 @@ namespace TextDemoControl
                             m_localTempBytes.Clear();
                             Tracer.WriteLine("PreCommandExecute Write: First Block bytes loaded");
                         }
-                        if (m_RFIDReader.ConnectionSettings.ProtocolType == 4)
+                        if (m_RFIDReader.ConnectionSettings.ProtocolType == (int)ProtocolTypes.Pv4)
                         {
                             byte operationByte = wrapper[4];
                             switch (operationByte)
@@ -533,7 +533,7 @@ namespace TextDemoControl
                             m_localBytesToComplete.RemoveAt(0);
                         }
 
-                        if (m_RFIDReader.ConnectionSettings.ProtocolType == 3)
+                        if (m_RFIDReader.ConnectionSettings.ProtocolType == (int)ProtocolTypes.P3000)
                         {
                             if (m_RFIDReader.IsBTDevice)
                             {
@@ -620,7 +620,7 @@ namespace TextDemoControl
                             m_localTempBytes.Clear();
                             Tracer.WriteLine("PreCommandExecute Write: Last Block bytes loaded");
                         }
-                        if (m_RFIDReader.ConnectionSettings.ProtocolType == 4)
+                        if (m_RFIDReader.ConnectionSettings.ProtocolType == (int)ProtocolTypes.Pv4)
                         {
                             byte commandByte = wrapper[4];
                             switch (commandByte)
@@ -686,7 +686,7 @@ namespace TextDemoControl
                         wrapper = new List<byte>(_cmd.Bytes); // the offset/last block bytes may have been completed above
                     if (m_PicoTagParams.LastResult == 0)
                     {
-                        if (m_RFIDReader.ConnectionSettings.ProtocolType == 3 && (wrapper[3] & PICOTAG_BIT_SELECT) == 0)// SELECT 0x10
+                        if (m_RFIDReader.ConnectionSettings.ProtocolType == (int)ProtocolTypes.P3000 && (wrapper[3] & PICOTAG_BIT_SELECT) == 0)// SELECT 0x10
                         {
                             byte operation = wrapper[1];
                             List<byte> optionbytes = new List<byte>();
@@ -704,7 +704,7 @@ namespace TextDemoControl
                     }
                     else
                     {
-                        if (m_RFIDReader.ConnectionSettings.ProtocolType == 3 && (wrapper[3] & PICOTAG_BIT_SELECT) != 0)// SELECT  0x10                    
+                        if (m_RFIDReader.ConnectionSettings.ProtocolType == (int)ProtocolTypes.P3000 && (wrapper[3] & PICOTAG_BIT_SELECT) != 0)// SELECT  0x10                    
                         {
                             byte operation = wrapper[1];
                             List<byte> optionbytes = new List<byte>();
@@ -720,7 +720,7 @@ namespace TextDemoControl
                             Tracer.WriteLine("PreCommandExecute Write: Pico/iIDG SELECT bit CLEARED");
                         }
                     }
-                    if (m_PicoTagParams.Is32k && m_RFIDReader.ConnectionSettings.ProtocolType == 3)
+                    if (m_PicoTagParams.Is32k && m_RFIDReader.ConnectionSettings.ProtocolType == (int)ProtocolTypes.P3000)
                     {
                         byte operation = wrapper[1];
                         List<byte> optionbytes = new List<byte>();

@@ -301,7 +301,7 @@ namespace TextDemoControl
                         _lastBlock = (_from + _length - 1) / _byteSize;
                         _firstBlock += _offsetNum;
                         _lastBlock += _offsetNum;
-                        if (m_RFIDReader.ConnectionSettings.ProtocolType == 3)
+                        if (m_RFIDReader.ConnectionSettings.ProtocolType == (int)ProtocolTypes.P3000)
                         {
                             commandsToSend.Add(new Command("setting ISO15693 Option Flag", m_RFIDReader.get3000Command(ReadCommandBytes.ISO15693_SetOptionFlag_CMD, new byte[] { _flag })));
                             //command to send offset bytes
@@ -355,7 +355,7 @@ namespace TextDemoControl
                             }
                         }
 
-                        if (m_RFIDReader.ConnectionSettings.ProtocolType == 4)
+                        if (m_RFIDReader.ConnectionSettings.ProtocolType == (int)ProtocolTypes.Pv4)
                         {
                             commandsToSend.Add(new Command("setting ISO15693 Option Flag", m_RFIDReader.getv4Command(0x50, ReadCommandBytes.v4_ISO15693_SetOptionFlag_CMDs, new byte[] { microsensys.DevTools.Communication.Protocols.iIDv4.StdParams.SET_byte, _flag })));
                             //command to send offset bytes
@@ -419,7 +419,7 @@ namespace TextDemoControl
                         _firstBlock = _from / _byteSize;
                         m_Offset.BlockByteOffset = _from % _byteSize;
                         _lastBlock = (_from + _length - 1) / _byteSize;                        
-                        if (m_RFIDReader.ConnectionSettings.ProtocolType == 3)
+                        if (m_RFIDReader.ConnectionSettings.ProtocolType == (int)ProtocolTypes.P3000)
                         {
                             //command to send offset bytes
                             if (m_Offset.BlockByteOffset != 0)
@@ -487,7 +487,7 @@ namespace TextDemoControl
                         _lastBlock = (_from + _length - 1) / _byteSize;
                         _firstBlock += _offsetNum;
                         _lastBlock += _offsetNum;
-                        if (m_RFIDReader.ConnectionSettings.ProtocolType == 3)
+                        if (m_RFIDReader.ConnectionSettings.ProtocolType == (int)ProtocolTypes.P3000)
                         {
                             //command to send offset bytes
                             if (m_Offset.BlockByteOffset != 0)
@@ -552,7 +552,7 @@ namespace TextDemoControl
                         _lastBlock = (_from + _length - 1) / _byteSize;
                         _firstBlock += _offsetNum;
                         _lastBlock += _offsetNum;
-                        if (m_RFIDReader.ConnectionSettings.ProtocolType == 3)
+                        if (m_RFIDReader.ConnectionSettings.ProtocolType == (int)ProtocolTypes.P3000)
                         {
                             byte[] _bytes = new byte[7];
                             //command to send offset bytes
@@ -620,7 +620,7 @@ namespace TextDemoControl
 
                 case "search for LEGIC transponder":
                     {
-                        if (m_RFIDReader.ConnectionSettings.ProtocolType == 3)
+                        if (m_RFIDReader.ConnectionSettings.ProtocolType == (int)ProtocolTypes.P3000)
                         {
                             
                         }

@@ -367,7 +367,7 @@ namespace TextDemoControl
                 connSettings = new ReaderConnectionSettings();
                 connSettings.InterfaceType = ReaderConnectionSettings.InterfaceTypeEnum.HF;
                 connSettings.PortType = ReaderConnectionSettings.PortTypeEnum.Serial;
-                connSettings.ProtocolType = ReaderConnectionSettings.ProtocolTypeEnum.TCL_HF;
+                connSettings.ProtocolType = ReaderConnectionSettings.ProtocolTypeEnum.P3000;
             }
 
             m_ReaderInfo = new ReaderInfo();

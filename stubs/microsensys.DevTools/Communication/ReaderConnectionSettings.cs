@@ -24,7 +24,6 @@ namespace microsensys.DevTools.Communication
 
         public static class ProtocolTypeEnum
         {
-            public const int TCL_HF = 3;
             public const int P3000 = 3;
         }
 
@@ -83,16 +82,6 @@ namespace microsensys.DevTools.Communication
         private static string GetProfilePath(string _profileName)
         {
             return Path.Combine(Folder.SpecialFolders.MicrosensysAppData, APP_NAME, "Profiles", _profileName + ".xml");
-        }
-    }
-
-    /// <summary>ProtocolType values under the names of the protocol controller.</summary>
-    public static class ProtocolController
-    {
-        public static class Protocol
-        {
-            public const int ISO15693_SLIX = 3;
-            public const int ISO15693_CUSTOM_IDS_UCCODE = 4;
         }
     }
 }
