@@ -110,16 +110,16 @@ namespace TextDemoControl
 
                 if (ctrlConfigWindow.DialogResult.Value)
                 {
-                    RWConfigControl[] raw = ctrlConfigWindow.GetControls();
+                    RWConfigControl[] configControls = ctrlConfigWindow.GetControls();
 
-                    for (int index = 0; index < raw.Length; index++)
+                    for (int index = 0; index < configControls.Length; index++)
                     {
-                        if (raw[index].IsNew == true)
+                        if (configControls[index].IsNew == true)
                         {
-                            RWControl rwControl = insertNewControl(index, raw[index].Operation,
-                                                                   raw[index].OperationTitle,
-                                                                   raw[index].From,
-                                                                   raw[index].Length,
+                            RWControl rwControl = insertNewControl(index, configControls[index].Operation,
+                                                                   configControls[index].OperationTitle,
+                                                                   configControls[index].From,
+                                                                   configControls[index].Length,
                                                                    false,
                                                                    Formats.ASCII,
                                                                    AdvancedViewEnabled);
@@ -133,17 +133,17 @@ namespace TextDemoControl
 
                             RWControl rwControl = listOfControls[index];
 
-                            rwControl.Operation = raw[index].Operation;
-                            rwControl.Title = raw[index].OperationTitle;
-                            rwControl.RWFrom = raw[index].From;
-                            rwControl.RWLength = raw[index].Length;
-                            rwControl.RWTo = raw[index].To;
+                            rwControl.Operation = configControls[index].Operation;
+                            rwControl.Title = configControls[index].OperationTitle;
+                            rwControl.RWFrom = configControls[index].From;
+                            rwControl.RWLength = configControls[index].Length;
+                            rwControl.RWTo = configControls[index].To;
 
                             Tracer.WriteLine("Control info updated");
                         }
                     }
 
-                    while (panelScroll.Children.Count > raw.Length)
+                    while (panelScroll.Children.Count > configControls.Length)
                     {
                         panelScroll.Children.Remove(panelScroll.Children[panelScroll.Children.Count - 1]);
                     }
@@ -196,12 +196,12 @@ namespace TextDemoControl
                 }
                 
                 // Emulates the "Invoke" button pressing -> "work as a pause"
-                ButtonAutomationPeer bap = new ButtonAutomationPeer(button_Start);
-                IInvokeProvider ip = bap.GetPattern(PatternInterface.Invoke) as IInvokeProvider;
+                ButtonAutomationPeer startButtonPeer = new ButtonAutomationPeer(button_Start);
+                IInvokeProvider invokeProvider = startButtonPeer.GetPattern(PatternInterface.Invoke) as IInvokeProvider;
                 bool isStartPressed = false;
                 if (((string)button_Start.Tag).CompareTo("Stop") == 0)
                 {
-                    ip.Invoke();
+                    invokeProvider.Invoke();
                     isStartPressed = true;
                     Tracer.WriteLine("Procedure paused from Settings button");
                 }
@@ -238,7 +238,7 @@ namespace TextDemoControl
                 // After Mask configured -> continue procedure "if it was running"
                 if (isStartPressed)
                 {
-                    ip.Invoke();
+                    invokeProvider.Invoke();
                     Tracer.WriteLine("Procedure re-started from Settings button");
                 }
             }
@@ -470,19 +470,19 @@ namespace TextDemoControl
                 }
                 else
                 {
-                    SaveFileDialog saveDatasetsFile = new SaveFileDialog();
-                    saveDatasetsFile.Filter = "ConfigFiles (*.xml)|*.xml";
-                    saveDatasetsFile.InitialDirectory = SpecialFolders.Personal;
-                    saveDatasetsFile.CheckPathExists = true;
-                    saveDatasetsFile.OverwritePrompt = true;
+                    SaveFileDialog saveConfigFile = new SaveFileDialog();
+                    saveConfigFile.Filter = "ConfigFiles (*.xml)|*.xml";
+                    saveConfigFile.InitialDirectory = SpecialFolders.Personal;
+                    saveConfigFile.CheckPathExists = true;
+                    saveConfigFile.OverwritePrompt = true;
 
                     Tracer.WriteLine("Show SaveFile Dialog");
-                    bool result = saveDatasetsFile.ShowDialog().Value;
+                    bool result = saveConfigFile.ShowDialog().Value;
 
                     if (result == true)
                     {
                         Tracer.WriteLine("OK Pressed");
-                        string fileName = saveDatasetsFile.FileName;
+                        string fileName = saveConfigFile.FileName;
 
                         List<RWControl> listOfControls = new List<RWControl>();
                         // Get controls 
@@ -520,7 +520,7 @@ namespace TextDemoControl
                             return;
                         }
 
-                        m_DatasetParams.LastLoadedFile = saveDatasetsFile.SafeFileName;
+                        m_DatasetParams.LastLoadedFile = saveConfigFile.SafeFileName;
                         Tracer.WriteLine("Config File saved");
                     }
                 }

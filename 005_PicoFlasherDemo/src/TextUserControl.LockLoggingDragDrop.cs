@@ -826,15 +826,15 @@ namespace TextDemoControl
 
                     // Identify index where the dragged element has to be positioned
                     int index = -1;
-                    int tempVar = 0;
+                    int position = 0;
                     foreach (UIElement child in panelScroll.Children)
                     {
                         if (child.Equals(DroppedElement))
                         {
-                            index = tempVar;
+                            index = position;
                             break;
                         }
-                        tempVar++;
+                        position++;
                     }
 
                     if (index != -1)

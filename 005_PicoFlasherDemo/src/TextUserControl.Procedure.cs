@@ -84,32 +84,32 @@ namespace TextDemoControl
             }));
         }
 
-        private List<Settings.DataSet> GetDatasetsFromFile(string p)
+        private List<Settings.DataSet> GetDatasetsFromFile(string fileName)
         {
-            using StreamReader file = new StreamReader(System.IO.File.OpenRead(p)); // closed when the method returns or fails
+            using StreamReader file = new StreamReader(System.IO.File.OpenRead(fileName)); // closed when the method returns or fails
 
             if (file != null)
             {
-                string temp;
-                List<string[]> tempLines = new List<string[]>();
+                string line;
+                List<string[]> splitLines = new List<string[]>();
 
                 while (!file.EndOfStream)
                 {
-                    temp = file.ReadLine();
-                    if (temp != "")
-                        tempLines.Add(temp.Split(';'));
+                    line = file.ReadLine();
+                    if (line != "")
+                        splitLines.Add(line.Split(';'));
                 }
                 Tracer.WriteLine("Lines saved in String");
 
-                List<Settings.DataSet> tempList = new List<Settings.DataSet>();
+                List<Settings.DataSet> datasets = new List<Settings.DataSet>();
 
-                for (int i = 0; i < tempLines.Count; i++)
+                for (int i = 0; i < splitLines.Count; i++)
                 {
-                    tempList.Add(new Settings.DataSet((uint)(i + 1)));
-                    tempList[tempList.Count - 1].ContentList.AddRange(tempLines[i]);
+                    datasets.Add(new Settings.DataSet((uint)(i + 1)));
+                    datasets[datasets.Count - 1].ContentList.AddRange(splitLines[i]);
                 }
                 Tracer.WriteLine("Dataset list initialized");
-                return tempList;
+                return datasets;
             }
             return null;
         }

@@ -24,7 +24,7 @@ namespace TextDemoControl
             m_localTempBytes.Clear();
 
             byte blockSize = 0x00;
-            byte inFlagSet = 0x00;
+            byte blockOffset = 0x00;
             m_PicoTagParams.Reset();
             List<Command> cmds = new List<Command>();
             switch (_operationName) {
@@ -33,24 +33,24 @@ namespace TextDemoControl
 
                     byte _blockNumberSelectFlags = 0x40;
                     blockSize = 0x08;
-                    inFlagSet = 0x03;
+                    blockOffset = 0x03;
 
                     //calculate block numbers
                     int firstBlockNumber = _from / blockSize;
                     m_Offset.BlockByteOffset = _from % blockSize;
                     int lastBlockNumber = (_from + _length - 1) / blockSize;
 
-                    firstBlockNumber += inFlagSet;
-                    lastBlockNumber += inFlagSet;
+                    firstBlockNumber += blockOffset;
+                    lastBlockNumber += blockOffset;
 
                     byte blockNumberSelectFlags = 0x00;
 
                     for (int i = firstBlockNumber; i <= lastBlockNumber; i++) {
                         if (i > 255) {
-                            int temp = i - 256;
-                            temp += 3;
+                            int blockNumber = i - 256;
+                            blockNumber += 3;
                             blockNumberSelectFlags |= _blockNumberSelectFlags;
-                            cmds.Add(new Command("reading PicoTAG block 8", m_RFIDReader.get3000Command(ReadCommandBytes.PicoTAG_ReadBlock8_CMD, new byte[] { blockNumberSelectFlags, (byte)temp })));
+                            cmds.Add(new Command("reading PicoTAG block 8", m_RFIDReader.get3000Command(ReadCommandBytes.PicoTAG_ReadBlock8_CMD, new byte[] { blockNumberSelectFlags, (byte)blockNumber })));
                         } else {
                             cmds.Add(new Command("reading PicoTAG block 8", m_RFIDReader.get3000Command(ReadCommandBytes.PicoTAG_ReadBlock8_CMD, new byte[] { blockNumberSelectFlags, (byte)i })));
                         }
@@ -62,15 +62,15 @@ namespace TextDemoControl
                     break;
                 case "search for iID-L transponder":
                     blockSize = 64;
-                    inFlagSet = 0x04;
+                    blockOffset = 0x04;
 
                     //calculate block numbers
                     firstBlockNumber = _from / blockSize;
                     m_Offset.BlockByteOffset = _from % blockSize;
                     lastBlockNumber = (_from + _length - 1) / blockSize;
 
-                    firstBlockNumber += inFlagSet;
-                    lastBlockNumber += inFlagSet;
+                    firstBlockNumber += blockOffset;
+                    lastBlockNumber += blockOffset;
 
                     for (int i = firstBlockNumber; i <= lastBlockNumber; i++) {
                         if ((i & 0xFF0000) > 0) {
@@ -90,17 +90,17 @@ namespace TextDemoControl
                         case 0x81:
                             blockSize = 8;
                             if (TagType.is_iIDF(_uid))
-                                inFlagSet = 0x00;   //for iID F
+                                blockOffset = 0x00;   //for iID F
                             else
-                                inFlagSet = 13;
+                                blockOffset = 13;
                             break;
                         case 0xA0:
                             blockSize = 8;
-                            inFlagSet = 0x03;
+                            blockOffset = 0x03;
                             break;
                         default:
                             blockSize = 4;
-                            inFlagSet = 0x00;
+                            blockOffset = 0x00;
                             break;
                     }
                     //calculate block numbers
@@ -108,8 +108,8 @@ namespace TextDemoControl
                     m_Offset.BlockByteOffset = _from % blockSize;
                     lastBlockNumber = (_from + _length - 1) / blockSize;
 
-                    firstBlockNumber += inFlagSet;
-                    lastBlockNumber += inFlagSet;
+                    firstBlockNumber += blockOffset;
+                    lastBlockNumber += blockOffset;
                     if (m_Offset.BlockByteOffset != 0) {
                         lastBlockNumber += 1;      // if offset is there we need one more block
                     }
@@ -134,7 +134,7 @@ namespace TextDemoControl
                     break;
                 case "search for iID-G transponder":
                     blockSize = 16;
-                    inFlagSet = 0x00;
+                    blockOffset = 0x00;
 
                     //calculate block numbers
                     firstBlockNumber = _from / blockSize;
@@ -154,15 +154,15 @@ namespace TextDemoControl
                     break;
                 case "search for ISO14443-A transponder":
                     blockSize = 16;
-                    inFlagSet = 0x01;
+                    blockOffset = 0x01;
 
                     //calculate block numbers
                     firstBlockNumber = _from / blockSize;
                     m_Offset.BlockByteOffset = _from % blockSize;
                     lastBlockNumber = (_from + _length - 1) / blockSize;
 
-                    firstBlockNumber += inFlagSet;
-                    lastBlockNumber += inFlagSet;
+                    firstBlockNumber += blockOffset;
+                    lastBlockNumber += blockOffset;
                     if (m_RFIDReader.ConnectionSettings.ProtocolType == (int)ProtocolTypes.P3000) {
                         for (int i = firstBlockNumber; i <= lastBlockNumber; i++) {
                             cmds.Add(new Command("reading ISO14443-A block 16", m_RFIDReader.get3000Command(ReadCommandBytes.ISO14443A_ReadBlock16_CMD, new byte[] { (byte)(i * 4) })));
@@ -172,15 +172,15 @@ namespace TextDemoControl
                     break;
                 case "search for ISO14443-B transponder":
                     blockSize = 32;
-                    inFlagSet = 0x00;
+                    blockOffset = 0x00;
 
                     //calculate block numbers
                     firstBlockNumber = _from / blockSize;
                     m_Offset.BlockByteOffset = _from % blockSize;
                     lastBlockNumber = (_from + _length - 1) / blockSize;
 
-                    firstBlockNumber += inFlagSet;
-                    lastBlockNumber += inFlagSet;
+                    firstBlockNumber += blockOffset;
+                    lastBlockNumber += blockOffset;
                     if (m_RFIDReader.ConnectionSettings.ProtocolType == (int)ProtocolTypes.P3000) {
                         byte[] cmdBytes = new byte[7];
                         for (int i = firstBlockNumber; i <= lastBlockNumber; i++) {
@@ -218,17 +218,17 @@ namespace TextDemoControl
                     }
 
                     blockSize = 2;
-                    inFlagSet = 0x00;
+                    blockOffset = 0x00;
 
                     //calculate block numbers
                     firstBlockNumber = _from / blockSize;
                     m_Offset.BlockByteOffset = _from % blockSize;
 
                     if (_uid.Length > 31) {
-                        List<byte> temp = new List<byte>();
-                        temp.AddRange(_uid);
-                        temp.RemoveRange(31, temp.Count - 31);
-                        _uid = temp.ToArray();
+                        List<byte> truncatedUid = new List<byte>();
+                        truncatedUid.AddRange(_uid);
+                        truncatedUid.RemoveRange(31, truncatedUid.Count - 31);
+                        _uid = truncatedUid.ToArray();
                     }
 
                     if (_length > 64) // big read together with extended read, xt_read

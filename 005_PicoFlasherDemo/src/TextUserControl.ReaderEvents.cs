@@ -759,17 +759,17 @@ namespace TextDemoControl
                     if (selectedControls.Count > 0)
                     {
                         m_loggingData = new xmlLogging();                        
-                        bool isReadCompare = false;
+                        bool oneControlAtATime = false;
                         CustomControls.MemoryControls.RWOperations operation = RWControlFunctions.GetOperationFromControls(selectedControls.ToArray());
                         if (operation == CustomControls.MemoryControls.RWOperations.WRITE_AND_LOCK || operation == CustomControls.MemoryControls.RWOperations.NULL) // NULL: read and write mixed
                         {
-                            isReadCompare = true;
+                            oneControlAtATime = true;
                         }
                         if (!RWControlFunctions.CheckOneOperation(selectedControls.ToArray()))
                         {
-                            isReadCompare = true;
+                            oneControlAtATime = true;
                         }
-                        if (isReadCompare)
+                        if (oneControlAtATime)
                         {
                             m_ControlsOperation.SetProcedureParameters(selectedControls.ToArray());
                         }

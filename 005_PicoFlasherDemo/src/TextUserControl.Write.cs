@@ -90,10 +90,10 @@ namespace TextDemoControl
                             }
                             if (i > 0xFF)
                             {
-                                int j = i - 256;
-                                j += _offsetNum;
+                                int _blockNumber = i - 256;
+                                _blockNumber += _offsetNum;
                                 _commandByte |= _blockID;
-                                _dataHandle.Insert(0, (byte)j);
+                                _dataHandle.Insert(0, (byte)_blockNumber);
                                 _dataHandle.Insert(0, _commandByte);
                             }
                             else
@@ -667,10 +667,10 @@ namespace TextDemoControl
                         List<byte> _CMDHandle = new List<byte>();
                         if (_uid.Length > 31)
                         {
-                            List<byte> _tmpHandle = new List<byte>();
-                            _tmpHandle.AddRange(_uid);
-                            _tmpHandle.RemoveRange(31, _tmpHandle.Count - 31);
-                            _uid = _tmpHandle.ToArray();
+                            List<byte> _truncatedUid = new List<byte>();
+                            _truncatedUid.AddRange(_uid);
+                            _truncatedUid.RemoveRange(31, _truncatedUid.Count - 31);
+                            _uid = _truncatedUid.ToArray();
                         }
 
 

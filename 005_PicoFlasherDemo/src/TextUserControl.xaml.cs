@@ -193,8 +193,8 @@ namespace TextDemoControl
 
             //declare event handler for auto enable/disable "Start" button
             //VerticalScrollBarVisibilityChanged
-            var _dps = DependencyPropertyDescriptor.FromProperty(ScrollViewer.ComputedVerticalScrollBarVisibilityProperty, typeof(ScrollViewer));
-            _dps.AddValueChanged(this.scrollViewerControls, VerticalScrollBarVisibilityChanged);
+            var scrollBarVisibilityDescriptor = DependencyPropertyDescriptor.FromProperty(ScrollViewer.ComputedVerticalScrollBarVisibilityProperty, typeof(ScrollViewer));
+            scrollBarVisibilityDescriptor.AddValueChanged(this.scrollViewerControls, VerticalScrollBarVisibilityChanged);
 
             //disable control buttons
             DisableButtons();

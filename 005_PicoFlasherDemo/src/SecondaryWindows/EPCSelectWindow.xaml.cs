@@ -68,7 +68,7 @@ namespace TextDemoControl.SecondaryWindows
                 m_AntennaList = new List<byte>();
 
                 byte antenna = 0;
-                byte num = 0;
+                byte tagCount = 0;
 
 
                 List<byte> dataList = new List<byte>();
@@ -82,10 +82,10 @@ namespace TextDemoControl.SecondaryWindows
                         antenna = dataList[0];
                         dataList.RemoveAt(0);
 
-                        num = dataList[0];
+                        tagCount = dataList[0];
                         dataList.RemoveAt(0);
 
-                        for (int i = 0; i < num; i++)
+                        for (int i = 0; i < tagCount; i++)
                         {
                             rawEPC.Clear();
 
@@ -141,10 +141,10 @@ namespace TextDemoControl.SecondaryWindows
                         antenna = dataList[0];
                         dataList.RemoveAt(0);
 
-                        num = dataList[0];
+                        tagCount = dataList[0];
                         dataList.RemoveAt(0);
 
-                        for (int i = 0; i < num; i++)
+                        for (int i = 0; i < tagCount; i++)
                         {
                             rawEPC.Clear();
 
@@ -181,11 +181,11 @@ namespace TextDemoControl.SecondaryWindows
                 SelectedUII = m_EpcList[listBox1.SelectedIndex];
                 SelectedUIIstr = listBox1.SelectedItem.ToString();
 
-                int num = SelectedUIIstr.IndexOf('}');
+                int bracePos = SelectedUIIstr.IndexOf('}');
 
-                if (num > 0)
+                if (bracePos > 0)
                 {
-                    SelectedUIIstr = SelectedUIIstr.Substring(num + 2);
+                    SelectedUIIstr = SelectedUIIstr.Substring(bracePos + 2);
                 }
 
                 AntennaToSelect = int.MaxValue;

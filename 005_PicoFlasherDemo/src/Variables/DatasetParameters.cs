@@ -20,8 +20,8 @@ namespace TextDemoControl.Variables
                 if (value <= this.DatasetList.Count) this.m_datasetPointer = value; //setup new pointer if range is valid
 
                 //update dataset number in text box
-                if (this.tb_currentDt != null)
-                    this.tb_currentDt.Text = string.Format("{0}", m_datasetPointer);
+                if (this.m_currentDatasetTextBox != null)
+                    this.m_currentDatasetTextBox.Text = string.Format("{0}", m_datasetPointer);
             }
         }
         private uint m_datasetPointer;
@@ -36,16 +36,16 @@ namespace TextDemoControl.Variables
             get { return this.DatasetList.Find(set => set.DatasetNumber == this.DatasetPointer); }
         }
 
-        private TextBox tb_currentDt;
+        private TextBox m_currentDatasetTextBox;
 
-        public DatasetParameters(TextBox _tb)
+        public DatasetParameters(TextBox _currentDatasetTextBox)
         {
             this.DatasetList = new List<DataSet>();
             this.m_datasetPointer = 0;
             this.LastLoadedDatasetFile = "";
             this.LastLoadedFile = "";
             
-            this.tb_currentDt = _tb;
+            this.m_currentDatasetTextBox = _currentDatasetTextBox;
         }
     }
 }
