@@ -263,9 +263,9 @@ namespace TextDemoControl
                     else
                     {
                         // In this case the complete block has to be locked.
-                        int start = (int)(_from / blockSize);
-                        m_Offset.BlockByteOffset = (int)(_from % blockSize);
-                        int end = (int)((_from + _length - 1) / blockSize);
+                        int start = _from / blockSize;
+                        m_Offset.BlockByteOffset = _from % blockSize;
+                        int end = (_from + _length - 1) / blockSize;
 
                         // shift pointers according to the Offset
                         start += Offset;

@@ -115,7 +115,7 @@ namespace TextDemoControl
                 Tracer.WriteLine(e.readerState.ToString());
                 if ((e.readerState == ReaderState.READER_ATTACHED) && (!m_ReaderInfo.DetectionCompleted))
                 {
-                    m_ReaderInfo.SetReaderIdInfo(e, (int)m_RFIDReader.ConnectionSettings.InterfaceType);
+                    m_ReaderInfo.SetReaderIdInfo(e, m_RFIDReader.ConnectionSettings.InterfaceType);
                     List<Command> commands = new List<Command>();
                     commands.Add(new Command("get HW Information", m_RFIDReader.getv4Command(0x10, iIDv4.Reader_CMDs.GetHardwareInformation, new byte[] { iIDv4.StdParams.GET_byte, 0x00 }), null, new CommandInfo.ErrorHandling(true, true)));
                     commands.Add(new Command("get Reader Mode", m_RFIDReader.get3000Command(0xE3, new byte[] { 0x00, 0x00, 0x1E, 0x01 }), null, new CommandInfo.ErrorHandling(true, true)));
@@ -321,7 +321,7 @@ namespace TextDemoControl
                     if (m_RFIDReader.ConnectionSettings.ProtocolType == (int)ProtocolTypes.P3000 && (wrapper[3] & PICOTAG_BIT_SELECT) == 0)// SELECT 0x10
                     {
                         byte operation = wrapper[1];
-                        byte[] optionbytes = new byte[] { (byte)Convert.ToInt16(wrapper[3] | PICOTAG_BIT_SELECT), wrapper[4] };
+                        byte[] optionbytes = new byte[] { (byte)(wrapper[3] | PICOTAG_BIT_SELECT), wrapper[4] };
                         _cmd.Bytes.Clear();
                         _cmd.Bytes.AddRange(m_RFIDReader.get3000Command(operation, optionbytes));                        
                         wrapper[3] = optionbytes[0]; // the PAGESEL rebuild below keeps the SELECT bit
@@ -333,7 +333,7 @@ namespace TextDemoControl
                     if (m_RFIDReader.ConnectionSettings.ProtocolType == (int)ProtocolTypes.P3000 && (wrapper[3] & PICOTAG_BIT_SELECT) != 0)// SELECT  0x10                    
                     {
                         byte operation = wrapper[1];
-                        byte[] optionbytes = new byte[] { (byte)Convert.ToInt16(wrapper[3] & (0xFF - PICOTAG_BIT_SELECT)), wrapper[4] };
+                        byte[] optionbytes = new byte[] { (byte)(wrapper[3] & (0xFF - PICOTAG_BIT_SELECT)), wrapper[4] };
                         _cmd.Bytes.Clear();
                         _cmd.Bytes.AddRange(m_RFIDReader.get3000Command(operation, optionbytes));
                         wrapper[3] = optionbytes[0]; // the PAGESEL rebuild below keeps the SELECT bit
@@ -343,7 +343,7 @@ namespace TextDemoControl
                 if (m_PicoTagParams.Is32k && m_RFIDReader.ConnectionSettings.ProtocolType == (int)ProtocolTypes.P3000)
                 {
                     byte operation = wrapper[1];
-                    byte[] optionbytes = new byte[] { (byte)Convert.ToInt16(wrapper[3] | PICOTAG_BIT_HIFLANK), wrapper[4] };
+                    byte[] optionbytes = new byte[] { (byte)(wrapper[3] | PICOTAG_BIT_HIFLANK), wrapper[4] };
                     _cmd.Bytes.Clear();
                     _cmd.Bytes.AddRange(m_RFIDReader.get3000Command(operation, optionbytes));
                     Tracer.WriteLine("PreCommandExecute Read: Pico/iIDG PAGESEL bit SET");
@@ -695,7 +695,7 @@ namespace TextDemoControl
                                 optionbytes.Add(wrapper[i + 3]);
                             }
 
-                            optionbytes[0] = (byte)Convert.ToInt16(wrapper[3] | PICOTAG_BIT_SELECT);
+                            optionbytes[0] = (byte)(wrapper[3] | PICOTAG_BIT_SELECT);
                             _cmd.Bytes.Clear();
                             _cmd.Bytes.AddRange(m_RFIDReader.get3000Command(operation, optionbytes.ToArray()));
                             wrapper[3] = optionbytes[0]; // the PAGESEL rebuild below keeps the SELECT bit
@@ -713,7 +713,7 @@ namespace TextDemoControl
                                 optionbytes.Add(wrapper[i + 3]);
                             }
 
-                            optionbytes[0] = (byte)Convert.ToInt16(wrapper[3] & (0xFF - PICOTAG_BIT_SELECT));
+                            optionbytes[0] = (byte)(wrapper[3] & (0xFF - PICOTAG_BIT_SELECT));
                             _cmd.Bytes.Clear();
                             _cmd.Bytes.AddRange(m_RFIDReader.get3000Command(operation, optionbytes.ToArray()));
                             wrapper[3] = optionbytes[0]; // the PAGESEL rebuild below keeps the SELECT bit
@@ -729,7 +729,7 @@ namespace TextDemoControl
                             optionbytes.Add(wrapper[i + 3]);
                         }
 
-                        optionbytes[0] = (byte)Convert.ToInt16(wrapper[3] | PICOTAG_BIT_HIFLANK);
+                        optionbytes[0] = (byte)(wrapper[3] | PICOTAG_BIT_HIFLANK);
                         _cmd.Bytes.Clear();
                         _cmd.Bytes.AddRange(m_RFIDReader.get3000Command(operation, optionbytes.ToArray()));
                         Tracer.WriteLine("PreCommandExecute Write: Pico/iIDG PAGESEL bit SET");
@@ -747,7 +747,7 @@ namespace TextDemoControl
                     Tracer.WriteLine("General Stop pressed");
                     PerformUserStop();
                     (sender as Button).Tag = "Start";
-                    (sender as Button).Content = (this as UserControl).FindResource("Play");
+                    (sender as Button).Content = this.FindResource("Play");
                     progressBar1.IsIndeterminate = false;
                 }
                 else
@@ -780,7 +780,7 @@ namespace TextDemoControl
                         Tracer.WriteLine("Operation Variables initialized");
                         m_stoppedByUser = false;
                         (sender as Button).Tag = "Stop";
-                        (sender as Button).Content = (this as UserControl).FindResource("Stop");
+                        (sender as Button).Content = this.FindResource("Stop");
                         progressBar1.IsIndeterminate = true;
                         CheckLockEnabled();
                         StartProcedure();

@@ -21,11 +21,8 @@ namespace TextDemoControl.Variables
 
         public PackedOperationParameters()
         {
-            unchecked
-            {
-                this.From = (int)-1;
-                this.Length = (int)-1;
-            }
+            this.From = -1;
+            this.Length = -1;
             this.Operation = RWOperations.READ;
             this.SelectedControlList = new List<RWControl>();
             this.Locked = new List<bool>();
@@ -110,7 +107,7 @@ namespace TextDemoControl.Variables
                 for (int i = 0; i < this.SelectedControlList.Count; i++)
                 {
                     this.SelectedControlList[i].ContentBytes = _allData.GetRange(0, this.SelectedControlList[i].RWLength).ToArray();
-                    _allData.RemoveRange(0, (int)(this.SelectedControlList[i].RWLength));
+                    _allData.RemoveRange(0, this.SelectedControlList[i].RWLength);
                 }
             }
             catch (Exception e)
@@ -136,11 +133,8 @@ namespace TextDemoControl.Variables
 
         public void Reset()
         {
-            unchecked
-            {
-                this.From = (int)-1;
-                this.Length = (int)-1;
-            }
+            this.From = -1;
+            this.Length = -1;
             this.Operation = RWOperations.READ;
             this.SelectedControlList.Clear();
             this.IsActive = false;
