@@ -88,7 +88,7 @@ namespace TextDemoControl
 
         public const string ISO15693SetOptionFlag = "setting ISO15693 Option Flag";
         public const string ISO15693Lock = "locking ISO15693 block";
-        public const string PicoTAGReadConfig = "writing PicoTAG config block (3)";
+        public const string PicoTAGWriteConfig = "writing PicoTAG config block (3)";
         public const string PicoTAGLockBlock = "locking PicoTAG block";
         public const string IIDGLockBlock = "locking iID-G block";
     }
