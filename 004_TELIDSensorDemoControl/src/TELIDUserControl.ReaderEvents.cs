@@ -1,4 +1,5 @@
 using microsensys.DevTools;
+using microsensys.DevTools.Communication;
 using microsensys.DevTools.Communication.InterfaceControl;
 using microsensys.DevTools.Converter;
 using microsensys.DevTools.Communication.Protocols.iIDv4;
@@ -68,7 +69,7 @@ namespace TELIDSensorDemoControl
 
                     switch (m_RFIDReader.ConnectionSettings.InterfaceType)
                     {
-                        case 868: // UHF
+                        case ReaderConnectionSettings.InterfaceTypeEnum.UHF: // UHF
                             commands.Add(new Command
                                             (
                                                 "get Auto Off HF/UHF",
@@ -77,7 +78,7 @@ namespace TELIDSensorDemoControl
                                                 new CommandInfo.ErrorHandling(true, true)
                                             ));
                             break;
-                        case 1356: // HF
+                        case ReaderConnectionSettings.InterfaceTypeEnum.HF: // HF
                             commands.Add(new Command
                                             (
                                                 "get Auto Off HF/UHF",
@@ -101,7 +102,7 @@ namespace TELIDSensorDemoControl
                                     ));
 
 
-                    if (m_ReaderInfo.InterfaceType == 868)
+                    if (m_ReaderInfo.InterfaceType == ReaderConnectionSettings.InterfaceTypeEnum.UHF)
                     {
                         commands.Add(new Command
                                             (
@@ -225,7 +226,7 @@ namespace TELIDSensorDemoControl
                             }
                         case "search for a TELID":
                             {
-                                if (m_RFIDReader.ConnectionSettings.InterfaceType == 868) // UHF
+                                if (m_RFIDReader.ConnectionSettings.InterfaceType == ReaderConnectionSettings.InterfaceTypeEnum.UHF) // UHF
                                     FoundEPCs(e.Data);
                                 else // HF
                                     FoundUID(e.Data);

@@ -11,6 +11,7 @@ using System.Windows.Automation.Peers;
 using System.Windows.Automation.Provider;
 
 using microsensys.DevTools;
+using microsensys.DevTools.Communication;
 using microsensys.DevTools.Communication.InterfaceControl;
 using microsensys.DevTools.Communication.Protocols;
 using iIDv4 = microsensys.DevTools.Communication.Protocols.iIDv4;
@@ -82,11 +83,11 @@ namespace TELIDSensorDemoControl
                     List<Command> stopPollCommand = new List<Command>();
                     switch (m_RFIDReader.ConnectionSettings.InterfaceType)
                     {
-                        case 868:
+                        case ReaderConnectionSettings.InterfaceTypeEnum.UHF:
                             stopPollCommand.Add(new Command("Set RF State OFF", m_RFIDReader.getv4Command(0x10, iIDv4.Reader_CMDs.GetSetRFState, new byte[] { 0x10, 0 }), null, new CommandInfo.ErrorHandling(true, true)));
                             stopPollCommand.Add(new Command("Stopped by user", iIDv4.CMDs.Reader_ReadReaderID()));
                             break;
-                        case 1356:
+                        case ReaderConnectionSettings.InterfaceTypeEnum.HF:
                             stopPollCommand.Add(new Command("Stopped by user", iID3000Pro.CMDs.Reader_ReadReaderID(this.m_RFIDReader.IsBTDevice)));
                             break;
                     }
@@ -245,7 +246,7 @@ namespace TELIDSensorDemoControl
                 return;
 
             List<Command> initSearchCommand = new List<Command>();
-            if (m_RFIDReader.ConnectionSettings.InterfaceType == 868)
+            if (m_RFIDReader.ConnectionSettings.InterfaceType == ReaderConnectionSettings.InterfaceTypeEnum.UHF)
             {
                 // Reader-ID
                 if (m_ReaderInfo.HasMultipleAntenna)

@@ -197,9 +197,9 @@ namespace TELIDSensorDemoControl
             else
             {
                 connectionSettings = new ReaderConnectionSettings();
-                connectionSettings.InterfaceType = 1356;
-                connectionSettings.PortType = 4;
-                connectionSettings.ProtocolType = 3;
+                connectionSettings.InterfaceType = ReaderConnectionSettings.InterfaceTypeEnum.HF;
+                connectionSettings.PortType = ReaderConnectionSettings.PortTypeEnum.Serial;
+                connectionSettings.ProtocolType = ReaderConnectionSettings.ProtocolTypeEnum.P3000;
             }
 
             m_ReaderInfo = new ReaderInfo();
@@ -261,7 +261,7 @@ namespace TELIDSensorDemoControl
             /// maximum 2 times to stop
             m_RFIDReader.MaxFailCounter = 3;
             
-            if (connectionSettings.InterfaceType == 868)
+            if (connectionSettings.InterfaceType == ReaderConnectionSettings.InterfaceTypeEnum.UHF)
             {
                 // in ISO64 search mode support max 20 failed attempts
                 // try to find the maximum of read label
@@ -293,7 +293,7 @@ namespace TELIDSensorDemoControl
 
             List<Command> L_closeCommands = new List<Command>();
             
-            if (m_RFIDReader.ConnectionSettings.InterfaceType == 868)
+            if (m_RFIDReader.ConnectionSettings.InterfaceType == ReaderConnectionSettings.InterfaceTypeEnum.UHF)
             {
                 L_closeCommands.Add(new Command("Custom Ext Close"
                     , m_RFIDReader.getv4Command(0x30, UHF_CMDs.ExtendedDirectCustomCommands

@@ -190,7 +190,7 @@ namespace TextDemoControl
             {
                 Tracer.WriteLine(string.Format("Settings [Mask] button pressed", button_Start.Tag));
 
-                if (m_RFIDReader.ConnectionSettings.InterfaceType == 868)
+                if (m_RFIDReader.ConnectionSettings.InterfaceType == ReaderConnectionSettings.InterfaceTypeEnum.UHF)
                 {
                     return;
                 }

@@ -1,4 +1,5 @@
 using microsensys.DevTools;
+using microsensys.DevTools.Communication;
 using microsensys.DevTools.Communication.InterfaceControl;
 using microsensys.DevTools.Communication.Protocols.iIDv4;
 using CustomControls;
@@ -166,7 +167,7 @@ namespace TextDemoControl
 
             #region Identify Reader
 
-            if (m_RFIDReader.ConnectionSettings.InterfaceType == 868)
+            if (m_RFIDReader.ConnectionSettings.InterfaceType == ReaderConnectionSettings.InterfaceTypeEnum.UHF)
             {
                 if (m_ReaderInfo.HasMultipleAntenna)
                 {
