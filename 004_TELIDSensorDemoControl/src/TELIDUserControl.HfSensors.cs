@@ -159,7 +159,7 @@ namespace TELIDSensorDemoControl
 
             ushort temp = (ushort)((_data[2] * 256) + _data[3]);
 
-            DecimalDigits digits = m_Settings.GetDecimalDigits(_data[0], _data[1], m_temporalControl.TELID_HF_BytesCodes);
+            DecimalDigits digits = m_Settings.GetDecimalDigits(_data[0], _data[1], m_lastFoundControl.TELID_HF_BytesCodes);
 
             switch (_data[1])
             {
@@ -230,7 +230,7 @@ namespace TELIDSensorDemoControl
                 case 0x80://TELID681 Sensiron Humidity and Temp
                     {
                         result = new double[2];
-                        DecimalDigits digits = m_Settings.GetDecimalDigits(_data[0], _data[1], m_temporalControl.TELID_HF_BytesCodes);
+                        DecimalDigits digits = m_Settings.GetDecimalDigits(_data[0], _data[1], m_lastFoundControl.TELID_HF_BytesCodes);
                         ushort rawValue;
                         switch (_data[1])
                         {
@@ -274,7 +274,7 @@ namespace TELIDSensorDemoControl
             if (_data[1] > 0x02 && _data[1] < 0x80) throw new Exception("Sensor in range 0x03-0x7F still not implemented!");
             if (_data[1] > 0x80) throw new Exception("Sensor bigger than 2 still not implemented!");
 
-            DecimalDigits digits = m_Settings.GetDecimalDigits(_data[0], _data[1], m_temporalControl.TELID_HF_BytesCodes);
+            DecimalDigits digits = m_Settings.GetDecimalDigits(_data[0], _data[1], m_lastFoundControl.TELID_HF_BytesCodes);
             double[] result = new double[2];
 
             switch (_data[1])
@@ -283,7 +283,7 @@ namespace TELIDSensorDemoControl
                 case 0://TELID201 Bosch BMP280
                     {
 
-                        if (m_temporalControl.TELID_HF_BytesCodes == null) throw new Exception("Code Bytes not load!");
+                        if (m_lastFoundControl.TELID_HF_BytesCodes == null) throw new Exception("Code Bytes not load!");
 
                         #region -------------- Bosch:TELID201 -------------
 
@@ -309,11 +309,11 @@ namespace TELIDSensorDemoControl
                                 long SENS2 = 0;
                                 int P = 0;
 
-                                switch (m_temporalControl.TELID_HF_BytesCodes.ProductCode)  // 0x24||0x2F(36||47)
+                                switch (m_lastFoundControl.TELID_HF_BytesCodes.ProductCode)  // 0x24||0x2F(36||47)
                                 {
                                     case 0x24:
 
-                                        switch (m_temporalControl.TELID_HF_BytesCodes.VersionCode)  // 0x11||0x21||0x22||0x23(17||33||34||35)
+                                        switch (m_lastFoundControl.TELID_HF_BytesCodes.VersionCode)  // 0x11||0x21||0x22||0x23(17||33||34||35)
                                         {
                                             case 0x11:
                                                 OFF = cal.C2 * (long)Math.Pow(2, 17) + ((long)cal.C4 * dt) / (long)Math.Pow(2, 6);
@@ -488,7 +488,7 @@ namespace TELIDSensorDemoControl
 
                 case 1:
                 case 2:
-                    if (m_temporalControl.TELID_HF_BytesCodes == null) throw new Exception("Code Bytes not load!");
+                    if (m_lastFoundControl.TELID_HF_BytesCodes == null) throw new Exception("Code Bytes not load!");
                     #region -------------- PKS:TELID202/203 -------------------
 
                     if (_calib != null)
@@ -522,7 +522,7 @@ namespace TELIDSensorDemoControl
                     break;
 
                 case 0x80:
-                    if (m_temporalControl.TELID_UHF_ProductInfo == null) throw new Exception("Code Bytes not load!");
+                    if (m_lastFoundControl.TELID_UHF_ProductInfo == null) throw new Exception("Code Bytes not load!");
                     if (_calib != null)
                     {
                         if (_calib is MSxxxx_CalibrationValues)
@@ -535,7 +535,7 @@ namespace TELIDSensorDemoControl
                             int dt = (int)(adc_T - cal.C5 * Math.Pow(2, 8));
                             int temperature = (int)(2000 + dt * ((double)cal.C6 / Math.Pow(2, 23)));
 
-                            switch (m_temporalControl.TELID_UHF_ProductInfo.ProductVersion)
+                            switch (m_lastFoundControl.TELID_UHF_ProductInfo.ProductVersion)
                             {
                                 case '0':
                                     {

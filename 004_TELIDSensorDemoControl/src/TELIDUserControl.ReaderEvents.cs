@@ -236,8 +236,8 @@ namespace TELIDSensorDemoControl
                             }
                         case "get TELID 241 calibration":
                             {
-                                if(m_temporalControl != null)
-                                    m_temporalControl.Calibration = new MSxxxx_CalibrationValues(e.Data.ToArray());
+                                if(m_lastFoundControl != null)
+                                    m_lastFoundControl.Calibration = new MSxxxx_CalibrationValues(e.Data.ToArray());
 
                                 startSearchingForTELID();
                                 break;
@@ -245,24 +245,24 @@ namespace TELIDSensorDemoControl
 
                         case "get TELID 243 calibration":
                             {
-                                if(m_temporalControl != null)
-                                    m_temporalControl.Calibration = new T243CalibrationValues(e.Data);
+                                if(m_lastFoundControl != null)
+                                    m_lastFoundControl.Calibration = new T243CalibrationValues(e.Data);
 
                                 startSearchingForTELID();
                                 break;
                             }
                         case "get Calibration values D8101A (IMMMS)":
                             {
-                                if (m_temporalControl != null)
-                                    m_temporalControl.Calibration = new BME280CalibrationValues(e.Data.GetRange(2,e.Data.Count-2));
+                                if (m_lastFoundControl != null)
+                                    m_lastFoundControl.Calibration = new BME280CalibrationValues(e.Data.GetRange(2,e.Data.Count-2));
 
                                 startSearchingForTELID();
                                 break;
                             }
                         case "get Weight Module calibration":
                             {
-                                if(m_temporalControl != null)
-                                    m_temporalControl.Calibration = new WeightCalibrationValues(e.Data);
+                                if(m_lastFoundControl != null)
+                                    m_lastFoundControl.Calibration = new WeightCalibrationValues(e.Data);
 
                                 startSearchingForTELID();
                                 break;
@@ -454,44 +454,44 @@ namespace TELIDSensorDemoControl
             StartFoundLEDStoryboard();
 
             if (dinUidMss != null)
-                m_temporalControl = findCustomControl_UHF(dinUidMss.ProductGroup, dinUidMss.ProductCode, dinUidMss.ProductVersion, dinUidMss.SerNum);
+                m_lastFoundControl = findCustomControl_UHF(dinUidMss.ProductGroup, dinUidMss.ProductCode, dinUidMss.ProductVersion, dinUidMss.SerNum);
             else
-                m_temporalControl = findCustomControl_HF(uid);
+                m_lastFoundControl = findCustomControl_HF(uid);
 
-            if (m_temporalControl != null)
+            if (m_lastFoundControl != null)
             {
                 Dispatcher.Invoke(new Action(() => { 
-                    m_temporalControl.BringIntoView();
+                    m_lastFoundControl.BringIntoView();
                 }));
 
-                m_temporalControl.SetFound();
+                m_lastFoundControl.SetFound();
             }
             else
             {
                 if (dinUidMss != null)
                 {
                     Dispatcher.Invoke(new Action(() => { 
-                        m_temporalControl = new Control4Var(dinUidMss.SerNum);
-                        m_temporalControl.SetConfigurableUnits(m_Settings.GetConfigurableUnitStrings());
-                        m_temporalControl.SetType_T4xx(dinUidMss.ProductGroup, dinUidMss.ProductCode, dinUidMss.ProductVersion);
-                        panelScroll.Children.Add(m_temporalControl);
+                        m_lastFoundControl = new Control4Var(dinUidMss.SerNum);
+                        m_lastFoundControl.SetConfigurableUnits(m_Settings.GetConfigurableUnitStrings());
+                        m_lastFoundControl.SetType_T4xx(dinUidMss.ProductGroup, dinUidMss.ProductCode, dinUidMss.ProductVersion);
+                        panelScroll.Children.Add(m_lastFoundControl);
                         scrollViewerTELIDs.ScrollToBottom();
                     }));
                 }
                 else
                 {
                     Dispatcher.Invoke(new Action(() => { 
-                        m_temporalControl = new Control4Var(String.Format("{0}", getTELID_ID(uid)));
-                        m_temporalControl.SetConfigurableUnits(m_Settings.GetConfigurableUnitStrings());
-                        m_temporalControl.SetType_T2xx(_readData.GetRange(10, 4));
-                        panelScroll.Children.Add(m_temporalControl);
+                        m_lastFoundControl = new Control4Var(String.Format("{0}", getTELID_ID(uid)));
+                        m_lastFoundControl.SetConfigurableUnits(m_Settings.GetConfigurableUnitStrings());
+                        m_lastFoundControl.SetType_T2xx(_readData.GetRange(10, 4));
+                        panelScroll.Children.Add(m_lastFoundControl);
                         scrollViewerTELIDs.ScrollToBottom();
                     }));
                 }
                 Tracer.WriteLine("New SensorControl added");
             }
 
-            if (m_temporalControl == null)
+            if (m_lastFoundControl == null)
             {
                 Tracer.WriteLine("Error finding/initializing control!");
                 startSearchingForTELID();
@@ -507,9 +507,9 @@ namespace TELIDSensorDemoControl
             }
 
             // get product type specific bytes (e.g. Code type, calibration values)
-            if (m_temporalControl.TELID_HF_BytesCodes != null)
+            if (m_lastFoundControl.TELID_HF_BytesCodes != null)
             {
-                if (m_temporalControl.TELID_HF_BytesCodes.ProductCode == 0x28 && m_temporalControl.TELID_HF_BytesCodes.VersionCode == 0x10)
+                if (m_lastFoundControl.TELID_HF_BytesCodes.ProductCode == 0x28 && m_lastFoundControl.TELID_HF_BytesCodes.VersionCode == 0x10)
                 {
                     Tracer.WriteLine("TELID® 381.3Da found -> NOT SUPPORTED in this DEMO");
 
@@ -517,16 +517,16 @@ namespace TELIDSensorDemoControl
                     return;
                 }
 
-                switch (m_temporalControl.TELID_HF_BytesCodes.ProductCode)
+                switch (m_lastFoundControl.TELID_HF_BytesCodes.ProductCode)
                 {
                     case 0x24: // T241
                         {
-                            if (m_temporalControl.Calibration == null)
+                            if (m_lastFoundControl.Calibration == null)
                             {
                                 commands.Add(new Command("start get calibration", m_RFIDReader.get3000Command(CommandBytes.get_iIDL_Sensor_CMD, CommandBytes.get_iIDL_GetSensor_GetCalibrationParams(_readData[0], _readData[1]))));
                                 commands.Add(new Command("WAIT", new CommandInfo.FixedWaitTime(100)));
 
-                                switch (m_temporalControl.TELID_HF_BytesCodes.VersionCode)
+                                switch (m_lastFoundControl.TELID_HF_BytesCodes.VersionCode)
                                 {
                                     case 0x31:
                                     case 0x32: // T243(keller) 
@@ -554,7 +554,7 @@ namespace TELIDSensorDemoControl
                         }
                     case 0x50: // T343
                         {
-                            if (m_temporalControl.Calibration == null)
+                            if (m_lastFoundControl.Calibration == null)
                             {
                                 Tracer.WriteLine("T343(keller) Calibration still not read -> Read T343(keller) Calibration");
                                 commands.Add(new Command("start get calibration", m_RFIDReader.get3000Command(CommandBytes.get_iIDL_Sensor_CMD, CommandBytes.get_iIDL_GetSensor_GetCalibrationParams(_readData[0], _readData[1]))));
@@ -566,7 +566,7 @@ namespace TELIDSensorDemoControl
                     case 0x00:
                         {
                             // D8101A
-                            if (m_temporalControl.Calibration == null || !(m_temporalControl.Calibration as BME280CalibrationValues).IsValid)
+                            if (m_lastFoundControl.Calibration == null || !(m_lastFoundControl.Calibration as BME280CalibrationValues).IsValid)
                             {
                                 Tracer.WriteLine("TELID D8101A (OBREVIO Admont) Calibration still not read -> Read BME280 Sensor Calibration");
                                 commands.Add(new Command("start get calibration", m_RFIDReader.get3000Command(CommandBytes.get_iIDL_Sensor_CMD, CommandBytes.get_iIDL_GetSensor_GetCalibrationParams(_readData[0], _readData[1]))));
@@ -577,7 +577,7 @@ namespace TELIDSensorDemoControl
                         }
                     case 0x59: // T244
                         {
-                            if (m_temporalControl.TELID_HF_BytesCodes.VersionCode == 0x00 && m_temporalControl.Calibration == null)
+                            if (m_lastFoundControl.TELID_HF_BytesCodes.VersionCode == 0x00 && m_lastFoundControl.Calibration == null)
                             {
                                 commands.Add(new Command("start get calibration", m_RFIDReader.get3000Command(CommandBytes.get_iIDL_Sensor_CMD, CommandBytes.get_iIDL_GetSensor_GetCalibrationParams(_readData[0], _readData[1]))));
                                 commands.Add(new Command("WAIT", new CommandInfo.FixedWaitTime(100)));
@@ -591,14 +591,14 @@ namespace TELIDSensorDemoControl
             }
 
             // UHF product
-            if (m_temporalControl.TELID_UHF_ProductInfo != null)
+            if (m_lastFoundControl.TELID_UHF_ProductInfo != null)
             {
-                switch (m_temporalControl.TELID_UHF_ProductInfo.ProductCode)
+                switch (m_lastFoundControl.TELID_UHF_ProductInfo.ProductCode)
                 {
                     case 'D':
                     {
                         // Get T241 calibration, if queried for the first time.
-                        if (m_temporalControl.Calibration == null)
+                        if (m_lastFoundControl.Calibration == null)
                         {
                             Tracer.WriteLine("T241.03 Calibration still not read -> Read T241 Calibration");
                             commands.Add(new Command("start get calibration", m_RFIDReader.get3000Command(CommandBytes.get_iIDL_Sensor_CMD, CommandBytes.get_iIDL_GetSensor_GetCalibrationParams(_readData[0], _readData[1]))));
@@ -626,9 +626,9 @@ namespace TELIDSensorDemoControl
             commands.Add(new Command("WAIT", new CommandInfo.FixedWaitTime(10 * _readData[14])));
             commands.Add(new Command("get TELID sensor values", m_RFIDReader.get3000Command(CommandBytes.get_iIDL_Sensor_CMD, CommandBytes.get_iIDL_SensorData_Param)));
 
-            if (m_temporalControl.TELID_HF_BytesCodes != null && m_temporalControl.TELID_HF_BytesCodes.ProductCode == 0x20 && m_temporalControl.TELID_HF_BytesCodes.VersionCode == 0x05)
+            if (m_lastFoundControl.TELID_HF_BytesCodes != null && m_lastFoundControl.TELID_HF_BytesCodes.ProductCode == 0x20 && m_lastFoundControl.TELID_HF_BytesCodes.VersionCode == 0x05)
             {
-                commands.Add(new Command("set TELID 201 out LED", m_RFIDReader.get3000Command(CommandBytes.set_T201_Out_CMD, new byte[] {m_temporalControl.T201_LED_State})));
+                commands.Add(new Command("set TELID 201 out LED", m_RFIDReader.get3000Command(CommandBytes.set_T201_Out_CMD, new byte[] {m_lastFoundControl.T201_LED_State})));
             }
 
             if (m_Settings.PauseBetweenScans_ms > 0)

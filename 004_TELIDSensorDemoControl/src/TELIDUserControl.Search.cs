@@ -154,7 +154,7 @@ namespace TELIDSensorDemoControl
                 animation.From = Colors.Gray;
                 animation.To = Colors.Transparent;
                 animation.Duration = new Duration(TimeSpan.FromSeconds(3));
-                if (this.m_temporalControl != null) this.m_temporalControl.Background.BeginAnimation(SolidColorBrush.ColorProperty, animation);
+                if (this.m_lastFoundControl != null) this.m_lastFoundControl.Background.BeginAnimation(SolidColorBrush.ColorProperty, animation);
             }
             catch (Exception ex)
             {
@@ -542,7 +542,7 @@ namespace TELIDSensorDemoControl
             Tracer.WriteLine(string.Format("FoundValue. Length: {0}", _valueArray.Length));
             try
             {
-                if (this.m_temporalControl != null)
+                if (this.m_lastFoundControl != null)
                 {
                     switch (_valueArray[0])
                     {
@@ -554,47 +554,47 @@ namespace TELIDSensorDemoControl
                             {
                                 Tracer.WriteLine("NOT ENOUGH BYTES RECEIVED!");
                             }
-                            this.m_temporalControl.AddNewValues(getSensor_0(_valueArray), m_beepEnabled);
+                            this.m_lastFoundControl.AddNewValues(getSensor_0(_valueArray), m_beepEnabled);
                             StartValueLEDStoryboard();
                             break;
                         case 0x01:
                             Tracer.WriteLine("TEMP Sensor");
-                            this.m_temporalControl.AddNewValues(getSensor_1(_valueArray), m_beepEnabled);
+                            this.m_lastFoundControl.AddNewValues(getSensor_1(_valueArray), m_beepEnabled);
                             StartValueLEDStoryboard();
                             break;
                         case 0x03:
                             Tracer.WriteLine("HUMID (%) Sensor");
-                            this.m_temporalControl.AddNewValues(getSensor_3(_valueArray), m_beepEnabled);
+                            this.m_lastFoundControl.AddNewValues(getSensor_3(_valueArray), m_beepEnabled);
                             StartValueLEDStoryboard();
                             break;
                         case 0x04:
                             Tracer.WriteLine("PRESSURE Sensor");
-                            this.m_temporalControl.AddNewValues(getSensor_4(this.m_temporalControl.Calibration, _valueArray), m_beepEnabled);
+                            this.m_lastFoundControl.AddNewValues(getSensor_4(this.m_lastFoundControl.Calibration, _valueArray), m_beepEnabled);
                             StartValueLEDStoryboard();
                             break;
                         case 0x05:
                             Tracer.WriteLine("ADC Sensor");
-                            this.m_temporalControl.AddNewValues(getSensor_5(_valueArray), m_beepEnabled);
+                            this.m_lastFoundControl.AddNewValues(getSensor_5(_valueArray), m_beepEnabled);
                             StartValueLEDStoryboard();
                             break;
                         case 0x07:
                             Tracer.WriteLine("MAGNETIC Sensor");
-                            this.m_temporalControl.AddNewValues(getSensor_7(_valueArray), m_beepEnabled);
+                            this.m_lastFoundControl.AddNewValues(getSensor_7(_valueArray), m_beepEnabled);
                             StartValueLEDStoryboard();
                             break;
                         case 0x08:
                             Tracer.WriteLine("Vibration/Inclination Sensor");
-                            this.m_temporalControl.AddNewValues(getSensor_8(_valueArray), m_beepEnabled);
+                            this.m_lastFoundControl.AddNewValues(getSensor_8(_valueArray), m_beepEnabled);
                             StartValueLEDStoryboard();
                             break;
                         case 0x09:
                             Tracer.WriteLine("Multi Sensor");
-                            this.m_temporalControl.AddNewValues(getSensor_9(this.m_temporalControl.Calibration, _valueArray), m_beepEnabled);
+                            this.m_lastFoundControl.AddNewValues(getSensor_9(this.m_lastFoundControl.Calibration, _valueArray), m_beepEnabled);
                             StartValueLEDStoryboard();
                             break;
                         case 0x80:
                             Tracer.WriteLine("Vibration/Inclination Sensor");
-                            this.m_temporalControl.AddNewValues(getSensor_BME280(this.m_temporalControl.Calibration, _valueArray), m_beepEnabled);
+                            this.m_lastFoundControl.AddNewValues(getSensor_BME280(this.m_lastFoundControl.Calibration, _valueArray), m_beepEnabled);
                             StartValueLEDStoryboard();
                             break;
                         case 0x02:
@@ -609,7 +609,7 @@ namespace TELIDSensorDemoControl
                 Tracer.WriteLine(e.ToString());
                 Tracer.WriteLine(e.StackTrace);
             }
-            this.m_temporalControl = null;
+            this.m_lastFoundControl = null;
         }
     }
 }

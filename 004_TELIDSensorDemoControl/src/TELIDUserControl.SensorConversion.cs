@@ -32,10 +32,10 @@ namespace TELIDSensorDemoControl
 
             List<double> lResult = new List<double>();
 
-            if (m_temporalControl.TELID_HF_BytesCodes == null)
+            if (m_lastFoundControl.TELID_HF_BytesCodes == null)
                 throw new Exception("Code Bytes not load!");
 
-            Settings.DecimalDigits lDecimals = m_Settings.GetDecimalDigits(_data[0], _data[1], m_temporalControl.TELID_HF_BytesCodes);
+            Settings.DecimalDigits lDecimals = m_Settings.GetDecimalDigits(_data[0], _data[1], m_lastFoundControl.TELID_HF_BytesCodes);
 
             List<byte> _dataList = new List<byte>();
             _dataList.AddRange(_data);
@@ -45,7 +45,7 @@ namespace TELIDSensorDemoControl
             double lCalculated2;
             long illSign1;
 
-            if (m_temporalControl.TELID_HF_BytesCodes.ProductCode == 38)
+            if (m_lastFoundControl.TELID_HF_BytesCodes.ProductCode == 38)
             {
                 if (_data.Length != 30)
                     throw new Exception("Wrong length! Should be 30.");
@@ -77,11 +77,11 @@ namespace TELIDSensorDemoControl
 
                 
             }
-            else if (m_temporalControl.TELID_HF_BytesCodes.AppCode == 0)
+            else if (m_lastFoundControl.TELID_HF_BytesCodes.AppCode == 0)
             {
                 float lPressCalib1, lPressCalib2;
 
-                byte subVer = m_temporalControl.TELID_HF_BytesCodes.SubVerCode;
+                byte subVer = m_lastFoundControl.TELID_HF_BytesCodes.SubVerCode;
                 switch (subVer)
                 {
                     case 1:
@@ -103,7 +103,7 @@ namespace TELIDSensorDemoControl
                         break;
                     case 2:
                     case 3:
-                        switch (m_temporalControl.TELID_HF_BytesCodes.VersionCode)
+                        switch (m_lastFoundControl.TELID_HF_BytesCodes.VersionCode)
                         {
                             case 19:
                                 if (_data.Length != 14)
@@ -300,11 +300,11 @@ namespace TELIDSensorDemoControl
 
             Settings.DecimalDigits lDecimals = m_Settings.GetDecimalDigits(_data[0], _data[1], null);
 
-            if (m_temporalControl.TELID_HF_BytesCodes == null)
+            if (m_lastFoundControl.TELID_HF_BytesCodes == null)
                 throw new Exception("Code Bytes not load!");
 
             double[] lResult = null;
-            switch (m_temporalControl.TELID_HF_BytesCodes.VersionCode)
+            switch (m_lastFoundControl.TELID_HF_BytesCodes.VersionCode)
             {
                 case 0x00://With Temperature and Pressure
                     if (_calib != null)

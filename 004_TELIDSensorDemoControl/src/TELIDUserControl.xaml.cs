@@ -53,9 +53,9 @@ namespace TELIDSensorDemoControl
         private bool m_UhfAutoOffPerformed = false;
 
         /// <summary>
-        /// Supports temporal Control if available
+        /// Control of the transponder found last, if available
         /// </summary>
-        private Control4Var m_temporalControl;
+        private Control4Var m_lastFoundControl;
 
         private bool m_beepEnabled;
 
@@ -378,11 +378,11 @@ namespace TELIDSensorDemoControl
         private void m_RFIDReader_PreCommandExecute(Command _cmd)
         {
             if (_cmd.Name == "set TELID 201 out LED"
-                && m_temporalControl != null
-                && _cmd.Bytes[3] != m_temporalControl.T201_LED_State)
+                && m_lastFoundControl != null
+                && _cmd.Bytes[3] != m_lastFoundControl.T201_LED_State)
             {
                 _cmd.Bytes.Clear();
-                _cmd.Bytes.AddRange(m_RFIDReader.get3000Command(CommandBytes.set_T201_Out_CMD, new byte[] { m_temporalControl.T201_LED_State }));
+                _cmd.Bytes.AddRange(m_RFIDReader.get3000Command(CommandBytes.set_T201_Out_CMD, new byte[] { m_lastFoundControl.T201_LED_State }));
             }
 
             if (_cmd.Name == "dummy_ext"
