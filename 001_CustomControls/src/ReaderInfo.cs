@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using microsensys.DevTools;
+using microsensys.DevTools.Communication;
 using microsensys.DevTools.Communication.InterfaceControl;
 
 namespace CustomControls
@@ -550,11 +551,11 @@ namespace CustomControls
                             }
                             if ((list[i] & 0x02) != 0)
                             {
-                                this.SupportedFrequencies.Add(1356);
+                                this.SupportedFrequencies.Add(ReaderConnectionSettings.InterfaceTypeEnum.HF);
                             }
                             if ((list[i] & 0x04) != 0)
                             {
-                                this.SupportedFrequencies.Add(868);
+                                this.SupportedFrequencies.Add(ReaderConnectionSettings.InterfaceTypeEnum.UHF);
                             }
 
                             i++;

@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media.Animation;
 using microsensys.DevTools;
+using microsensys.DevTools.Communication;
 using CustomControls.SensorControls;
 
 namespace CustomControls
@@ -76,7 +77,7 @@ namespace CustomControls
             InitVisibilities();
             switch (_frequency)
             {
-			case 868:
+			case ReaderConnectionSettings.InterfaceTypeEnum.UHF:
                 {
                     if (_isUhfUID)
                     {
@@ -89,7 +90,7 @@ namespace CustomControls
                 }
                 break;
 
-            case 1356:
+            case ReaderConnectionSettings.InterfaceTypeEnum.HF:
                 {
                     label_IdentifierName.Content = "UID :";
                 }

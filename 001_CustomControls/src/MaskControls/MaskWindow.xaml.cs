@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using microsensys.DevTools.Communication;
 
 namespace CustomControls.MaskControls
 {
@@ -34,10 +35,10 @@ namespace CustomControls.MaskControls
 
             switch (_frequency)
             {
-                case 1356:
+                case ReaderConnectionSettings.InterfaceTypeEnum.HF:
                     this.m_maskControl = new Mask_3000(_mask);
                     break;
-                case 868:
+                case ReaderConnectionSettings.InterfaceTypeEnum.UHF:
                     this.m_maskControl = new Mask_v4(_mask);
                     break;
             }
