@@ -80,23 +80,23 @@ namespace CustomControls.SensorControls
             m_secondPartRead = true;
         }
 
-        private void InitFirstPart(byte[] _r)
+        private void InitFirstPart(byte[] _registers88)
         {
-            if (_r == null || _r.Length < 26)
+            if (_registers88 == null || _registers88.Length < 26)
                 return;
-            dig_T1 = (UInt16)(_r[1] << 8 | _r[0]);
-            dig_T2 = (Int16)(_r[3] << 8 | _r[2]);
-            dig_T3 = (Int16)(_r[5] << 8 | _r[4]);
-            dig_P1 = (UInt16)(_r[7] << 8 | _r[6]);
-            dig_P2 = (Int16)(_r[9] << 8 | _r[8]);
-            dig_P3 = (Int16)(_r[11] << 8 | _r[10]);
-            dig_P4 = (Int16)(_r[13] << 8 | _r[12]);
-            dig_P5 = (Int16)(_r[15] << 8 | _r[14]);
-            dig_P6 = (Int16)(_r[17] << 8 | _r[16]);
-            dig_P7 = (Int16)(_r[19] << 8 | _r[18]);
-            dig_P8 = (Int16)(_r[21] << 8 | _r[20]);
-            dig_P9 = (Int16)(_r[23] << 8 | _r[22]);
-            dig_H1 = _r[25];
+            dig_T1 = (UInt16)(_registers88[1] << 8 | _registers88[0]);
+            dig_T2 = (Int16)(_registers88[3] << 8 | _registers88[2]);
+            dig_T3 = (Int16)(_registers88[5] << 8 | _registers88[4]);
+            dig_P1 = (UInt16)(_registers88[7] << 8 | _registers88[6]);
+            dig_P2 = (Int16)(_registers88[9] << 8 | _registers88[8]);
+            dig_P3 = (Int16)(_registers88[11] << 8 | _registers88[10]);
+            dig_P4 = (Int16)(_registers88[13] << 8 | _registers88[12]);
+            dig_P5 = (Int16)(_registers88[15] << 8 | _registers88[14]);
+            dig_P6 = (Int16)(_registers88[17] << 8 | _registers88[16]);
+            dig_P7 = (Int16)(_registers88[19] << 8 | _registers88[18]);
+            dig_P8 = (Int16)(_registers88[21] << 8 | _registers88[20]);
+            dig_P9 = (Int16)(_registers88[23] << 8 | _registers88[22]);
+            dig_H1 = _registers88[25];
             m_firstPartRead = true;
         }
     }
