@@ -554,8 +554,8 @@ namespace TextDemoControl
             //remove CRC bit and copy data to local variable
             List<byte> localEPC = new List<byte>();
             string receivedUIDString = "";
-            int packetSize;
-            localEPC.AddRange(this.GetEPCCode(e.Data.ToArray(), e.OperationName, out receivedUIDString, out packetSize));
+            int selectedAntenna;
+            localEPC.AddRange(this.GetEPCCode(e.Data.ToArray(), e.OperationName, out receivedUIDString, out selectedAntenna));
             
             //if currently active, do operation
             if (this.m_ControlsOperation.IsActive)
@@ -568,7 +568,7 @@ namespace TextDemoControl
                     //lock position
                     startLockOperation(e.OperationName, localEPC.ToArray(), receivedUIDString,
                         m_ControlsOperation.GetCurrentControl().RWFrom,
-                        m_ControlsOperation.GetCurrentControl().RWLength, null, (byte) packetSize);
+                        m_ControlsOperation.GetCurrentControl().RWLength, null, (byte) selectedAntenna);
                 }
                 else
                 {
@@ -582,7 +582,7 @@ namespace TextDemoControl
                                 receivedUIDString,
                                 m_ControlsOperation.GetCurrentControl().RWFrom,
                                 m_ControlsOperation.GetCurrentControl().RWLength,
-                                true, (byte) packetSize);
+                                true, (byte) selectedAntenna);
                             break;
 
                         case RWOperations.WRITE:
@@ -591,7 +591,7 @@ namespace TextDemoControl
                                 receivedUIDString,
                                 m_ControlsOperation.GetCurrentControl().RWFrom,
                                 m_ControlsOperation.GetCurrentControl().RWLength,
-                                m_ControlsOperation.GetCurrentControl().ContentBytes, (byte)packetSize);
+                                m_ControlsOperation.GetCurrentControl().ContentBytes, (byte)selectedAntenna);
                             break;
 
                         case RWOperations.WRITE_AND_LOCK:
@@ -600,7 +600,7 @@ namespace TextDemoControl
                                 receivedUIDString,
                                 m_ControlsOperation.GetCurrentControl().RWFrom,
                                 m_ControlsOperation.GetCurrentControl().RWLength,
-                                m_ControlsOperation.GetCurrentControl().ContentBytes, (byte)packetSize);
+                                m_ControlsOperation.GetCurrentControl().ContentBytes, (byte)selectedAntenna);
                             break;
                     }
                 }
@@ -616,7 +616,7 @@ namespace TextDemoControl
 
                     //lock this position
                     startLockOperation(e.OperationName, localEPC.ToArray(), receivedUIDString,
-                        m_PackedOperation.From, m_PackedOperation.Length, m_PackedOperation.GetLockedBytes(), (byte)packetSize);
+                        m_PackedOperation.From, m_PackedOperation.Length, m_PackedOperation.GetLockedBytes(), (byte)selectedAntenna);
                 }
                 else
                 {
@@ -629,7 +629,7 @@ namespace TextDemoControl
                                 localEPC.ToArray(),
                                 receivedUIDString,
                                 m_PackedOperation.From, m_PackedOperation.Length,
-                                true, (byte)packetSize);
+                                true, (byte)selectedAntenna);
                             break;
 
                         case RWOperations.WRITE:
@@ -637,7 +637,7 @@ namespace TextDemoControl
                                 localEPC.ToArray(), 
                                 receivedUIDString,
                                 m_PackedOperation.From, m_PackedOperation.Length,
-                                m_PackedOperation.GetContentBytes(), (byte)packetSize);
+                                m_PackedOperation.GetContentBytes(), (byte)selectedAntenna);
                             break;
 
                         case RWOperations.WRITE_AND_LOCK:
@@ -645,7 +645,7 @@ namespace TextDemoControl
                                 localEPC.ToArray(), 
                                 receivedUIDString,
                                 m_PackedOperation.From, m_PackedOperation.Length, m_PackedOperation.GetContentBytes(),
-                                (byte)packetSize);
+                                (byte)selectedAntenna);
                             break;
                     }
                 }
