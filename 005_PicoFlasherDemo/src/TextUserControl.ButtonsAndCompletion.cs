@@ -679,9 +679,7 @@ namespace TextDemoControl
 
         private void VerticalScrollBarVisibilityChanged(object sender, EventArgs e)
         {
-            Thickness thick = CheckBoxButtons.Margin;
-
-            if (thick.Right != 0)
+            if (CheckBoxButtons.Margin.Right != 0)
             {
                 if (((ScrollViewer)sender).ComputedVerticalScrollBarVisibility == Visibility.Collapsed)
                 {
