@@ -32,7 +32,7 @@ namespace TextDemoControl.SecondaryWindows
             return rwconfigListControl.GetControls();
         }
 
-        private void temp_ParameterChanged(object sender)
+        private void rwcc_ParameterChanged(object sender)
         {
             memRepresentation.SetMemory(GetControls());
         }
