@@ -350,16 +350,16 @@ namespace TELIDSensorDemoControl
                              (int)ModeDescriptions.Index.Battery, 0, control?.TELID_UHF_ProductInfo);
                         if (control != null)
                         {
-                            Int16 RawTemp = 0;
+                            Int16 RawValue = 0;
 
-                            RawTemp = (Int16)(_response[0] * 256 + _response[1]);
-                            if (RawTemp == 0)
+                            RawValue = (Int16)(_response[0] * 256 + _response[1]);
+                            if (RawValue == 0)
                                 break;
                             // Right Shift value by 2 to get rid of the first 2 bits
-                            RawTemp >>= 2;
-                            RawTemp &= 0xFFF;
+                            RawValue >>= 2;
+                            RawValue &= 0xFFF;
 
-                            calcValue = RawTemp;
+                            calcValue = RawValue;
 
                             calcValue /= Math.Pow(2, 12);
                             calcValue = calcValue * 1.8;
@@ -499,10 +499,10 @@ namespace TELIDSensorDemoControl
                             {
 
                             }
-                            Int16 RawTemp = 0;
+                            Int16 RawValue = 0;
 
-                            RawTemp = (Int16)(_response[2] * 256 + _response[3]);
-                            calcValue = RawTemp / 2048.0;
+                            RawValue = (Int16)(_response[2] * 256 + _response[3]);
+                            calcValue = RawValue / 2048.0;
 
                             calcValue = RoundValue(calcValue, null, ndig, 0, 4);
 
@@ -884,10 +884,10 @@ namespace TELIDSensorDemoControl
                             {
 
                             }
-                            Int16 RawTemp = 0;
-                            RawTemp = (Int16)(_response[10] * 256 + _response[11]);
+                            Int16 RawValue = 0;
+                            RawValue = (Int16)(_response[10] * 256 + _response[11]);
 
-                            calcValue = RawTemp * (2.048 / Math.Pow(2, 16));
+                            calcValue = RawValue * (2.048 / Math.Pow(2, 16));
 
                             calcValue = (calcValue * Math.Pow(10, 3) - 261.0);
                             calcValue /= 51.0;
@@ -934,9 +934,9 @@ namespace TELIDSensorDemoControl
                             {
 
                             }
-                            Int16 RawTemp = 0;
-                            RawTemp = (Int16)(_response[10] * 256 + _response[11]);
-                            double value = RawTemp;
+                            Int16 RawValue = 0;
+                            RawValue = (Int16)(_response[10] * 256 + _response[11]);
+                            double value = RawValue;
                             value *= 2.048 / Math.Pow(2, 16);
 
                             calcValue = Math.Pow(10, 6) / 10.0;
@@ -982,9 +982,9 @@ namespace TELIDSensorDemoControl
                             {
 
                             }
-                            Int16 RawTemp = 0;
-                            RawTemp = (Int16)(_response[10] * 256 + _response[11]);
-                            calcValue = RawTemp * (2.048 / Math.Pow(2, 16));
+                            Int16 RawValue = 0;
+                            RawValue = (Int16)(_response[10] * 256 + _response[11]);
+                            calcValue = RawValue * (2.048 / Math.Pow(2, 16));
                             calcValue = (calcValue * Math.Pow(10, 3) - 261.0);
                             calcValue /= 51.0;
                             if (calcValue < 0)
@@ -1049,19 +1049,19 @@ namespace TELIDSensorDemoControl
 
                             if ((temperatureInDeciDegr / 100) < 20)
                             {
-                                int t1 = (int)((Math.Pow(tempDeltaT, 2)) / Math.Pow(2, 31));
-                                long t2 = (long)((61 * (Math.Pow((temperatureInDeciDegr - 2000), 2))) / Math.Pow(2, 4));
-                                long t3 = (long)(2 * (Math.Pow((temperatureInDeciDegr - 2000), 2)));
+                                int T2 = (int)((Math.Pow(tempDeltaT, 2)) / Math.Pow(2, 31));
+                                long OFF2 = (long)((61 * (Math.Pow((temperatureInDeciDegr - 2000), 2))) / Math.Pow(2, 4));
+                                long SENS2 = (long)(2 * (Math.Pow((temperatureInDeciDegr - 2000), 2)));
 
                                 if ((temperatureInDeciDegr / 100) < -15)
                                 {
-                                    t2 += (long)(20 * (Math.Pow((temperatureInDeciDegr + 1500), 2)));
-                                    t3 += (long)(12 * (Math.Pow((temperatureInDeciDegr + 1500), 2)));
+                                    OFF2 += (long)(20 * (Math.Pow((temperatureInDeciDegr + 1500), 2)));
+                                    SENS2 += (long)(12 * (Math.Pow((temperatureInDeciDegr + 1500), 2)));
                                 }
 
-                                temperatureInDeciDegr -= t1;
-                                tempOffset -= t2;
-                                tempSense -= t3;
+                                temperatureInDeciDegr -= T2;
+                                tempOffset -= OFF2;
+                                tempSense -= SENS2;
                             }
 
                             double[] measurements = new double[2];
@@ -1111,17 +1111,17 @@ namespace TELIDSensorDemoControl
 
                             if ((temperatureInDeciDegr / 100) < 20)
                             {
-                                int t1 = (int)((Math.Pow(tempDeltaT, 2)) / Math.Pow(2, 33));
-                                long t2 = (long)(3 * (Math.Pow((temperatureInDeciDegr - 2000), 2)) / Math.Pow(2, 3));
-                                long t3 = (long)(7 * ((Math.Pow((temperatureInDeciDegr - 2000), 2)) / Math.Pow(2, 3)));
+                                int T2 = (int)((Math.Pow(tempDeltaT, 2)) / Math.Pow(2, 33));
+                                long OFF2 = (long)(3 * (Math.Pow((temperatureInDeciDegr - 2000), 2)) / Math.Pow(2, 3));
+                                long SENS2 = (long)(7 * ((Math.Pow((temperatureInDeciDegr - 2000), 2)) / Math.Pow(2, 3)));
                                 if ((temperatureInDeciDegr / 100) < -15)
                                 {
-                                    t3 += (long)(3 * (Math.Pow((temperatureInDeciDegr + 1500), 2)));
+                                    SENS2 += (long)(3 * (Math.Pow((temperatureInDeciDegr + 1500), 2)));
                                 }
 
-                                temperatureInDeciDegr = temperatureInDeciDegr - t1;
-                                tempOffset = tempOffset - t2;
-                                tempSense = tempSense - t3;
+                                temperatureInDeciDegr = temperatureInDeciDegr - T2;
+                                tempOffset = tempOffset - OFF2;
+                                tempSense = tempSense - SENS2;
                             }
 
                             double[] measurements = new double[2];
@@ -1172,26 +1172,26 @@ namespace TELIDSensorDemoControl
 
                             if ((temperatureInDeciDegr / 100) < 20)
                             {
-                                int t1 = (int)(3 * (Math.Pow(tempDeltaT, 2)) / Math.Pow(2, 33));
-                                long t2 = (long)(3 * (Math.Pow((temperatureInDeciDegr - 2000), 2)) / Math.Pow(2, 1));
-                                long t3 = (long)(5 * ((Math.Pow((temperatureInDeciDegr - 2000), 2)) / Math.Pow(2, 3)));
+                                int T2 = (int)(3 * (Math.Pow(tempDeltaT, 2)) / Math.Pow(2, 33));
+                                long OFF2 = (long)(3 * (Math.Pow((temperatureInDeciDegr - 2000), 2)) / Math.Pow(2, 1));
+                                long SENS2 = (long)(5 * ((Math.Pow((temperatureInDeciDegr - 2000), 2)) / Math.Pow(2, 3)));
                                 if ((temperatureInDeciDegr / 100) < -15)
                                 {
-                                    t2 += (long)(7 * (Math.Pow((temperatureInDeciDegr + 1500), 2)));
-                                    t3 += (long)(4 * (Math.Pow((temperatureInDeciDegr + 1500), 2)));
+                                    OFF2 += (long)(7 * (Math.Pow((temperatureInDeciDegr + 1500), 2)));
+                                    SENS2 += (long)(4 * (Math.Pow((temperatureInDeciDegr + 1500), 2)));
                                 }
 
-                                temperatureInDeciDegr = temperatureInDeciDegr - t1;
-                                tempOffset = tempOffset - t2;
-                                tempSense = tempSense - t3;
+                                temperatureInDeciDegr = temperatureInDeciDegr - T2;
+                                tempOffset = tempOffset - OFF2;
+                                tempSense = tempSense - SENS2;
                             }
                             else
                             {
-                                int t1 = (int)(7 * ((Math.Pow(tempDeltaT, 2)) / Math.Pow(2, 37)));
-                                long t2 = (long)(1 * (Math.Pow((temperatureInDeciDegr - 2000), 2)) / Math.Pow(2, 4));
+                                int T2 = (int)(7 * ((Math.Pow(tempDeltaT, 2)) / Math.Pow(2, 37)));
+                                long OFF2 = (long)(1 * (Math.Pow((temperatureInDeciDegr - 2000), 2)) / Math.Pow(2, 4));
 
-                                temperatureInDeciDegr = temperatureInDeciDegr - t1;
-                                tempOffset = tempOffset - t2;
+                                temperatureInDeciDegr = temperatureInDeciDegr - T2;
+                                tempOffset = tempOffset - OFF2;
                             }
 
                             double[] measurements = new double[2];
@@ -1240,26 +1240,26 @@ namespace TELIDSensorDemoControl
 
                             if ((temperatureInDeciDegr / 100) < 20)
                             {
-                                int t1 = (int)(3 * (Math.Pow(tempDeltaT, 2)) / Math.Pow(2, 33));
-                                long t2 = (long)(3 * (Math.Pow((temperatureInDeciDegr - 2000), 2)) / Math.Pow(2, 1));
-                                long t3 = (long)(5 * ((Math.Pow((temperatureInDeciDegr - 2000), 2)) / Math.Pow(2, 3)));
+                                int T2 = (int)(3 * (Math.Pow(tempDeltaT, 2)) / Math.Pow(2, 33));
+                                long OFF2 = (long)(3 * (Math.Pow((temperatureInDeciDegr - 2000), 2)) / Math.Pow(2, 1));
+                                long SENS2 = (long)(5 * ((Math.Pow((temperatureInDeciDegr - 2000), 2)) / Math.Pow(2, 3)));
                                 if ((temperatureInDeciDegr / 100) < -15)
                                 {
-                                    t2 += (long)(7 * (Math.Pow((temperatureInDeciDegr + 1500), 2)));
-                                    t3 += (long)(4 * (Math.Pow((temperatureInDeciDegr + 1500), 2)));
+                                    OFF2 += (long)(7 * (Math.Pow((temperatureInDeciDegr + 1500), 2)));
+                                    SENS2 += (long)(4 * (Math.Pow((temperatureInDeciDegr + 1500), 2)));
                                 }
 
-                                temperatureInDeciDegr = temperatureInDeciDegr - t1;
-                                tempOffset = tempOffset - t2;
-                                tempSense = tempSense - t3;
+                                temperatureInDeciDegr = temperatureInDeciDegr - T2;
+                                tempOffset = tempOffset - OFF2;
+                                tempSense = tempSense - SENS2;
                             }
                             else
                             {
-                                int t1 = (int)(7 * (Math.Pow(tempDeltaT, 2)) / Math.Pow(2, 37));
-                                long t2 = (long)(1 * (Math.Pow((temperatureInDeciDegr - 2000), 2)) / Math.Pow(2, 4));
+                                int T2 = (int)(7 * (Math.Pow(tempDeltaT, 2)) / Math.Pow(2, 37));
+                                long OFF2 = (long)(1 * (Math.Pow((temperatureInDeciDegr - 2000), 2)) / Math.Pow(2, 4));
 
-                                temperatureInDeciDegr = temperatureInDeciDegr - t1;
-                                tempOffset = tempOffset - t2;
+                                temperatureInDeciDegr = temperatureInDeciDegr - T2;
+                                tempOffset = tempOffset - OFF2;
                             }
 
                             double[] measurements = new double[2];
