@@ -222,11 +222,11 @@ namespace TELIDSensorDemoControl
                         {
                             fileExtra = 1;
 
-                            string filename1 = lFileName.Substring(0, lFileName.LastIndexOf(".xml"));
+                            string baseFileName = lFileName.Substring(0, lFileName.LastIndexOf(".xml"));
                             fileExtra = 1;
                             for (; fileExtra < 100; fileExtra++)
                             {
-                                lFileName = string.Format("{0} ({1}).xml", filename1, fileExtra);
+                                lFileName = string.Format("{0} ({1}).xml", baseFileName, fileExtra);
                                 if (!File.Exists(_path + "\\" + lFileName))
                                     break;
                             }

@@ -35,11 +35,11 @@ namespace TELIDSensorDemoControl
 
                 ButtonAutomationPeer peer = new ButtonAutomationPeer(button_Start);
                 IInvokeProvider invokeProv = peer.GetPattern(PatternInterface.Invoke) as IInvokeProvider;
-                bool found = false;
+                bool wasOn = false;
                 if (((String)button_Start.Tag).CompareTo("Pause") == 0)
                 {
                     invokeProv.Invoke();
-                    found = true;
+                    wasOn = true;
                     Tracer.WriteLine("Procedure paused from Settings button");
                 }
 
@@ -59,7 +59,7 @@ namespace TELIDSensorDemoControl
                     this.m_Settings.PressureUnit = window.SelectedUnitPress;
                 }
 
-                if (found == true)
+                if (wasOn == true)
                 {
                     invokeProv.Invoke();
                     Tracer.WriteLine("Procedure re-started from Settings button");

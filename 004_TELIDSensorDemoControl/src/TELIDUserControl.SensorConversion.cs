@@ -512,18 +512,18 @@ namespace TELIDSensorDemoControl
 
                         if (var1_P != 0)
                         {
-                            Int64 t = (Int64)1048576 - adc_T;
+                            Int64 pressure = (Int64)1048576 - adc_T;
 
-                            t = (((t << 31) - (calc1 + calc2 + calc3)) * 3125) / var1_P;
+                            pressure = (((pressure << 31) - (calc1 + calc2 + calc3)) * 3125) / var1_P;
 
-                            var1_P = ((Int64)calib.dig_P9 * (t >> 13) * (t >> 13)) >> 25;
-                            var2_P = ((Int64)calib.dig_P8 * t) >> 19;
+                            var1_P = ((Int64)calib.dig_P9 * (pressure >> 13) * (pressure >> 13)) >> 25;
+                            var2_P = ((Int64)calib.dig_P8 * pressure) >> 19;
 
 
-                            t = (((t + var1_P + var2_P) >> 8) +
+                            pressure = (((pressure + var1_P + var2_P) >> 8) +
                                  ((Int64)calib.dig_P7 << 4));
-                            t /= 256;
-                            result[2] = GetPressureNewUnit((t / 100.0), lDecimals, null, 2);
+                            pressure /= 256;
+                            result[2] = GetPressureNewUnit((pressure / 100.0), lDecimals, null, 2);
                         }
                         else
                         {
