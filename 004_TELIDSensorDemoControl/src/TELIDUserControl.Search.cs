@@ -84,7 +84,7 @@ namespace TELIDSensorDemoControl
                     switch (m_RFIDReader.ConnectionSettings.InterfaceType)
                     {
                         case ReaderConnectionSettings.InterfaceTypeEnum.UHF:
-                            stopPollCommand.Add(new Command("Set RF State OFF", m_RFIDReader.getv4Command(0x10, iIDv4.Reader_CMDs.GetSetRFState, new byte[] { 0x10, 0 }), null, new CommandInfo.ErrorHandling(true, true)));
+                            stopPollCommand.Add(new Command("Set RF State OFF", m_RFIDReader.getv4Command(0x10, iIDv4.Reader_CMDs.GetSetRFState, new byte[] { iIDv4.StdParams.SET_byte, 0 }), null, new CommandInfo.ErrorHandling(true, true)));
                             stopPollCommand.Add(new Command("Stopped by user", iIDv4.CMDs.Reader_ReadReaderID()));
                             break;
                         case ReaderConnectionSettings.InterfaceTypeEnum.HF:

@@ -205,7 +205,7 @@ namespace TELIDSensorDemoControl
 
                                 if (!rfFieldEnableCommandCreated)
                                 {
-                                    commandList.Add(new Command("Set RF State ON", m_RFIDReader.getv4Command(0x10, Reader_CMDs.GetSetRFState, new byte[] { 0x10, 0x01 }), null, new CommandInfo.ErrorHandling(true, true)));
+                                    commandList.Add(new Command("Set RF State ON", m_RFIDReader.getv4Command(0x10, Reader_CMDs.GetSetRFState, new byte[] { StdParams.SET_byte, 0x01 }), null, new CommandInfo.ErrorHandling(true, true)));
                                     commandList.Add(new Command("WAIT", null, new CommandInfo.FixedWaitTime(m_Settings.T412_02_ChargeTime_ms)));
                                     rfFieldEnableCommandCreated = true;
                                 }
@@ -369,7 +369,7 @@ namespace TELIDSensorDemoControl
 
                                                 if (!rfFieldEnableCommandCreated)
                                                 {
-                                                    commandList.Add(new Command("Set RF State ON", m_RFIDReader.getv4Command(0x10, Reader_CMDs.GetSetRFState, new byte[] { 0x10, 0x01 }), null, new CommandInfo.ErrorHandling(true, true)));
+                                                    commandList.Add(new Command("Set RF State ON", m_RFIDReader.getv4Command(0x10, Reader_CMDs.GetSetRFState, new byte[] { StdParams.SET_byte, 0x01 }), null, new CommandInfo.ErrorHandling(true, true)));
                                                     commandList.Add(new Command("WAIT", null, new CommandInfo.FixedWaitTime(m_Settings.T412_02_ChargeTime_ms)));
                                                     rfFieldEnableCommandCreated = true;
                                                 }
@@ -421,7 +421,7 @@ namespace TELIDSensorDemoControl
 
                                         if (!rfFieldEnableCommandCreated)
                                         {
-                                            commandList.Add(new Command("Set RF State ON", m_RFIDReader.getv4Command(0x10, Reader_CMDs.GetSetRFState, new byte[] { 0x10, 0x01 }), null, new CommandInfo.ErrorHandling(true, true)));
+                                            commandList.Add(new Command("Set RF State ON", m_RFIDReader.getv4Command(0x10, Reader_CMDs.GetSetRFState, new byte[] { StdParams.SET_byte, 0x01 }), null, new CommandInfo.ErrorHandling(true, true)));
                                             commandList.Add(new Command("WAIT", null, new CommandInfo.FixedWaitTime(m_Settings.T412_02_ChargeTime_ms)));
                                             rfFieldEnableCommandCreated = true;
                                         }
@@ -492,7 +492,7 @@ namespace TELIDSensorDemoControl
 
                                                 if (!rfFieldEnableCommandCreated)
                                                 {
-                                                    commandList.Add(new Command("Set RF State ON", m_RFIDReader.getv4Command(0x10, Reader_CMDs.GetSetRFState, new byte[] { 0x10, 0x01 }), null, new CommandInfo.ErrorHandling(true, true)));
+                                                    commandList.Add(new Command("Set RF State ON", m_RFIDReader.getv4Command(0x10, Reader_CMDs.GetSetRFState, new byte[] { StdParams.SET_byte, 0x01 }), null, new CommandInfo.ErrorHandling(true, true)));
                                                     commandList.Add(new Command("WAIT", null, new CommandInfo.FixedWaitTime(m_Settings.T412_02_ChargeTime_ms)));
                                                     rfFieldEnableCommandCreated = true;
                                                 }
@@ -520,7 +520,7 @@ namespace TELIDSensorDemoControl
                                                     {
                                                         if ((tagUii.XPC_W2[0] & 0xFC) == 0x0C)
                                                         {
-                                                            UInt32 raw_value = ((uint)tagUii.XPC_W2[0] & (uint)0x03) * 256 + (uint)tagUii.XPC_W2[1];
+                                                            UInt32 raw_value = ((uint)tagUii.XPC_W2[0] & 0x03) * 256 + (uint)tagUii.XPC_W2[1];
                                                             double calc_value = ((int)raw_value - 128) * 0.161;
 
                                                             control.AddNewValues(new double[] { calc_value }, m_beepEnabled);
@@ -547,7 +547,7 @@ namespace TELIDSensorDemoControl
 
                                                 if (!rfFieldEnableCommandCreated)
                                                 {
-                                                    commandList.Add(new Command("Set RF State ON", m_RFIDReader.getv4Command(0x10, Reader_CMDs.GetSetRFState, new byte[] { 0x10, 0x01 }), null, new CommandInfo.ErrorHandling(true, true)));
+                                                    commandList.Add(new Command("Set RF State ON", m_RFIDReader.getv4Command(0x10, Reader_CMDs.GetSetRFState, new byte[] { StdParams.SET_byte, 0x01 }), null, new CommandInfo.ErrorHandling(true, true)));
                                                     commandList.Add(new Command("WAIT", null, new CommandInfo.FixedWaitTime(m_Settings.T412_02_ChargeTime_ms)));
                                                     rfFieldEnableCommandCreated = true;
                                                 }
@@ -611,7 +611,7 @@ namespace TELIDSensorDemoControl
 
                                         if (!rfFieldEnableCommandCreated)
                                         {
-                                            commandList.Add(new Command("Set RF State ON", m_RFIDReader.getv4Command(0x10, Reader_CMDs.GetSetRFState, new byte[] { 0x10, 0x01 }), null, new CommandInfo.ErrorHandling(true, true)));
+                                            commandList.Add(new Command("Set RF State ON", m_RFIDReader.getv4Command(0x10, Reader_CMDs.GetSetRFState, new byte[] { StdParams.SET_byte, 0x01 }), null, new CommandInfo.ErrorHandling(true, true)));
                                             commandList.Add(new Command("WAIT", null, new CommandInfo.FixedWaitTime(m_Settings.T412_02_ChargeTime_ms)));
                                             rfFieldEnableCommandCreated = true;
                                         }
@@ -697,7 +697,7 @@ namespace TELIDSensorDemoControl
                                             {
                                                 if ((tagUii.XPC_W2[0] & 0xFC) == 0x0C)
                                                 {
-                                                    UInt32 raw_value = ((uint)tagUii.XPC_W2[0] & (uint)0x03) * 256 + (uint)tagUii.XPC_W2[1];
+                                                    UInt32 raw_value = ((uint)tagUii.XPC_W2[0] & 0x03) * 256 + (uint)tagUii.XPC_W2[1];
                                                     double calc_value = ((int)raw_value - 128) * 0.161;
 
                                                     control.AddNewValues(new double[] { calc_value }, m_beepEnabled);
@@ -720,7 +720,7 @@ namespace TELIDSensorDemoControl
 
                                         if (!rfFieldEnableCommandCreated)
                                         {
-                                            commandList.Add(new Command("Set RF State ON", m_RFIDReader.getv4Command(0x10, Reader_CMDs.GetSetRFState, new byte[] { 0x10, 0x01 }), null, new CommandInfo.ErrorHandling(true, true)));
+                                            commandList.Add(new Command("Set RF State ON", m_RFIDReader.getv4Command(0x10, Reader_CMDs.GetSetRFState, new byte[] { StdParams.SET_byte, 0x01 }), null, new CommandInfo.ErrorHandling(true, true)));
                                             commandList.Add(new Command("WAIT", null, new CommandInfo.FixedWaitTime(m_Settings.T412_02_ChargeTime_ms)));
                                             rfFieldEnableCommandCreated = true;
                                         }
@@ -773,7 +773,7 @@ namespace TELIDSensorDemoControl
             {
                 commandList.Add(new Command("Custom Ext Close", m_RFIDReader.getv4Command(0x30, UHF_CMDs.ExtendedDirectCustomCommands, new byte[] { 0x01, 0x01 }), null, new CommandInfo.ErrorHandling(true, true)));
 
-                commandList.Add(new Command("Set RF State OFF", m_RFIDReader.getv4Command(0x10, Reader_CMDs.GetSetRFState, new byte[] { 0x10, 0x00 }), null, new CommandInfo.ErrorHandling(true, true)));
+                commandList.Add(new Command("Set RF State OFF", m_RFIDReader.getv4Command(0x10, Reader_CMDs.GetSetRFState, new byte[] { StdParams.SET_byte, 0x00 }), null, new CommandInfo.ErrorHandling(true, true)));
                 commandList.Add(new Command("WAIT", null, new CommandInfo.FixedWaitTime(100)));
             }
 
@@ -782,7 +782,7 @@ namespace TELIDSensorDemoControl
             {
                 if (m_Settings.TurnOfFieldDuringPauseEnabled)
                 {
-                    commandList.Add(new Command("Set RF State OFF", m_RFIDReader.getv4Command(0x10, Reader_CMDs.GetSetRFState, new byte[] { 0x10, 0x00 }), null, new CommandInfo.ErrorHandling(true, true)));
+                    commandList.Add(new Command("Set RF State OFF", m_RFIDReader.getv4Command(0x10, Reader_CMDs.GetSetRFState, new byte[] { StdParams.SET_byte, 0x00 }), null, new CommandInfo.ErrorHandling(true, true)));
                 }
 
                 commandList.Add(new Command("WAIT", new CommandInfo.FixedWaitTime(m_Settings.PauseBetweenScans_ms)));

@@ -301,11 +301,11 @@ namespace TELIDSensorDemoControl
 
                 L_closeCommands.Add(new Command("Set RF State OFF"
                     , m_RFIDReader.getv4Command(0x10, Reader_CMDs.GetSetRFState
-                        , new byte[] { 0x10, 0x00 }), null, new ErrorHandling(true, true)));
+                        , new byte[] { StdParams.SET_byte, 0x00 }), null, new ErrorHandling(true, true)));
 
                 L_closeCommands.Add(new Command("Set AutoOff"
                     , m_RFIDReader.getv4Command(0x10, Reader_CMDs.AutoOffUhf
-                        , new byte[] { 0x10, m_ReaderInfo.AutoOffValue }), null, new ErrorHandling(true, true)));
+                        , new byte[] { StdParams.SET_byte, m_ReaderInfo.AutoOffValue }), null, new ErrorHandling(true, true)));
 
                 L_closeCommands.Add(new Command("DISPOSE"));
                 Tracer.WriteLine("InterfaceControl sent CMDs to turn off UHF Field, reset AutoOff & dispose communication thread");
